@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Collections.Concurrent;
+using Lanteno.Rummage.Interfaces.Business;
+using Lanteno.Rummage.Interfaces.Enums;
+using Lanteno.Rummage.Interfaces.Repository;
+using Lanteno.Utils.Data;
+using Lanteno.Utils.Interfaces.Repository;
+using Lanteno.Utils.Interfaces.Interfaces3rdParty;
+namespace Lanteno.Rummage.Business {
+
+    public partial class BusinessUnitFactory : IBusinessUnitFactory {
+
+        /// <summary>
+        /// Updating goes through the same path as adding, so an update creates entries in the same
+        /// way as a fresh import.
+        /// </summary>
+        public ConcurrentDictionary<string, Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>> BulkUpdateIContactsToTagsWithAssociatedRecords(IEnumerable<IContact> people) {
+            return BulkAddIContactsToTagsWithAssociatedRecords(people);
+        }
+
+        private static void InnerLoopForBulkContactLoad(ConcurrentDictionary<string, Pair<string, ITagText>> firstNames,
+                                                        ConcurrentDictionary<string, Pair<string, ITagText>> secondNames,
+                                                        ConcurrentDictionary<string, Pair<string, ITagText>> fullNames,
+                                                        ConcurrentDictionary<string, Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>> connectedContacts,
+                                                        ConcurrentDictionary<string, Pair<string, ITagText>> mobileNumbers,
+                                                        ConcurrentDictionary<string, Pair<string, ITagText>> emailAddresses,
+                                                        ConcurrentDictionary<string, Pair<byte[], IAssociatedImage>> pictures, IContact x
+                                                        ) {
+            bool haveFoundFullName = false;
+            List<Pair<string, ITagText>> tags = new List<Pair<string, ITagText>>();
+            Pair<string, ITagText> pair = null;
+            // Names are keyed upper-cased and trimmed, so "ann lee " and "ANN LEE" share one tag.
+            // A full name already in the dictionary adds no tag to this contact at all. Only a
+            // concurrent insert between the check and TryAdd reaches the existing entry and marks
+            // the full name as found.
+            if (!string.IsNullOrWhiteSpace(x.FullName) && !fullNames.ContainsKey(x.FullName.ToUpper().Trim())) {
+                pair = new Pair<string, ITagText>(x.FullName, null);
+                if (!fullNames.TryAdd(x.FullName.ToUpper().Trim(), pair)) {
+                    tags.Add(fullNames[x.FullName.ToUpper().Trim()]);
+                    haveFoundFullName = true;
+                } else {
+                    tags.Add(pair);
+                }
+            }
+            // First names follow the same rule as full names: the first contact to bring a value
+            // owns the new pair, and later contacts with that value get no tag for it.
+            if (!string.IsNullOrWhiteSpace(x.FirstName) && !firstNames.ContainsKey(x.FirstName.ToUpper().Trim())) {
+                pair = new Pair<string, ITagText>(x.FirstName, null);
+                if (firstNames.TryAdd(x.FirstName.ToUpper().Trim(), pair)) {
+                    tags.Add(pair);
+                } else {
+                    tags.Add(firstNames[x.FirstName.ToUpper().Trim()]);
+                }
+            }
+            if (!string.IsNullOrWhiteSpace(x.LastName) && !secondNames.ContainsKey(x.LastName.ToUpper().Trim())) {
+                pair = new Pair<string, ITagText>(x.LastName, null);
+                if (secondNames.TryAdd(x.LastName.ToUpper().Trim(), pair)) {
+                    tags.Add(pair);
+                } else {
+                    tags.Add(secondNames[x.LastName.ToUpper().Trim()]);
+                }
+            }
+            if (!string.IsNullOrWhiteSpace(x.MobileTelephoneNumber) && !mobileNumbers.ContainsKey(x.MobileTelephoneNumber.ToUpper().Trim())) {
+                pair = new Pair<string, ITagText>(x.MobileTelephoneNumber, null);
+                if (mobileNumbers.TryAdd(x.MobileTelephoneNumber.ToUpper().Trim(), pair)) {
+                    tags.Add(pair);
+                } else {
+                    tags.Add(mobileNumbers[x.MobileTelephoneNumber.ToUpper().Trim()]);
+                }
+            }
+            if (!string.IsNullOrWhiteSpace(x.EmailAddress) && !emailAddresses.ContainsKey(x.EmailAddress.ToUpper().Trim())) {
+                pair = new Pair<string, ITagText>(x.EmailAddress, null);
+                if (emailAddresses.TryAdd(x.EmailAddress.ToUpper().Trim(), pair)) {
+                    tags.Add(pair);
+                } else {
+                    tags.Add(emailAddresses[x.EmailAddress.ToUpper().Trim()]);
+                }
+            }
+            Pair<byte[], IAssociatedImage> associatedImagePair = null;
+            // Pictures are de-duplicated by content hash. Only the contact that first adds a
+            // picture keeps a reference to it, so later contacts with the same image carry a null
+            // image pair.
+            if (x.Picture != null) {
+                string pictureHash = Hashing.Hash(x.Picture);
+
+                if (!pictures.ContainsKey(pictureHash)) {
+                    associatedImagePair = new Pair<byte[], IAssociatedImage>(x.Picture, null);
+                    pictures.TryAdd(pictureHash, associatedImagePair);
+                }
+            }
+            // The full name is the key into connectedContacts. When it is blank, or another thread
+            // added the same full name first, the current time is appended to keep it apart from
+            // the existing key.
+            string hash = x.FullName;
+            if (haveFoundFullName || string.IsNullOrWhiteSpace(hash)) {
+                hash = hash + "_" + DateTime.UtcNow.ToString();
+            }
+
+            Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>> pairToAdd = new Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>(associatedImagePair, tags);
+
+            // If the key is already present, TryAdd returns false and this contact's tags and
+            // picture are not recorded in connectedContacts.
+            connectedContacts.TryAdd(hash, pairToAdd);
+        }
+
+
+        /// <summary>
+        /// Note when using dates to find thenext set of results to process and then updateting the record 
+        /// its reccomneded to use iterative set and the sql 'order by' clause. Otherwise if a program
+        /// accesses and then updates records in a 'soft not strictly defined order' then some records may be missed.
+        /// 
+        /// batchDateTime.ToUniversalTime() is important as C# and SQL server 2008 do not store datetime with its attached timezone.
+        /// C# is UTC by default so shuld be ok
+        /// </summary>
+        /// <param name="uow"></param>
+        /// <param name="batchDateTime"></param>
+        /// <returns></returns>
+        public IQueryable<IFileImport> FilesNeedingRelatedTagsCreating(ref IUnitOfWork uow, ref DateTime batchDateTime) {
+
+            #region get min backloghandler batchdatetime
+
+            // The earliest unfinished batch is always processed first. The final query then
+            // selects only that batch's rows, so each call works through one batch at a time.
+            object result = uow.ExecuteScalar("Select min(BatchStartDateTime) from FileImport where IsDeletedLANTENO = 0 and IsCompleted = 0 and CreatedRequiredSupportingRecords is null and FileChangeState != 3");
+            #endregion
+            if (result != null) {
+                // When no row matches, min() yields DBNull rather than null, so its string form
+                // fails to parse and the method returns null instead of a query.
+                if (DateTime.TryParse(result.ToString(), out batchDateTime)) {
+                    batchDateTime = batchDateTime.ToUniversalTime();
+                    // A ref parameter cannot be captured by a lambda, so the value is copied into
+                    // a local before it is used in the Where expression.
+                    DateTime bdate = batchDateTime;
+                    return repository.GetIQuerableListOfRecords<IFileImport>(uow)
+                              .Where(t => t.CreatedRequiredSupportingRecords == null && !(bool)t.IsCompleted
+                                  && t.FileChangeState != (int)FileChangeStateEnum.ThumbNailCreated
+                                  && !(bool)t.IsDeletedLANTENO
+                                  && t.BatchStartDateTime == bdate);
+                }
+            }
+            return null;
+
+        }
+        public IQueryable<IFileImport> FilesNeedingThumbNailsCreating(ref IUnitOfWork uow) {
+
+
+            IQueryable<IFileImport> query = repository.GetIQuerableListOfRecords<IFileImport>(uow);
+            // Thumbnails are only due once tag searching and supporting records are done, the file
+            // has a link, and no thumbnail has been connected yet.
+            query = query.Where(t => t.IFileLink != null
+                                        && t.DoneBasicSearchForTags == true
+                                        && t.CreatedRequiredSupportingRecords == true
+                                        && t.CreatedAndConnectedThumbnail == null
+                                        && t.FileChangeState != (int)FileChangeStateEnum.ThumbNailCreated
+                                        && !(bool)t.IsCompleted
+                                        && !(bool)t.IsDeletedLANTENO);
+
+            // The newest files by modification date come first, capped at 500 per call to bound
+            // the batch size.
+            return query.OrderByDescending(x => x.LastModifiedDateOfFile).Take(500);
+        }
+    }
+}

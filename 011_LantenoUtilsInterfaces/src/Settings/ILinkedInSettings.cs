@@ -1,0 +1,14 @@
+namespace Lanteno.Utils.Interfaces.Settings
+{
+    /// <summary>
+    /// Things To Show in preferences for linkedin option
+    /// </summary>
+    public interface ILinkedInSettings
+    {
+        /// <summary>
+        /// Linkedin access token
+        /// </summary>
+        string LinkedInAccessToken { get; set; }
+
+    }
+}

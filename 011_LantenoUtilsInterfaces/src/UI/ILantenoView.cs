@@ -1,0 +1,12 @@
+namespace Lanteno.Utils.Interfaces.UI
+{
+    ///<summary>
+    ///</summary>
+    public interface ILantenoView
+    {
+        /// <summary>
+        /// The ViewModel
+        /// </summary>
+        ILantenoViewModel ViewModel { get; set; }
+    }
+}

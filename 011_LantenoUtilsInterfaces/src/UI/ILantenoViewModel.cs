@@ -1,0 +1,12 @@
+namespace Lanteno.Utils.Interfaces.UI
+{
+    ///<summary>
+    ///</summary>
+    public interface ILantenoViewModel
+    {
+        /// <summary>
+        /// The View
+        /// </summary>
+        ILantenoView View { get; set; }
+    }
+}
