@@ -563,7 +563,8 @@ namespace Lanteno.Utils.LoggingCore
         Info,
         Warn,
         Error,
-        Critical
+        Critical,
+        ExceptionAttachedToNetworkError
     }
 
     public enum LantenoLoggingCoreEvent

@@ -545,37 +545,37 @@ namespace Lanteno.Utils.SettingsBase
                 {
                     // Only exact type matches count, so bool? or a type derived from DirectoryInfo
                     // falls through to Default. Example: SettingsSimpleBaseItem<bool> yields
-                    // Checkbox, and SettingsSimpleBaseItem<string> yields Default.
+                    // Boolean, and SettingsSimpleBaseItem<string> yields Default.
                     if (SettingType == typeof(bool))
                     {
-                        return SettingItemUIType.Checkbox;
+                        return SettingItemUIType.Boolean;
                     }
                     if (SettingType == typeof(System.Drawing.Color))
                     {
-                        return SettingItemUIType.ColorPicker;
+                        return SettingItemUIType.Color;
                     }
                     if (SettingType == typeof(DateTime))
                     {
-                        return SettingItemUIType.DateTimePicker;
+                        return SettingItemUIType.Date;
                     }
                     if (SettingType == typeof(DirectoryInfo))
                     {
-                        return SettingItemUIType.DictoryPicker;
+                        return SettingItemUIType.Directory;
                     }
                     if (SettingType == typeof(FontFamily))
                     {
-                        return SettingItemUIType.FontPicker;
+                        return SettingItemUIType.Font;
                     }
                     if (SettingType == typeof(int))
                     {
-                        return SettingItemUIType.Numeric;
+                        return SettingItemUIType.Integer;
                     }
                     // This is true for every enum type, since they all derive from System.Enum.
                     // ListSource is not filled from the enum here, so a caller must supply the
                     // choices.
                     if (typeof(Enum).IsAssignableFrom(SettingType))
                     {
-                        return SettingItemUIType.StringListSelection;
+                        return SettingItemUIType.Enum;
                     }
                     else
                         return SettingItemUIType.Default;

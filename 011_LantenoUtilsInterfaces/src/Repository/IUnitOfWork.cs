@@ -8,7 +8,7 @@ namespace Lanteno.Utils.Interfaces.Repository
     /// <summary>
     /// A wrapper object for a unit of work that is the transactional part of a ORM layer
     /// </summary>
-    public interface IUnitOfWork
+    public interface IUnitOfWork : IDisposable
     {
         /// <summary>
         /// Event raised after protected virtual methods BeginTransaction is exited.

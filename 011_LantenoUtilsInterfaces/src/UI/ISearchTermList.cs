@@ -11,7 +11,7 @@ namespace Lanteno.Utils.Interfaces.UI
         /// <summary>
         /// Collection of ISearchTermViewItem Objects 
         /// </summary>
-        IThreadSafeObservableCollection<ISearchTermBase> SearchTermItems { get; set; }
+        IThreadSafeTypedObservableCollection<ISearchTermBase> SearchTermItems { get; set; }
 
         /// <summary>
         /// Remove all search terms
