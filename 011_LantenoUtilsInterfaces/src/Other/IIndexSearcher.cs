@@ -27,5 +27,9 @@ namespace Lanteno.Utils.Interfaces.Other
         /// <param name="escapeANDORNOTEtc"></param>
         /// <returns></returns>
         List<string> FileSearch(string searchText, bool escapeANDORNOTEtc);
+        /// <summary>
+        /// Reopen the searcher on the index so it sees all committed changes
+        /// </summary>
+        void ReInitSearcher();
     }
 }

@@ -84,5 +84,21 @@ namespace Lanteno.Utils.Interfaces.Other
         /// <param name="optimizeIndexAfterAdd">Optimize the index after this file has been added, use only on single adds as this will slow this process down</param>
         /// <returns></returns>
         bool IndexFile(Dictionary<string, string> fields, string fileTextContent, string uniqueHashOfFileAsReference, bool storeAllContentInIndex, bool optimizeIndexAfterAdd);
+
+        /// <summary>
+        /// Remove a file's document from the index, it is gone once the changes are committed
+        /// </summary>
+        /// <param name="uniqueHashOfFileAsReference">The unique reference the file was indexed under</param>
+        void RemoveFileFromIndex(string uniqueHashOfFileAsReference);
+
+        /// <summary>
+        /// Commit the documents added and removed so far, so searchers can see them
+        /// </summary>
+        void CommitIndexChanges();
+
+        /// <summary>
+        /// Commit and close the index writer, the next change opens it again
+        /// </summary>
+        void CloseDownIndexer();
     }
 }
