@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.Practices.Prism.Modularity;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
 using Lanteno.Utils.Interfaces;

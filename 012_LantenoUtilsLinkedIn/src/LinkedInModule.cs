@@ -1,7 +1,8 @@
 using Lanteno.Utils.LoggingCore;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 namespace Lanteno.Utils.LinkedIn
 {
@@ -10,7 +11,7 @@ namespace Lanteno.Utils.LinkedIn
     /// referenced.
     /// </summary>
     [Module(ModuleName = "LinkedInModule")]
-    class LinkedInModule : IModule
+    public class LinkedInModule : IModule
     {
         private IUnityContainer Container;
 

@@ -145,6 +145,28 @@ namespace Lanteno.Utils.LoggingCore
             LogDetailed(module, method, "", LantenoLoggingCoreEvent.Custom, LantenoLoggingCoreType.Info, DisplayText, 4, false, new KeyValuePair<string, object>[0]);
         }
 
+        /// <summary>
+        /// As the three-argument form, with the trace event type kept as the entry's logging type,
+        /// so a Warning is written with Warning severity.
+        /// </summary>
+        public static void Log(string module, string method, string DisplayText, TraceEventType eventType)
+        {
+            LantenoLoggingCoreType loggingType = LantenoLoggingCoreType.Info;
+            switch (eventType)
+            {
+                case TraceEventType.Critical:
+                    loggingType = LantenoLoggingCoreType.Critical;
+                    break;
+                case TraceEventType.Error:
+                    loggingType = LantenoLoggingCoreType.Error;
+                    break;
+                case TraceEventType.Warning:
+                    loggingType = LantenoLoggingCoreType.Warn;
+                    break;
+            }
+            LogDetailed(module, method, "", LantenoLoggingCoreEvent.Custom, loggingType, DisplayText, 4, false, new KeyValuePair<string, object>[0]);
+        }
+
         public static void Log(string module, string method, string info, int priority, params string[] parameters)
         {
             LogDetailed(module, method, "", LantenoLoggingCoreEvent.Custom, LantenoLoggingCoreType.Info, info, priority, true, parameters);

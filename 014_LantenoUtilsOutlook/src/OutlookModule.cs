@@ -1,5 +1,6 @@
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
 
 namespace Lanteno.Utils.Outlook

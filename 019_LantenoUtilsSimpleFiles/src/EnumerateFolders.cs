@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Diagnostics;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.LoggingCore;
 

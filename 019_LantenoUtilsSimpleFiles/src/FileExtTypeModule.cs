@@ -1,6 +1,7 @@
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 using Lanteno.Utils.Interfaces.Other;
 

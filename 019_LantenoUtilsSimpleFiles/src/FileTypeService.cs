@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using Lanteno.Utils.Interfaces.Other;
 using Lanteno.Utils.LoggingCore;
 using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 
 namespace Lanteno.Utils.SimpleFiles

@@ -1,0 +1,58 @@
+// Stand-in for Prism 4's Microsoft.Practices.Prism.Regions (Prism is not served by any registry).
+using System.Collections.Generic;
+
+namespace Microsoft.Practices.Prism.Regions
+{
+    /// <summary>
+    /// Holds the regions the shell names, so modules can put their views into them.
+    /// </summary>
+    public interface IRegionManager
+    {
+        IRegionCollection Regions { get; }
+    }
+
+    /// <summary>
+    /// The regions of a region manager, by name.
+    /// </summary>
+    public interface IRegionCollection : IEnumerable<IRegion>
+    {
+        /// <summary>
+        /// Throws a <see cref="KeyNotFoundException"/> for a name no region has.
+        /// </summary>
+        IRegion this[string regionName] { get; }
+
+        void Add(IRegion region);
+
+        bool ContainsRegionWithName(string regionName);
+    }
+
+    /// <summary>
+    /// A named place in the shell that shows the views added to it.
+    /// </summary>
+    public interface IRegion
+    {
+        string Name { get; }
+
+        IViewsCollection Views { get; }
+
+        void Add(object view);
+
+        /// <summary>
+        /// Adds a view under a name; a name already used in the region is refused.
+        /// </summary>
+        void Add(object view, string viewName);
+
+        /// <summary>
+        /// The view added under the name, or null.
+        /// </summary>
+        object GetView(string viewName);
+    }
+
+    /// <summary>
+    /// The views of a region, in the order they were added; tells when one is added.
+    /// </summary>
+    public interface IViewsCollection : IEnumerable<object>, System.Collections.Specialized.INotifyCollectionChanged
+    {
+        bool Contains(object value);
+    }
+}
