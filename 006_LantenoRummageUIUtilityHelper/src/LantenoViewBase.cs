@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System;
 using System.Linq.Expressions;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Utils.Interfaces.UI;
 
 namespace Lanteno.Rummage.UI.UtilityHelper

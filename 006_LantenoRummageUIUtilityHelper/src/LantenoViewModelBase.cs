@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Utils.Interfaces.UI;
 using System.Windows;
 

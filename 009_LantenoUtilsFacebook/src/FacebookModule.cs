@@ -1,7 +1,9 @@
 using Facebook;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
+using Lanteno.Utils.Interfaces.Settings;
 
 namespace Lanteno.Utils.Facebook
 {
@@ -9,7 +11,8 @@ namespace Lanteno.Utils.Facebook
     /// A class that initialises the Facebook module
     /// </summary>
     [Module(ModuleName = "FacebookModule")]
-    class FacebookModule : IModule
+    [ModuleDependency("SettingsModule")]
+    public class FacebookModule : IModule
     {
         /// <summary>
         /// Unity container initaiser
@@ -43,7 +46,7 @@ namespace Lanteno.Utils.Facebook
         protected void RegisterViewsAndServices()
         {
             // Initialise the manager with the instantiated instance
-            IFacebook FacebookUtils = new FacebookUtils();
+            IFacebook FacebookUtils = new FacebookUtils(Container.Resolve<IFacebookSettings>());
 
             // Set the instance for the registration
             Container.RegisterInstance<IFacebook>(FacebookUtils, new ContainerControlledLifetimeManager());

@@ -6,6 +6,7 @@ using Facebook;
 using System.Collections.Generic;
 using System.Windows.Threading;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
+using Lanteno.Utils.Interfaces.Settings;
 using Lanteno.Utils.LoggingCore;
 
 namespace Lanteno.Utils.Facebook
@@ -25,6 +26,29 @@ namespace Lanteno.Utils.Facebook
         /// once the wait ends.
         /// </summary>
         private string accessToken;
+        /// <summary>
+        /// Holds the app id used when a new token has to be obtained.
+        /// </summary>
+        private IFacebookSettings facebookSettings;
+
+        /// <summary>
+        /// Creates the utils with the settings that hold the Facebook app id
+        /// </summary>
+        /// <param name="facebookSettings"></param>
+        public FacebookUtils(IFacebookSettings facebookSettings)
+        {
+            this.facebookSettings = facebookSettings;
+        }
+
+        /// <summary>
+        /// Gets a list of contacts from Facebook, a new token being obtained with the app id from the settings
+        /// </summary>
+        /// <param name="accessToken"></param>
+        /// <returns></returns>
+        public List<IContact> GetContactsFromFacebook(string accessToken)
+        {
+            return GetContactsFromFacebook(accessToken, facebookSettings.AppId);
+        }
 
         /// <summary>
         /// Gets a list of contacts from Facebook with relevant information
