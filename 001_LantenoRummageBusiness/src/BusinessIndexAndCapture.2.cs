@@ -10,7 +10,6 @@ using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
-using Lanteno.Rummage.Interfaces.View;
 using Lanteno.Utils.Data;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.Interfaces.Other;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Lanteno.Rummage.Interfaces.Business;
-using Lanteno.Rummage.Interfaces.BusinessEventArg;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;

@@ -222,7 +222,7 @@ namespace Lanteno.Rummage.Business
                                             uow.BeginTransaction();
                                             string sqlReGenerateStalledProcessing = "update FileImport set CreatedRequiredSupportingRecords=1 where BatchStartDateTime=@bdate and IsDeletedLANTENO = 0 and IsCompleted = 0 and CreatedRequiredSupportingRecords is null and FileChangeState != @fs";
                                             string[] parmnames = {"@bdate", "@fs"};
-                                            object[] argss = { filterDate, (int)FileChangeState.NeedsReplaced };
+                                            object[] argss = { filterDate, (int)EnumFileChangeState.NeedsReplaced };
                                             // The affected row count drives the progress decrement
                                             // below. If 12 rows are updated, the related-tags
                                             // total drops by 12, even when the commit then fails

@@ -14,7 +14,6 @@ using System.Diagnostics;
 using Lanteno.Utils.Enums;
 using Lanteno.Rummage.Interfaces.Enums;
 using System.Collections.Concurrent;
-using Lanteno.Rummage.Interfaces.Menu;
 using Lanteno.Utils.TaskControl;
 using Lanteno.Utils.SimpleFiles;
 using Lanteno.Utils.LoggingCore;
@@ -118,7 +117,7 @@ namespace Lanteno.Rummage.Business
                         }
 
 
-                        ITag tagFolderSpecialTagsParent = bus.GetHardCodedMasterTagAddIfMissing(ref uow, RummageHardCodedMasterTags.FilesLocationsSpecialTags);
+                        IBaseTag tagFolderSpecialTagsParent = bus.GetHardCodedMasterTagAddIfMissing(ref uow, RummageHardCodedMasterTags.FilesLocationsSpecialTags);
                         ITypeTag tagTypeFileLocation = bus.GetHardCodedTagTypeAddIfMissing(ref uow, RummageHardCodedTagTypes.FileLocation);
                         IQueryable<string> allFileLocationTags = repository.GetIQuerableListOfRecordsFilteredByType<IBaseTag>(uow, tagTypeFileLocation).Select(x => ((ISimpleTag)x).HashOfTagData.ToUpper());
                         // Folder paths are upper-cased and made distinct. Each one is split into

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lanteno.Rummage.Interfaces.Business;
-using Lanteno.Rummage.Interfaces.ContainerSetup;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Rummage.Interfaces.Enums;

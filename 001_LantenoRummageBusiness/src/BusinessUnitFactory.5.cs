@@ -135,7 +135,7 @@ namespace Lanteno.Rummage.Business {
                     DateTime bdate = batchDateTime;
                     return repository.GetIQuerableListOfRecords<IFileImport>(uow)
                               .Where(t => t.CreatedRequiredSupportingRecords == null && !(bool)t.IsCompleted
-                                  && t.FileChangeState != (int)FileChangeStateEnum.ThumbNailCreated
+                                  && t.FileChangeState != EnumFileChangeState.ThumbNailCreated
                                   && !(bool)t.IsDeletedLANTENO
                                   && t.BatchStartDateTime == bdate);
                 }
@@ -153,7 +153,7 @@ namespace Lanteno.Rummage.Business {
                                         && t.DoneBasicSearchForTags == true
                                         && t.CreatedRequiredSupportingRecords == true
                                         && t.CreatedAndConnectedThumbnail == null
-                                        && t.FileChangeState != (int)FileChangeStateEnum.ThumbNailCreated
+                                        && t.FileChangeState != EnumFileChangeState.ThumbNailCreated
                                         && !(bool)t.IsCompleted
                                         && !(bool)t.IsDeletedLANTENO);
 

@@ -11,7 +11,6 @@ using Lanteno.Rummage.Infrastructure.LANTENOExceptions;
 using Lanteno.Rummage.Infrastructure.Communication;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
-using Lanteno.Rummage.Interfaces.Events;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Data;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
@@ -192,11 +191,11 @@ namespace Lanteno.Rummage.Business
 
                     
                     newRecord.DataHash = hashofTagData;
-                    newRecord.Tag = tag;
+                    newRecord.TagData = tag;
                     newRecord.IncludeTagInTxtContentSearches = includeTagInTxtContentSearches;
                     newRecord.Description = desc;
                     newRecord.IsPrimaryTag = primaryTag;
-                    newRecord.PrimaryTagType = primaryTagType;
+                    newRecord.RummageHardCodedMasterTagType = primaryTagType;
                     // Phone tags are trimmed on their last seven digits so that numbers written
                     // with and without a country prefix can match; all other tags fall back to the
                     // data hash.
@@ -209,17 +208,17 @@ namespace Lanteno.Rummage.Business
                     {
                         var newTypeTag = uw.GetObjectByKey<ITypeTag>(typeOfTag.Oid);
 
-                        newRecord.TagType = newTypeTag;
+                        newRecord.ITypeOfTag = newTypeTag;
                     }
                     if (parentTag != null)
                     {
                         var newparentTag = uw.GetObjectByKey<IBaseTag>(parentTag.Oid);
 
-                        newRecord.ParentTag = newparentTag;
+                        newRecord.IParentTag = newparentTag;
                     }
-                    // The second save goes through the ITagBaseTagWithData<ITag> view when the
+                    // The second save goes through the ITagBaseTagWithData<IBaseTag> view when the
                     // cast succeeds; both branches reach Save.
-                    ITagBaseTagWithData<ITag> asBaseObj = newRecord as ITagBaseTagWithData<ITag>;
+                    ITagBaseTagWithData<IBaseTag> asBaseObj = newRecord as ITagBaseTagWithData<IBaseTag>;
                     if (asBaseObj != null)
                     {
                         asBaseObj.Save();

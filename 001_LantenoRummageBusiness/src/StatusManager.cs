@@ -1,9 +1,7 @@
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Rummage.Interfaces.Enums;
-using Lanteno.Rummage.Interfaces.Helpers;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
-using Lanteno.Rummage.Interfaces.Utils;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LoggingCore;
 using Microsoft.Practices.Unity;

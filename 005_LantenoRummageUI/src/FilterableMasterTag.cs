@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System;
 using Lanteno.Rummage.Interfaces.Repository;
-using Lanteno.Rummage.Interfaces.HardCoded;
 using System.Collections.ObjectModel;
 using System.Reflection;
 

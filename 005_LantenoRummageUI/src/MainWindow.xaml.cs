@@ -46,10 +46,10 @@ namespace Lanteno.Rummage.UI
             SelectedNavigationBarItem = new NavigationBarItem("ALL TAGS", "suggestedtags", null, null);
             this.NavigationBarItems.Add(SelectedNavigationBarItem);
 
-            this.NavigationBarItems.Add(new NavigationBarItem("FILE TYPES", "filetypes", "FILE TYPES", RummageHardCodedMasterTags.RummageHardCodedMasterTagFileType));
-            this.NavigationBarItems.Add(new NavigationBarItem("FOLDERS", "folders", "FOLDERS", RummageHardCodedMasterTags.RummageHardCodedMasterTagFolderNames));
-            this.NavigationBarItems.Add(new NavigationBarItem("PEOPLE", "people", "PEOPLE", RummageHardCodedMasterTags.RummageHardCodedMasterTagFullName));
-            this.NavigationBarItems.Add(new NavigationBarItem("DATES", "calendar", "DATE", RummageHardCodedMasterTags.RummageHardCodedMasterTagCalendarYears));
+            this.NavigationBarItems.Add(new NavigationBarItem("FILE TYPES", "filetypes", "FILE TYPES", RummageHardCodedMasterTags.FileType));
+            this.NavigationBarItems.Add(new NavigationBarItem("FOLDERS", "folders", "FOLDERS", RummageHardCodedMasterTags.MasterFolders));
+            this.NavigationBarItems.Add(new NavigationBarItem("PEOPLE", "people", "PEOPLE", RummageHardCodedMasterTags.People));
+            this.NavigationBarItems.Add(new NavigationBarItem("DATES", "calendar", "DATE", RummageHardCodedMasterTags.Date));
 
             InitializeComponent();
 

@@ -11,7 +11,6 @@ using System.Globalization;
 using DevExpress.Data.Filtering;
 using Microsoft.Practices.Unity;
 using Lanteno.Utils.Interfaces.Repository;
-using Lanteno.Rummage.Interfaces.Utils;
 
 namespace Lanteno.Rummage.Model.RummageDBSRC {
 	/// <summary>

@@ -1,0 +1,11 @@
+using Lanteno.Utils.Interfaces.Repository;
+
+namespace Lanteno.Rummage.Interfaces.Repository
+{
+    /// <summary>
+    /// A stored tag
+    /// </summary>
+    public interface IBaseTag : ISimpleTag, IBaseObj
+    {
+    }
+}

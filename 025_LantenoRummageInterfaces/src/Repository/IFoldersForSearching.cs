@@ -1,0 +1,11 @@
+using Lanteno.Utils.Interfaces.Repository;
+
+namespace Lanteno.Rummage.Interfaces.Repository
+{
+    /// <summary>
+    /// A stored folder to search
+    /// </summary>
+    public interface IFoldersForSearching : IBaseObj
+    {
+    }
+}

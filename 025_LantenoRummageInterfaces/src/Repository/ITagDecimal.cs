@@ -1,0 +1,9 @@
+namespace Lanteno.Rummage.Interfaces.Repository
+{
+    /// <summary>
+    /// A stored tag holding a decimal
+    /// </summary>
+    public interface ITagDecimal : IBaseTag
+    {
+    }
+}
