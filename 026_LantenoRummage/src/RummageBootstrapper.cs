@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using Lanteno.Rummage.Interfaces.UI;
+using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.LinkedIn;
+using Lanteno.Utils.SimpleFiles;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.UnityExtensions;
+using Unity;
+
+namespace Lanteno.Rummage
+{
+    /// <summary>
+    /// Starts Rummage: the Unity container, the shell window and the modules, in dependency order.
+    /// </summary>
+    public class RummageBootstrapper : UnityBootstrapper
+    {
+        #region Module lists
+
+        /// <summary>
+        /// The modules that register services, in the order they are initialised.
+        /// </summary>
+        public static readonly Type[] ServiceModules =
+        {
+            typeof(FileExtTypeModule),
+            typeof(CSVModule),
+            typeof(LinkedInModule),
+        };
+
+        /// <summary>
+        /// The modules that put views into the shell's regions; they load after the services.
+        /// </summary>
+        public static readonly Type[] ViewModules = { };
+
+        #endregion
+
+        /// <summary>
+        /// The folder that holds Rummage's database and index: Rummage in the user's application
+        /// data folder.
+        /// </summary>
+        protected virtual string DataFolder
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Rummage"); }
+        }
+
+        protected override void ConfigureModuleCatalog()
+        {
+            AddModules(ServiceModules);
+            AddModules(ViewModules);
+        }
+
+        protected void AddModules(IEnumerable<Type> moduleTypes)
+        {
+            foreach (Type moduleType in moduleTypes)
+            {
+                ((ModuleCatalog)ModuleCatalog).AddModule(moduleType);
+            }
+        }
+
+        protected override void ConfigureContainer()
+        {
+            base.ConfigureContainer();
+            Directory.CreateDirectory(DataFolder);
+        }
+
+        protected override DependencyObject CreateShell()
+        {
+            Shell shell = new Shell();
+            Container.RegisterInstance<IMainShell>(shell);
+            return shell;
+        }
+
+        protected override void InitializeShell()
+        {
+            Application.Current.MainWindow = (Window)Shell;
+            ((Window)Shell).Show();
+        }
+    }
+}
