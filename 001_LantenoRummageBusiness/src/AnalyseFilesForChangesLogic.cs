@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Interfaces.Repository;
@@ -114,8 +114,8 @@ namespace Lanteno.Rummage.Business
                             // probed.
                             List<string> vp = repo.GetIQuerableListOfRecords<IFileForAnalysis>(uow).Where(q => q.FilePossiblyDeleted ==true).Select(y => y.FilePathForImport).Distinct().ToList();
                             // Example: "D:\Photos\" gives "D:\". A null path gives null, and a
-                            // relative path gives an empty string; both then end up in the
-                            // exclusion list.
+                            // relative path gives an empty string; neither names a drive, so
+                            // neither is excluded.
                             List<string> vps = vp.Select(y => System.IO.Path.GetPathRoot(y)).Distinct().ToList();
 
                             foreach (string driveLetter in vps)
@@ -123,7 +123,7 @@ namespace Lanteno.Rummage.Business
                                 try
                                 {
                                     //see if drive accesable if not add to exlusion list
-                                    if (driveLetter == null || !Directory.Exists(driveLetter))
+                                    if (!string.IsNullOrEmpty(driveLetter) && !Directory.Exists(driveLetter))
                                     {
                                         shouldNotAffectFiles.Add(driveLetter);
                                     }
@@ -161,11 +161,7 @@ namespace Lanteno.Rummage.Business
                             DriveOrFolderNotScanned = 1
                             WHERE FilePossiblyDeleted =1 AND FilePathForImport LIKE @x";
                                     // The root is used as a LIKE prefix: "D:\" becomes "D:\%" and
-                                    // matches every recorded folder on that drive. A null root
-                                    // gives "%" because null + "%" is "%" in C#. An empty root
-                                    // also gives "%", because Directory.Exists("") is false and so
-                                    // adds it to the list. "%" matches every possibly-deleted row
-                                    // with a path, not just one drive. Affected rows get state 0
+                                    // matches every recorded folder on that drive. Affected rows get state 0
                                     // and DriveOrFolderNotScanned=1 with both possibility flags
                                     // cleared. They take no part in pairing, are not marked
                                     // deleted and are not inserted into FileImport. Rows that are
@@ -666,7 +662,13 @@ namespace Lanteno.Rummage.Business
                             AND FileForAnalysis.FileSize =FA2.FileSize
                             AND DateTime(FileForAnalysis.LastModifiedDateOfFile) = DateTime(FA2.LastModifiedDateOfFile)
                             AND DateTime(FileForAnalysis.CreatedDateOfFile) = DateTime(FA2.CreatedDateOfFile)),
-                            FileOldFolder=FilePathForImport,
+                            FileOldFolder=(SELECT FA2.FilePathForImport
+                            FROM FileForAnalysis FA2
+                            WHERE FileForAnalysis.FileIsPossiblyNew=1 AND FA2.FilePossiblyDeleted =1
+                            AND FileForAnalysis.OID != FA2.OID
+                            AND FileForAnalysis.FileSize =FA2.FileSize
+                            AND DateTime(FileForAnalysis.LastModifiedDateOfFile) = DateTime(FA2.LastModifiedDateOfFile)
+                            AND DateTime(FileForAnalysis.CreatedDateOfFile) = DateTime(FA2.CreatedDateOfFile)),
                              [PreviousNTFSLinkFullNameAndPath]= (SELECT [PreviousNTFSLinkFullNameAndPath] FROM FileForAnalysis FA2
                             WHERE FileForAnalysis.FileIsPossiblyNew=1 AND FA2.FilePossiblyDeleted =1
                             AND FileForAnalysis.OID != FA2.OID

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Lanteno.Rummage.Business.Commands;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
@@ -18,8 +17,7 @@ using Lanteno.Utils.LoggingCore;
 using Lanteno.Utils.ProgramDetectors;
 using Lanteno.Utils.SimpleFiles;
 using Lanteno.Utils.TaskControl;
-using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 
 // ReSharper disable EmptyGeneralCatchClause
 namespace Lanteno.Rummage.Business

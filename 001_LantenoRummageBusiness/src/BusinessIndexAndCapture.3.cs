@@ -8,7 +8,6 @@ using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Data;
-using Lanteno.Utils.Interfaces.BusinessEventArgs;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LoggingCore;
 using Lanteno.Utils.ProgramDetectors;

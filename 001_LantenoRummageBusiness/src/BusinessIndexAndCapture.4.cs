@@ -1,11 +1,9 @@
-using Lanteno.Rummage.Business.BusinessObj;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Data;
-using Lanteno.Utils.Data.GenericConcreteDataRepository;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LoggingCore;
@@ -123,7 +121,7 @@ namespace Lanteno.Rummage.Business
                                 // several throw into the per-file catch, which skips the rest of
                                 // this file's tagging. The file is still counted as tagged further
                                 // down.
-                                ITagText oldFileExtTag = repository.GetIQuerableListOfRecords<ITagText>(db).Single(x => x.RummageHardCodedMasterTagType == (int)RummageHardCodedTagTypes.FileExtension && x.HashOfTagData == keyForOldExtension);
+                                ITagText oldFileExtTag = repository.GetIQuerableListOfRecords<ITagText>(db).Single(x => x.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.FileExtensionType && x.HashOfTagData == keyForOldExtension);
                                 file.IFileLink.RemoveLinkedTag(oldFileExtTag);
                                 #endregion
                             }
@@ -142,7 +140,7 @@ namespace Lanteno.Rummage.Business
                                         // remaining old folders are still checked.
                                         if (!newFolders.Contains(oldFolder))
                                         {
-                                            ITagText oldFolderTag = repository.GetIQuerableListOfRecords<ITagText>(db).Single(x => x.RummageHardCodedMasterTagType == (int)RummageHardCodedTagTypes.DirectoryText && x.HashOfTagData == oldFolder);
+                                            ITagText oldFolderTag = repository.GetIQuerableListOfRecords<ITagText>(db).Single(x => x.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.MasterFolders && x.HashOfTagData == oldFolder.ToUpper());
                                             file.IFileLink.RemoveLinkedTag(oldFolderTag);
                                         }
                                     }
@@ -304,7 +302,7 @@ namespace Lanteno.Rummage.Business
                                 // completion signal from the update step cannot be cleared
                                 // afterwards, and the next pass is sure to wait for it.
                                 basicTagLoopStatus = LoopStatusEnum.DBOperationPending;
-                                MultiThreadObjectChangesTransfer mtb = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileTagging, filesBasicTagged, (int)RummageReductionSizes.IncrementRun);
+                                MultiThreadObjectChangesTransfer mtb = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileTagging, filesBasicTagged, (int)FileImportDBOperationEnum.FileTagging);
                                 ewhBasicTagging.Reset();
                                 fileImportChanges.Enqueue(mtb);
                                 if (this.StatusManager != null)

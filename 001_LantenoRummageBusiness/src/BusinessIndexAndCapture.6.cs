@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 using System.Threading;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LoggingCore;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;

@@ -17,7 +17,6 @@ using System.Collections.Concurrent;
 using Lanteno.Utils.TaskControl;
 using Lanteno.Utils.SimpleFiles;
 using Lanteno.Utils.LoggingCore;
-using Lanteno.Rummage.Business.Helpers;
 using Microsoft.Win32;
 using System.Timers;
 

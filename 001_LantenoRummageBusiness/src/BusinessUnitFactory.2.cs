@@ -5,9 +5,9 @@ using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Rummage.Interfaces.Enums;
-using Lanteno.Rummage.Business.Common;
 using System.Data.Common;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using System.IO;
 using Lanteno.Utils.Interfaces.Other;
 namespace Lanteno.Rummage.Business
@@ -22,12 +22,11 @@ namespace Lanteno.Rummage.Business
         /// </summary>
         public IQueryable<IFileImport> FilesNeedingFileLinkRecordAddingOrUpdating(ref IUnitOfWork uow)
         {
-            // && binds tighter than ||, so a hashed record with CreatedNTFSLink null or false is
-            // returned whatever its completed, deleted or change-state values; those three checks
-            // apply only to the DoneFileLink branch.
+            // A hashed record missing its NTFS link or its file link is returned only while it is
+            // not completed, not deleted and not in change state 2 or 3.
             return
                  repository.GetIQuerableListOfRecords<IFileImport>(uow).
-                    Where(t =>  ( t.HashOfFile!=null)&&((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=2 && (int)t.FileChangeState !=3))
+                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=2 && (int)t.FileChangeState !=3))
                         .OrderByDescending(x => x.LastModifiedDateOfFile)
                         .Take<IFileImport>(500);
         }

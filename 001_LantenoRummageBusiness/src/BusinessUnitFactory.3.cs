@@ -1,8 +1,6 @@
 using System;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Repository;
-using Lanteno.Utils.Data.Enums;
-using Lanteno.Utils.Interfaces.Fowarders;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Rummage.Interfaces.Enums;
 using System.Linq;

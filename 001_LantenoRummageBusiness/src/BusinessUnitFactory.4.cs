@@ -13,7 +13,7 @@ using Lanteno.Utils.LoggingCore;
 using System.Threading.Tasks;
 using Lanteno.Utils.ProgramDetectors;
 using Lanteno.Utils.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 namespace Lanteno.Rummage.Business

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Rummage.Interfaces.Business;
 
 namespace Lanteno.Rummage.Business

@@ -5,10 +5,8 @@ using System.Data;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
-using Lanteno.Rummage.Infrastructure.LANTENOExceptions;
-using Lanteno.Rummage.Infrastructure.Communication;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Repository;
@@ -17,7 +15,6 @@ using Lanteno.Utils.Interfaces.Interfaces3rdParty;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LoggingCore;
 using Lanteno.Utils.TaskControl;
-using Microsoft.Practices.Prism.Events;
 
 namespace Lanteno.Rummage.Business
 {
@@ -170,6 +167,10 @@ namespace Lanteno.Rummage.Business
 
        
 
+#if PHONE_CONTACTS
+        // Out of the build: this belongs to the phone-contacts version (tags of phone numbers and
+        // e-mails, IPhoneNumberTag, DataHash and StringValueToTrim on the tag, IContact with GetKey,
+        // Phones, Emails and Picture.PictureBytes), which the rest of this tree does not have.
         /// <summary>
         /// Builds a tag record of type T around the given data; returns false when the constraint
         /// reports that it already exists.
@@ -242,6 +243,7 @@ namespace Lanteno.Rummage.Business
             }
             return true;
         }
+#endif
 
         /// <summary>
         /// Records a file found in an import batch as a new temporary entry, not yet completed and
@@ -380,6 +382,8 @@ namespace Lanteno.Rummage.Business
             return true;
         }
 
+#if PHONE_CONTACTS
+        // Out of the build: the phone-contacts version, as above.
         public void BULK_AddNewConnectedAndPhoneContacts(ConcurrentDictionary<string, Pair<string, ITagText>> firstNames, ConcurrentDictionary<string, Pair<string, ITagText>> secondNames, ConcurrentDictionary<string, Pair<string, ITagText>> fullNames, ConcurrentDictionary<string, Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>> connectedContacts, ConcurrentDictionary<string, Pair<string, ITagText>> mobileNumbers, ConcurrentDictionary<string, Pair<string, ITagText>> emailAddresses, ConcurrentDictionary<string, Pair<byte[], IAssociatedImage>> pictures)
         {
             IEnumerable<IContact> all = contactLookupFactory.GetAllContacts();
@@ -464,5 +468,6 @@ namespace Lanteno.Rummage.Business
                                                                      new EmailAddressTag {TagText = eEmail.Address}));
                 }
         }
+#endif
     }
 }

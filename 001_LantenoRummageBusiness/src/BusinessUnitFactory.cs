@@ -5,13 +5,12 @@ using System.Linq;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Repository;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Utils.Data;
 using Lanteno.Utils.Interfaces.Other;
 using Lanteno.Utils.ProgramDetectors;
 using Lanteno.Utils.Interfaces.Repository;
-using Lanteno.Rummage.Business.Export;
 
 
 namespace Lanteno.Rummage.Business
@@ -118,7 +117,8 @@ namespace Lanteno.Rummage.Business
             var gteExpression =
                 repository.GetRecordAddIfDoesntExist<IFileTagAssociation>(
                     uow,
-                    x => x.IAssociatedTag == tag && x.IFileToBeAssociatedWith == file);
+                    x => x.IAssociatedTag == tag && x.IFileToBeAssociatedWith == file,
+                    s => AddIfMissingFileTagAssociation(tag, file));
         }
         #endregion
 
@@ -193,11 +193,11 @@ namespace Lanteno.Rummage.Business
             // type record.
             var tagTypeNameFromEnum = GetSpacedNameFromEnum(tagType);
 
-            // The false argument is passed through to the repository unchanged. The record is
+            // A missing type is stored by GetHardCodedTagTypeAndAddIfMissing. The record is
             // matched by TypeName alone.
             var gte =
                 repository.GetRecordAddIfDoesntExist<ITypeTag>(uow,
-                    x => x.TypeName == tagTypeNameFromEnum, false);
+                    x => x.TypeName == tagTypeNameFromEnum, s => GetHardCodedTagTypeAndAddIfMissing(tagTypeNameFromEnum));
             gte.SetRummageHardCodedMasterTagType(tagType);
             // Only the Oid is cached here. It stays in the cache for the life of this factory
             // instance.
@@ -212,7 +212,7 @@ namespace Lanteno.Rummage.Business
             // with the same hash share one thumbnail record.
             return
                 repository.GetRecordAddIfDoesntExist<IAssociatedImageFileThumbNail>(uow,
-                    x => x.HashofFile == hashOfFile, false);
+                    x => x.HashofFile == hashOfFile, s => GetAssociatedThumbBailForFileAddIfMissing(imageData, hashOfFile));
         }
 
         public IAssociatedImage GetAssociatedImageAddIfMissing(ref IUnitOfWork uow, byte[] imageData, string name)
@@ -222,7 +222,7 @@ namespace Lanteno.Rummage.Business
             var pictureHash = Lanteno.Utils.Data.Hashing.Hash(imageData);
             return
                 repository.GetRecordAddIfDoesntExist<IAssociatedImage>(uow,
-                    x => x.ImageHash == pictureHash, false);
+                    x => x.ImageHash == pictureHash, s => GetAssociatedImageAddIfMissing(imageData, pictureHash, name));
         }
 
         public T AddTagIfMissing<T, U>(ref IUnitOfWork uow, U tag, string desc,

@@ -1,5 +1,5 @@
-using LANTENO.Utils.LoggingCore;
-using LANTENO.Utils.SimpleFiles;
+using Lanteno.Utils.LoggingCore;
+using Lanteno.Utils.SimpleFiles;
 using Lanteno.Rummage.Business;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Utils.Data;

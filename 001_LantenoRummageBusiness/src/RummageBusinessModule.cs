@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Lanteno.Rummage.Interfaces;
@@ -8,6 +9,10 @@ using Lanteno.Rummage.Interfaces.Other;
 
 namespace Lanteno.Rummage.Business
 {
+    [ModuleDependency("ModelModule")]
+    [ModuleDependency("SettingsModule")]
+    [ModuleDependency("FileExtTypeModule")]
+    [ModuleDependency("IndexerModule")]
     [Module(ModuleName = "RummageBusinessModule")]
     public class RummageBusinessModule : IModule
     {

@@ -11,10 +11,10 @@ using Lanteno.Utils.Interfaces.UI;
 namespace Lanteno.Rummage.UI
 {
     /// <summary>
-    /// Loaded after the modules named ModelModule and BusinessModule.
+    /// Loaded after the modules named ModelModule and RummageBusinessModule.
     /// </summary>
     [ModuleDependency("ModelModule")]
-    [ModuleDependency("BusinessModule")]
+    [ModuleDependency("RummageBusinessModule")]
     [Module(ModuleName = "RummageUIModule")]
     public class RummageUIModule : IModule
     {

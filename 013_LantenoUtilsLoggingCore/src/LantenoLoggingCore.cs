@@ -135,6 +135,26 @@ namespace Lanteno.Utils.LoggingCore
         }
 
         #endregion
+        #region " Severities "
+
+        /// <summary>
+        /// How bad a logged event is; Log writes it with the matching entry type.
+        /// </summary>
+        public enum LantenoSeverity
+        {
+            Error
+        }
+
+        /// <summary>
+        /// Detail levels passed as a Log priority, so an entry logged at a level reaches the
+        /// backend when the level is at least MinLogPriority.
+        /// </summary>
+        public enum LantenoLoggingLevelDetails
+        {
+            Information = 4
+        }
+
+        #endregion
         #region " Logging "
 
         /// <summary>
@@ -165,6 +185,38 @@ namespace Lanteno.Utils.LoggingCore
                     break;
             }
             LogDetailed(module, method, "", LantenoLoggingCoreEvent.Custom, loggingType, DisplayText, 4, false, new KeyValuePair<string, object>[0]);
+        }
+
+        /// <summary>
+        /// As the TraceEventType form: Error is written with Error severity at priority 4.
+        /// </summary>
+        public static void Log(string module, string method, string DisplayText, LantenoSeverity severity)
+        {
+            Log(module, method, DisplayText, TraceEventType.Error);
+        }
+
+        /// <summary>
+        /// As the TraceEventType form, a catastrophic event being written as Critical.
+        /// </summary>
+        public static void Log(string module, string method, string DisplayText, TRACE_CATEGORY category)
+        {
+            Log(module, method, DisplayText, TraceEventType.Critical);
+        }
+
+        /// <summary>
+        /// The level is the entry's priority.
+        /// </summary>
+        public static void Log(string module, string method, string info, LogLevels level)
+        {
+            Log(module, method, info, (int)level);
+        }
+
+        /// <summary>
+        /// As the three-argument form, the component's name being the module.
+        /// </summary>
+        public static void Log(Lanteno.Utils.Enums.LoggingAppComponentEnums component, string method, string DisplayText)
+        {
+            Log(component.ToString(), method, DisplayText);
         }
 
         public static void Log(string module, string method, string info, int priority, params string[] parameters)
@@ -587,6 +639,22 @@ namespace Lanteno.Utils.LoggingCore
         Error,
         Critical,
         ExceptionAttachedToNetworkError
+    }
+
+    /// <summary>
+    /// Log priorities by name, for the Log form that takes a level.
+    /// </summary>
+    public enum LogLevels
+    {
+        Diagnostic = 3
+    }
+
+    /// <summary>
+    /// Categories of traced events, for the Log form that takes one.
+    /// </summary>
+    public enum TRACE_CATEGORY
+    {
+        CATASTROPHIC
     }
 
     public enum LantenoLoggingCoreEvent

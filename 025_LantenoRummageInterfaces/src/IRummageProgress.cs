@@ -17,7 +17,7 @@ namespace Lanteno.Rummage.Interfaces
         /// <summary>
         /// Are the folders being scanned for new, changed and deleted files?
         /// </summary>
-        bool IsScanningForChanges { get; }
+        bool IsScanningForChanges { get; set; }
 
         /// <summary>
         /// Did the app start with an operation left unfinished from last time?
@@ -164,6 +164,16 @@ namespace Lanteno.Rummage.Interfaces
         /// A changed file was found: it waits in every stage
         /// </summary>
         void IncrementAllTotalsWithModifiedFile();
+
+        /// <summary>
+        /// Count one more folder scanned
+        /// </summary>
+        void IncrementFoldersScanned();
+
+        /// <summary>
+        /// Start counting the folders scanned from nought
+        /// </summary>
+        void ResetFoldersScanned();
 
         #endregion
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Repository;
+using Lanteno.Utils.Interfaces.Interfaces3rdParty;
 using Lanteno.Utils.Interfaces.Repository;
 
 namespace Lanteno.Rummage.Interfaces.Business
@@ -86,6 +87,13 @@ namespace Lanteno.Rummage.Interfaces.Business
         /// <returns>The tags</returns>
         IQueryable<IBaseTag> GetTagsForFindingInTxtOfFiles(ref IUnitOfWork uow);
 
+        /// <summary>
+        /// File a contact's names as people tags, grouped in one collection named by the full name
+        /// </summary>
+        /// <param name="uow">Unit of work to work in</param>
+        /// <param name="person">The contact</param>
+        void AddIContactToPeopleAndProducePersonGrp(ref IUnitOfWork uow, IContact person);
+
         #endregion
 
         #region Images
@@ -109,6 +117,15 @@ namespace Lanteno.Rummage.Interfaces.Business
         /// <param name="filesToProcess">The files found</param>
         /// <param name="batchStartDateTime">Start of the scan batch</param>
         void CreateFileForAnalysisRecords(ConcurrentBag<Tuple<string, string, string, DateTime, DateTime, long, string>> filesToProcess, DateTime batchStartDateTime);
+
+        /// <summary>
+        /// Queue a file found in a scan as a new file in FileImport
+        /// </summary>
+        /// <param name="fileNameWithPath">Full path and name of the file</param>
+        /// <param name="fullFileNameForCompare">Full path and name the file is compared by</param>
+        /// <param name="batchStartDateTime">Start of the scan batch</param>
+        /// <returns>false when the file was queued already</returns>
+        bool GetAssociatedFileForImportAddIfMissing(string fileNameWithPath, string fullFileNameForCompare, DateTime batchStartDateTime);
 
         /// <summary>
         /// Imported files still to be hashed
