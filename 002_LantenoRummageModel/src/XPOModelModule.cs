@@ -1,12 +1,12 @@
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Prism.Regions;
 using Lanteno.Utils.Interfaces.Settings;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Utils.LoggingCore;
-using Lanteno.Utils.LoggingCore.Filters;
 using Lanteno.Rummage.Model.RummageDBSRC;
 using Lanteno.Rummage.Model.Helpers;
 using DevExpress.Xpo;
@@ -40,8 +40,8 @@ namespace Lanteno.Rummage.Model
 
     protected void RegisterViewsAndServices()
     {
-      // The connection details must already be registered in the container by an earlier module;
-      // otherwise Resolve fails and this module does not start.
+      // The connection details must already be registered in the container by the start, before
+      // the modules load; otherwise Resolve fails and this module does not start.
       IDBConnectionInfo connectionInfo = (IDBConnectionInfo)Container.Resolve(typeof(IDBConnectionInfo));
 
       IRummageRepository rrepository = new Repository(connectionInfo.DBLocation, connectionInfo.DBName, connectionInfo.DBStoreType);
@@ -51,57 +51,57 @@ namespace Lanteno.Rummage.Model
       Container.RegisterInstance<IRummageRepository>(rrepository, new ContainerControlledLifetimeManager());
 
 
-      // One InjectionConstructor is shared by every record and query mapping below; it makes Unity
-      // call the constructor that takes a Session, so each resolve needs a Session from the
-      // container or a resolver override.
-      InjectionConstructor ic = new InjectionConstructor(typeof(Session));
-
-      Container.RegisterType<IBaseTag, BaseTag>(ic);
-      Container.RegisterType<ITagDate, TagDate>(ic);
-      Container.RegisterType<ITagText, TagText>(ic);
-      Container.RegisterType<ITagLongText, TagLongText>(ic);
-      Container.RegisterType<ITagBool, TagBool>(ic);
-      Container.RegisterType<ITagDecimal, TagDecimal>(ic);
-      Container.RegisterType<ITagInt, TagInt>(ic);
-      Container.RegisterType<IFileLink, FileLink>(ic);
-      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(ic);
-      Container.RegisterType<ITypeTag, TypeTag>(ic);
-      Container.RegisterType<IFileTagCollectionAssociation, FileTagCollectionAssociation>(ic);
-      Container.RegisterType<IFileTagAssociation, FileTagAssociation>(ic);
-      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(ic);
-      Container.RegisterType<ITagCollectionMember, TagCollectionMember>(ic);
-      Container.RegisterType<ITagAssociation, TagAssociation>(ic);
-      Container.RegisterType<IAssociatedImage, AssociatedImage>(ic);
-      Container.RegisterType<IAssociatedImageFileThumbNail, AssociatedImageFileThumbNail>(ic);
-      Container.RegisterType<IBaseTagLocalMetadata, BaseTagLocalMetadata>(ic);
-      Container.RegisterType<IFileImport, FileImport>(ic);
-      Container.RegisterType<IFoldersForSearching, FoldersForSearching>(ic);
+      // Each record and query mapping below gets its own InjectionConstructor (Unity does not
+      // let registrations share one); it makes Unity call the constructor that takes a Session,
+      // so each resolve needs a Session from the container or a resolver override.
+      Container.RegisterType<IBaseTag, BaseTag>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagDate, TagDate>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagText, TagText>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagLongText, TagLongText>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagBool, TagBool>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagDecimal, TagDecimal>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagInt, TagInt>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IFileLink, FileLink>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITypeTag, TypeTag>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IFileTagCollectionAssociation, FileTagCollectionAssociation>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IFileTagAssociation, FileTagAssociation>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagCollectionMember, TagCollectionMember>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ITagAssociation, TagAssociation>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IAssociatedImage, AssociatedImage>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IAssociatedImageFileThumbNail, AssociatedImageFileThumbNail>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IBaseTagLocalMetadata, BaseTagLocalMetadata>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IFileImport, FileImport>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IFoldersForSearching, FoldersForSearching>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IFileForAnalysis, FileForAnalysis>(new InjectionConstructor(typeof(Session)));
       
 
 
       // Each IQueryable mapping lets callers build LINQ queries over the stored class while seeing
       // only its interface; a later RegisterType for the same interface replaces the earlier one.
-      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(ic);
-      Container.RegisterType<IQueryable<IBaseTag>, XPQuery<BaseTag>>(ic);
-      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(ic);
-      Container.RegisterType<IQueryable<ITagText>, XPQuery<TagText>>(ic);
-      Container.RegisterType<IQueryable<ITagLongText>, XPQuery<TagLongText>>(ic);
-      Container.RegisterType<IQueryable<ITagBool>, XPQuery<TagBool>>(ic);
-      Container.RegisterType<IQueryable<ITagDecimal>, XPQuery<TagDecimal>>(ic);
-      Container.RegisterType<IQueryable<ITagInt>, XPQuery<TagInt>>(ic);
-      Container.RegisterType<IQueryable<IFileLink>, XPQuery<FileLink>>(ic);
-      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(ic);
-      Container.RegisterType<IQueryable<ITypeTag>, XPQuery<TypeTag>>(ic);
-      Container.RegisterType<IQueryable<IFileTagCollectionAssociation>, XPQuery<FileTagCollectionAssociation>>(ic);
-      Container.RegisterType<IQueryable<IFileTagAssociation>, XPQuery<FileTagAssociation>>(ic);
-      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(ic);
-      Container.RegisterType<IQueryable<ITagCollectionMember>, XPQuery<TagCollectionMember>>(ic);
-      Container.RegisterType<IQueryable<ITagAssociation>, XPQuery<TagAssociation>>(ic);
-      Container.RegisterType<IQueryable<IAssociatedImage>, XPQuery<AssociatedImage>>(ic);
-      Container.RegisterType<IQueryable<IAssociatedImageFileThumbNail>, XPQuery<AssociatedImageFileThumbNail>>(ic);
-      Container.RegisterType<IQueryable<IBaseTagLocalMetadata>, XPQuery<BaseTagLocalMetadata>>(ic);
-      Container.RegisterType<IQueryable<IFileImport>, XPQuery<FileImport>>(ic);
-      Container.RegisterType<IQueryable<IFoldersForSearching>, XPQuery<FoldersForSearching>>(ic);
+      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IBaseTag>, XPQuery<BaseTag>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagText>, XPQuery<TagText>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagLongText>, XPQuery<TagLongText>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagBool>, XPQuery<TagBool>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagDecimal>, XPQuery<TagDecimal>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagInt>, XPQuery<TagInt>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IFileLink>, XPQuery<FileLink>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITypeTag>, XPQuery<TypeTag>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IFileTagCollectionAssociation>, XPQuery<FileTagCollectionAssociation>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IFileTagAssociation>, XPQuery<FileTagAssociation>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagCollectionMember>, XPQuery<TagCollectionMember>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagAssociation>, XPQuery<TagAssociation>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IAssociatedImage>, XPQuery<AssociatedImage>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IAssociatedImageFileThumbNail>, XPQuery<AssociatedImageFileThumbNail>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IBaseTagLocalMetadata>, XPQuery<BaseTagLocalMetadata>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IFileImport>, XPQuery<FileImport>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IFoldersForSearching>, XPQuery<FoldersForSearching>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<IFileForAnalysis>, XPQuery<FileForAnalysis>>(new InjectionConstructor(typeof(Session)));
       
 
       // Registered without a lifetime manager, so each resolve of IUnitOfWork yields a new
@@ -111,16 +111,14 @@ namespace Lanteno.Rummage.Model
       //
       //  type name mapping
       //
-      ic = new InjectionConstructor(typeof(Session));
       // Settings get a Session-based constructor of their own, separate from the tag records.
-      Container.RegisterType<ISettingBaseItem, Setting>(ic);
-      Container.RegisterType<IQueryable<ISettingBaseItem>, XPQuery<Setting>>(ic);
+      Container.RegisterType<ISettingBaseItem, Setting>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ISettingBaseItem>, XPQuery<Setting>>(new InjectionConstructor(typeof(Session)));
 
       //hardcoded date group
-      ic = new InjectionConstructor(typeof(DateTimeSpecialEnum), typeof(IBaseTag));
       // This mapping is built from a DateTimeSpecialEnum value and an IBaseTag rather than a
       // Session, so both must be supplied when it is resolved.
-      Container.RegisterType<ITagHardCodedDateGroup, TagHardCodedDateGroup>(ic);
+      Container.RegisterType<ITagHardCodedDateGroup, TagHardCodedDateGroup>(new InjectionConstructor(typeof(DateTimeSpecialEnum), typeof(IBaseTag)));
 
 
 

@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using Lanteno.Rummage.Interfaces.UI;
+using Lanteno.Rummage.Model;
+using Lanteno.Rummage.Model.Connection.Helpers;
 using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.Interfaces;
+using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.SimpleFiles;
 using Microsoft.Practices.Prism.Modularity;
@@ -24,6 +28,7 @@ namespace Lanteno.Rummage
         /// </summary>
         public static readonly Type[] ServiceModules =
         {
+            typeof(XPOModelModule),
             typeof(FileExtTypeModule),
             typeof(CSVModule),
             typeof(LinkedInModule),
@@ -63,6 +68,12 @@ namespace Lanteno.Rummage
         {
             base.ConfigureContainer();
             Directory.CreateDirectory(DataFolder);
+            Container.RegisterInstance<IDBConnectionInfo>(new DBConnectionInfo
+                                                          {
+                                                              DBLocation = DataFolder,
+                                                              DBName = "Rummage.db",
+                                                              DBStoreType = DataStoreType.SQLLite
+                                                          });
         }
 
         protected override DependencyObject CreateShell()

@@ -13,16 +13,13 @@ using Lanteno.Utils.Interfaces.Settings;
 using System.Linq.Expressions;
 using Lanteno.Rummage.Model.Connection.Helpers;
 using System.Reflection;
-using DevExpress.Data.Filtering;
 using Lanteno.Utils.Data;
 using Lanteno.Rummage.Model.ListProviders;
-using Lanteno.Rummage.Model.ListProviders.BaseProvider;
 using Lanteno.Utils.LoggingCore;
-using Lanteno.Rummage.Model.ListProviders.Providers;
 using System.IO;
-using Lanteno.ExtensionHelpers;
-using Lanteno.Utils.SimpleFiles.FilesAndFoldersHelpers;
-using Microsoft.Practices.Unity;
+using DevExpress.Xpo.DB.Exceptions;
+using Unity;
+using Unity.Resolution;
 
 namespace Lanteno.Rummage.Model.Helpers
 {
@@ -80,7 +77,7 @@ namespace Lanteno.Rummage.Model.Helpers
         {
             newRecord = false;
 
-            IRummageRepository rumRepo = XPOModelModule.Container.Resolve<IRummageRepository>();
+            IRummageRepository rumRepo = this;
 
             // SingleOrDefault throws if more than one stored record matches the predicate, so the
             // predicate has to identify at most one record.
@@ -96,6 +93,93 @@ namespace Lanteno.Rummage.Model.Helpers
                 recordToReturn = rumRepo.GetIQuerableListOfRecords<T>(uowToGetRecordOn).Where(predicateToFindExistingRecord).SingleOrDefault();
             }
             return recordToReturn;
+        }
+
+        /// <summary>
+        /// The record the predicate finds; when there is none, one is added holding the values the
+        /// predicate compares its members with (x.A == a &amp;&amp; x.B == b) and stored at once.
+        /// </summary>
+        public T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord) where T : ISimpleBaseObj
+        {
+            return GetRecordAddIfDoesntExist(uowToGetRecordOn, predicateToFindExistingRecord, false);
+        }
+
+        /// <summary>
+        /// As the two argument form; with alwaysGetFromDb the record found is read again from the
+        /// database, dropping changes not yet committed.
+        /// </summary>
+        public T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord, bool alwaysGetFromDb) where T : ISimpleBaseObj
+        {
+            T recordToReturn = GetRecordAddIfDoesntExist(uowToGetRecordOn, predicateToFindExistingRecord, s => AddRecordMatching(predicateToFindExistingRecord));
+            if (alwaysGetFromDb)
+            {
+                recordToReturn.Reload();
+            }
+            return recordToReturn;
+        }
+
+        /// <summary>
+        /// Stores, in a unit of work of its own, a new record holding the values the predicate
+        /// compares its members with; false when a unique constraint shows it is already stored.
+        /// </summary>
+        private bool AddRecordMatching<T>(Expression<Func<T, bool>> predicateToFindExistingRecord) where T : ISimpleBaseObj
+        {
+            using (IUnitOfWork unitOfWork = GetNewUnitOfWork())
+            {
+                T newRecord = CreateRecord<T>(unitOfWork);
+                SetComparedValues(predicateToFindExistingRecord.Body, newRecord, unitOfWork);
+                newRecord.Save();
+                try
+                {
+                    unitOfWork.CommitChanges();
+                }
+                catch (ConstraintViolationException)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Sets each member the condition compares with a value (joined by &amp;&amp;) to that value;
+        /// a record given as a value is taken from the record's unit of work.
+        /// </summary>
+        private static void SetComparedValues(Expression condition, object record, IUnitOfWork unitOfWork)
+        {
+            BinaryExpression binary = condition as BinaryExpression;
+            if (binary != null && binary.NodeType == ExpressionType.AndAlso)
+            {
+                SetComparedValues(binary.Left, record, unitOfWork);
+                SetComparedValues(binary.Right, record, unitOfWork);
+                return;
+            }
+            MemberExpression member = binary != null && binary.NodeType == ExpressionType.Equal ? StripConvert(binary.Left) as MemberExpression : null;
+            PropertyInfo property = member == null ? null : member.Member as PropertyInfo;
+            if (property == null || !(member.Expression is ParameterExpression))
+            {
+                throw new ArgumentException("Only comparisons of the record's members with values can make a record: " + condition);
+            }
+            object value = Expression.Lambda(StripConvert(binary.Right)).Compile().DynamicInvoke();
+            ISimpleBaseObj otherRecord = value as ISimpleBaseObj;
+            if (otherRecord != null)
+            {
+                value = unitOfWork.GetObjectByKey(value.GetType(), otherRecord.Oid);
+            }
+            else if (value != null && property.PropertyType.IsEnum)
+            {
+                value = Enum.ToObject(property.PropertyType, value);
+            }
+            property.SetValue(record, value, null);
+        }
+
+        private static Expression StripConvert(Expression expression)
+        {
+            while (expression.NodeType == ExpressionType.Convert)
+            {
+                expression = ((UnaryExpression)expression).Operand;
+            }
+            return expression;
         }
 
         /// <summary>
@@ -227,30 +311,30 @@ namespace Lanteno.Rummage.Model.Helpers
                 {
                     if (readFromLowerLevelIfNotFound)
                     {
-                        // Fallback runs User to Application to Default. Default has no case, so
+                        // Fallback runs User to Workstation to Global. Global has no case, so
                         // the search ends there and goes on to the createIfMissing check.
                         switch (settingLevel)
                         {
-                            case SettingLevel.Application:
+                            case SettingLevel.Workstation:
                                 // The recursive call gets the same createIfMissing, so a missing
                                 // setting is created at the lowest level searched, not at the
                                 // level first asked for.
                                 return this.GetSetting<T>(setting,
                                                           readFromLowerLevelIfNotFound,
-                                                          SettingLevel.Default,
+                                                          SettingLevel.Global,
                                                           unitOfWork,
                                                           createIfMissing);
                             case SettingLevel.User:
                                 return this.GetSetting<T>(setting,
                                                           readFromLowerLevelIfNotFound,
-                                                          SettingLevel.Application,
+                                                          SettingLevel.Workstation,
                                                           unitOfWork,
                                                           createIfMissing);
                         }
                     }
                     
-                    // A created setting is only attached to the unit of work; nothing here saves
-                    // it, so it is stored only if the caller saves or commits.
+                    // A created setting is saved and its unit of work committed, so it is stored
+                    // at once.
                     if (createIfMissing)
                         {
                         settings = XPOModelModule.Container.Resolve<ISettingBaseItem>(
@@ -260,6 +344,7 @@ namespace Lanteno.Rummage.Model.Helpers
 
                         settings.SettingLevel = settingLevel;
                         settings.Name = setting.ToString();
+                        SaveRecord(settings);
                         return new SettingBaseItemWrapper<T>(settings);
                     }
                 }
@@ -315,7 +400,7 @@ namespace Lanteno.Rummage.Model.Helpers
                 new ParameterOverride("session", unitOfWork));
 
 
-            return workingEnumerable.Where(X => ((BaseTag)X).TypeOfTag == tagType);
+            return workingEnumerable.Where(X => ((BaseTag)(object)X).TypeOfTag == tagType);
         }
 
         public IQueryable<T> GetIQuerableListOfRecordsFilteredByFile<T>(IUnitOfWork unitOfWork, IFileLink fileLink) where T : ITagAssociation
@@ -326,14 +411,14 @@ namespace Lanteno.Rummage.Model.Helpers
 
             // Tag associations are matched to the file by object reference, which XPO turns into a
             // comparison on the key.
-            return workingEnumerable.Where(X => ((TagAssociation)X).FileToBeAssociatedWith == fileLink);
+            return workingEnumerable.Where(X => ((TagAssociation)(object)X).FileToBeAssociatedWith == fileLink);
         }
 
         public Lanteno.Utils.Interfaces.Lists.IItemsProvider<IBaseTag> GetTagProvider<T>()
         {
             // The type parameter is not used; every call returns a new provider built with the
             // same argument.
-            IItemsProvider<IBaseTag> provider = new LANTENO.Rummage.Model.ListProviders.TagProvider(10);
+            IItemsProvider<IBaseTag> provider = new Lanteno.Rummage.Model.ListProviders.TagProvider(10);
 
             return provider;
         }

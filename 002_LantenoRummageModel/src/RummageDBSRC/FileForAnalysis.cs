@@ -347,7 +347,7 @@ namespace Lanteno.Rummage.Model.RummageDBSRC
             get { return this.fFileLink; }
             // Assigning a different link replaces the reference only. The old FileLink object is
             // not deleted here.
-            set { this.SetPropertyValue<FileLink>("IFileLink", ref this.fFileLink, value); }
+            set { this.SetPropertyValue<FileLink>("FileLink", ref this.fFileLink, value); }
         }
 
         #endregion IMPLEMENT INTERFACE IFileForAnalysis

@@ -8,8 +8,6 @@ using DevExpress.Xpo;
 using Lanteno.Rummage.Interfaces.Enums;
 using System.Collections;
 using System.Globalization;
-using DevExpress.Data.Filtering;
-using Microsoft.Practices.Unity;
 using Lanteno.Utils.Interfaces.Repository;
 
 namespace Lanteno.Rummage.Model.RummageDBSRC {
@@ -175,6 +173,9 @@ namespace Lanteno.Rummage.Model.RummageDBSRC {
 		}
 		public IQueryable<ISimpleTag> MatchingChildTags(int numberToGet, string searchText) {
 			throw new NotImplementedException();
+		}
+		public IQueryable<ISimpleTag> MatchingChildTags(int numberToGet, string searchText, IUnitOfWork unitOfWork) {
+			return MatchingChildTags(numberToGet, searchText);
 		}
 		public IQueryable<ISimpleTag> MatchingChildTagsOfAGivenType(ITypeTag typpe, int numberToGet, string searchText) {
 			throw new NotImplementedException();

@@ -160,6 +160,26 @@ namespace Lanteno.Utils.Interfaces.Repository
         T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord, Func<string, bool> addRecordFunction) where T : ISimpleBaseObj;
 
         /// <summary>
+        /// Get a record based on a predicate; if not found, a record holding the values the predicate compares
+        /// its members with (x.A == a &amp;&amp; x.B == b) is added and stored, and then returned
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="uowToGetRecordOn"></param>
+        /// <param name="predicateToFindExistingRecord"></param>
+        /// <returns></returns>
+        T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord) where T : ISimpleBaseObj;
+
+        /// <summary>
+        /// As above; alwaysGetFromDb reads the record found again from the database
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="uowToGetRecordOn"></param>
+        /// <param name="predicateToFindExistingRecord"></param>
+        /// <param name="alwaysGetFromDb"></param>
+        /// <returns></returns>
+        T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord, bool alwaysGetFromDb) where T : ISimpleBaseObj;
+
+        /// <summary>
         /// Interface that manages our refreshing of list objects
         /// </summary>
         IListRefresher ListRefresher { get; set; }
