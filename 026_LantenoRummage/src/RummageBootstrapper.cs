@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows;
 using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.Google;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.SimpleFiles;
 using Microsoft.Practices.Prism.Modularity;
@@ -27,6 +28,7 @@ namespace Lanteno.Rummage
             typeof(FileExtTypeModule),
             typeof(CSVModule),
             typeof(LinkedInModule),
+            typeof(GoogleModule),
         };
 
         /// <summary>
