@@ -6,6 +6,7 @@ using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Rummage.Model;
 using Lanteno.Rummage.Model.Connection.Helpers;
 using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.Google;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.LinkedIn;
@@ -32,6 +33,7 @@ namespace Lanteno.Rummage
             typeof(FileExtTypeModule),
             typeof(CSVModule),
             typeof(LinkedInModule),
+            typeof(GoogleModule),
         };
 
         /// <summary>
