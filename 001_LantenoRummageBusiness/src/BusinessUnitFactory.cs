@@ -117,8 +117,7 @@ namespace Lanteno.Rummage.Business
             var gteExpression =
                 repository.GetRecordAddIfDoesntExist<IFileTagAssociation>(
                     uow,
-                    x => x.IAssociatedTag == tag && x.IFileToBeAssociatedWith == file,
-                    s => AddIfMissingFileTagAssociation(tag, file));
+                    x => x.IAssociatedTag == tag && x.IFileToBeAssociatedWith == file);
         }
         #endregion
 
@@ -193,11 +192,11 @@ namespace Lanteno.Rummage.Business
             // type record.
             var tagTypeNameFromEnum = GetSpacedNameFromEnum(tagType);
 
-            // A missing type is stored by GetHardCodedTagTypeAndAddIfMissing. The record is
+            // The false argument is passed through to the repository unchanged. The record is
             // matched by TypeName alone.
             var gte =
                 repository.GetRecordAddIfDoesntExist<ITypeTag>(uow,
-                    x => x.TypeName == tagTypeNameFromEnum, s => GetHardCodedTagTypeAndAddIfMissing(tagTypeNameFromEnum));
+                    x => x.TypeName == tagTypeNameFromEnum, false);
             gte.SetRummageHardCodedMasterTagType(tagType);
             // Only the Oid is cached here. It stays in the cache for the life of this factory
             // instance.
@@ -212,7 +211,7 @@ namespace Lanteno.Rummage.Business
             // with the same hash share one thumbnail record.
             return
                 repository.GetRecordAddIfDoesntExist<IAssociatedImageFileThumbNail>(uow,
-                    x => x.HashofFile == hashOfFile, s => GetAssociatedThumbBailForFileAddIfMissing(imageData, hashOfFile));
+                    x => x.HashofFile == hashOfFile, false);
         }
 
         public IAssociatedImage GetAssociatedImageAddIfMissing(ref IUnitOfWork uow, byte[] imageData, string name)
