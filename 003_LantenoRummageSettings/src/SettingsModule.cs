@@ -1,7 +1,8 @@
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.Interfaces.Settings;

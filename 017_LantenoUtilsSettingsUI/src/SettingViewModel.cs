@@ -3,7 +3,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using Lanteno.Utils.Interfaces.Settings;
-using Microsoft.Practices.Unity;
+using Unity;
 using GalaSoft.MvvmLight.Command;
 
 namespace Lanteno.Utils.Settings.UI
@@ -42,7 +42,7 @@ namespace Lanteno.Utils.Settings.UI
             {
                 // Each read builds a new filtered collection; an empty or null search text matches
                 // every setting. Matching is case-insensitive, so "Log" matches "LogPath".
-                var result = Settings.Where(s => s.SettingLevel == SettingLevel.Private && ( string.IsNullOrEmpty(SearchText) || s.Name.ToLower().Contains(SearchText.ToLower())));
+                var result = Settings.Where(s => s.SettingLevel == SettingLevel.User && ( string.IsNullOrEmpty(SearchText) || s.Name.ToLower().Contains(SearchText.ToLower())));
                 return result.ToObservableCollection<ISettingBaseItem>();
             }
         }
@@ -60,7 +60,7 @@ namespace Lanteno.Utils.Settings.UI
         {
             get
             {
-                var result = Settings.Where(s => s.SettingLevel == SettingLevel.Public && (string.IsNullOrEmpty(SearchText) || s.Name.ToLower().Contains(SearchText.ToLower())));
+                var result = Settings.Where(s => s.SettingLevel == SettingLevel.Global && (string.IsNullOrEmpty(SearchText) || s.Name.ToLower().Contains(SearchText.ToLower())));
                 return result.ToObservableCollection<ISettingBaseItem>();
             }
         }

@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using Lanteno.Rummage.Interfaces.UI;
+using Lanteno.Rummage.Settings;
 using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.Facebook;
+using Lanteno.Utils.Indexer;
 using Lanteno.Utils.LinkedIn;
+using Lanteno.Utils.Outlook;
+using Lanteno.Utils.Settings.UI;
 using Lanteno.Utils.SimpleFiles;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.UnityExtensions;
@@ -24,15 +29,22 @@ namespace Lanteno.Rummage
         /// </summary>
         public static readonly Type[] ServiceModules =
         {
+            typeof(SettingsModule),
             typeof(FileExtTypeModule),
             typeof(CSVModule),
+            typeof(OutlookModule),
+            typeof(FacebookModule),
             typeof(LinkedInModule),
+            typeof(IndexerModule),
         };
 
         /// <summary>
         /// The modules that put views into the shell's regions; they load after the services.
         /// </summary>
-        public static readonly Type[] ViewModules = { };
+        public static readonly Type[] ViewModules =
+        {
+            typeof(SettingAppModule),
+        };
 
         #endregion
 

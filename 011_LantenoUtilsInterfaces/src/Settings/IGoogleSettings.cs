@@ -9,5 +9,10 @@ namespace  Lanteno.Utils.Interfaces.Settings
         /// Google authorization access token
         /// </summary>
         string GoogleAccessToken { get; set; }
+
+        /// <summary>
+        /// Google refresh token, kept to get new access tokens
+        /// </summary>
+        string GoogleRefreshToken { get; set; }
     }
 }

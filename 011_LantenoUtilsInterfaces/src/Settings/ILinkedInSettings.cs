@@ -10,5 +10,10 @@ namespace Lanteno.Utils.Interfaces.Settings
         /// </summary>
         string LinkedInAccessToken { get; set; }
 
+        /// <summary>
+        /// When the Linkedin access token was last set (UTC)
+        /// </summary>
+        System.DateTime LinkedInContactsTokenLastRefreshed { get; set; }
+
     }
 }
