@@ -6,6 +6,7 @@ using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Rummage.Settings;
 using Lanteno.Utils.CSVImport;
 using Lanteno.Utils.Facebook;
+using Lanteno.Utils.Google;
 using Lanteno.Utils.Indexer;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.Outlook;
@@ -35,6 +36,7 @@ namespace Lanteno.Rummage
             typeof(OutlookModule),
             typeof(FacebookModule),
             typeof(LinkedInModule),
+            typeof(GoogleModule),
             typeof(IndexerModule),
         };
 
