@@ -1,51 +1,46 @@
+using System.IO;
+using Lanteno.Rummage.Interfaces.Other;
+using Lanteno.Rummage.Settings;
 using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.Facebook;
+using Lanteno.Utils.Indexer;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
 using Lanteno.Utils.Interfaces.Other;
+using Lanteno.Utils.Interfaces.Settings;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.Outlook;
 using Lanteno.Utils.SimpleFiles;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Prism.Regions;
 using Unity;
 using Xunit;
 
 namespace Rummage.Tests.Start
 {
-    /// <summary>
-    /// Stands for 003's SettingsModule, which OutlookModule names as its dependency; it notes
-    /// whether Outlook's service was already there when it ran.
-    /// </summary>
-    [Module(ModuleName = "SettingsModule")]
-    public class SettingsModule : IModule
-    {
-        private readonly IUnityContainer container;
-
-        public SettingsModule(IRegionManager regionManager, IUnityContainer container)
-        {
-            this.container = container;
-        }
-
-        public void Initialize()
-        {
-            container.RegisterInstance("OutlookRegisteredBeforeSettings", container.IsRegistered<IOutlook>());
-        }
-    }
-
+    [Collection("Start")]
     public class ModuleCatalogTests
     {
         [Fact]
         public void ModulesAreInitialisedAfterTheirDependenciesAndRegisterTheirServices()
         {
-            IUnityContainer container = new HeadlessBootstrapper(
-                typeof(CSVModule), typeof(LinkedInModule), typeof(OutlookModule), typeof(FileExtTypeModule), typeof(SettingsModule))
-                .RunAndGetContainer();
+            string dataFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                IUnityContainer container = new RummageHeadlessBootstrapper(dataFolder).RunAndGetContainer();
 
-            Assert.False(container.Resolve<bool>("OutlookRegisteredBeforeSettings"));
-            Assert.IsType<CSVUtils>(container.Resolve<ICSV>());
-            Assert.IsType<LinkedInUtils>(container.Resolve<ILinkedIn>());
-            Assert.IsType<OutlookUtils>(container.Resolve<IOutlook>());
-            Assert.IsType<FileTypeService>(container.Resolve<IFileTypeService>());
-            Assert.Same(container.Resolve<IOutlook>(), container.Resolve<IOutlook>());
+                Assert.IsType<RummageSettings>(container.Resolve<IRummageSettings>());
+                Assert.Same(container.Resolve<IRummageSettings>(), container.Resolve<IFacebookSettings>());
+                Assert.IsType<CSVUtils>(container.Resolve<ICSV>());
+                Assert.IsType<LinkedInUtils>(container.Resolve<ILinkedIn>());
+                Assert.IsType<OutlookUtils>(container.Resolve<IOutlook>());
+                Assert.IsType<FacebookUtils>(container.Resolve<IFacebook>());
+                Assert.IsType<FileTypeService>(container.Resolve<IFileTypeService>());
+                Assert.IsType<FileIndexSearcher>(container.Resolve<IIndexSearcher>());
+                Assert.Same(container.Resolve<IOutlook>(), container.Resolve<IOutlook>());
+            }
+            finally
+            {
+                Directory.Delete(dataFolder, true);
+            }
         }
 
         [Fact]
