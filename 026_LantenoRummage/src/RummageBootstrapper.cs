@@ -3,10 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using Lanteno.Rummage.Interfaces.UI;
+using Lanteno.Rummage.Model;
+using Lanteno.Rummage.Model.Connection.Helpers;
 using Lanteno.Rummage.Settings;
 using Lanteno.Utils.CSVImport;
 using Lanteno.Utils.Facebook;
 using Lanteno.Utils.Google;
+using Lanteno.Utils.Interfaces;
+using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.Indexer;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.Outlook;
@@ -30,6 +34,7 @@ namespace Lanteno.Rummage
         /// </summary>
         public static readonly Type[] ServiceModules =
         {
+            typeof(XPOModelModule),
             typeof(SettingsModule),
             typeof(FileExtTypeModule),
             typeof(CSVModule),
@@ -77,6 +82,12 @@ namespace Lanteno.Rummage
         {
             base.ConfigureContainer();
             Directory.CreateDirectory(DataFolder);
+            Container.RegisterInstance<IDBConnectionInfo>(new DBConnectionInfo
+                                                          {
+                                                              DBLocation = DataFolder,
+                                                              DBName = "Rummage.db",
+                                                              DBStoreType = DataStoreType.SQLLite
+                                                          });
         }
 
         protected override DependencyObject CreateShell()

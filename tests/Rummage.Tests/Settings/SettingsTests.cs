@@ -14,9 +14,10 @@ using Xunit;
 namespace Rummage.Tests.Settings
 {
     /// <summary>
-    /// The settings as the start gets them: its modules on a database in a temp folder.
+    /// The settings as the start gets them: its modules on a database in a temp folder (one test
+    /// at a time, as the connection is static).
     /// </summary>
-    [Collection("Start")]
+    [Collection("Database")]
     public class SettingsTests : IDisposable
     {
         private readonly string dataFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -29,6 +30,7 @@ namespace Rummage.Tests.Settings
 
         public void Dispose()
         {
+            ((IDisposable)container.Resolve<IRummageRepository>()).Dispose();
             Directory.Delete(dataFolder, true);
         }
 
@@ -54,6 +56,7 @@ namespace Rummage.Tests.Settings
             container.Resolve<IFileIndexAndCaptureSettings>().UserDefinedFoldersToScan = @"C:\Docs;D:\Music";
             container.Resolve<IFileIndexAndCaptureSettings>().CurrentMajorOperation = MajorOperation.FullRescan;
             container.Resolve<IRummageSettings>().NumberOfTimesSoftwareLoaded = 3;
+            ((IDisposable)container.Resolve<IRummageRepository>()).Dispose();
 
             IUnityContainer restarted = new RummageHeadlessBootstrapper(dataFolder).RunAndGetContainer();
 

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Rummage.Tests.Start
 {
-    [Collection("Start")]
+    [Collection("Database")]
     public class ModuleCatalogTests
     {
         [Fact]
