@@ -5,11 +5,16 @@ using System.Windows;
 using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Rummage.Model;
 using Lanteno.Rummage.Model.Connection.Helpers;
+using Lanteno.Rummage.Settings;
 using Lanteno.Utils.CSVImport;
+using Lanteno.Utils.Facebook;
 using Lanteno.Utils.Google;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.Interfaces.Repository;
+using Lanteno.Utils.Indexer;
 using Lanteno.Utils.LinkedIn;
+using Lanteno.Utils.Outlook;
+using Lanteno.Utils.Settings.UI;
 using Lanteno.Utils.SimpleFiles;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.UnityExtensions;
@@ -30,16 +35,23 @@ namespace Lanteno.Rummage
         public static readonly Type[] ServiceModules =
         {
             typeof(XPOModelModule),
+            typeof(SettingsModule),
             typeof(FileExtTypeModule),
             typeof(CSVModule),
+            typeof(OutlookModule),
+            typeof(FacebookModule),
             typeof(LinkedInModule),
             typeof(GoogleModule),
+            typeof(IndexerModule),
         };
 
         /// <summary>
         /// The modules that put views into the shell's regions; they load after the services.
         /// </summary>
-        public static readonly Type[] ViewModules = { };
+        public static readonly Type[] ViewModules =
+        {
+            typeof(SettingAppModule),
+        };
 
         #endregion
 
