@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
+using Lanteno.Rummage.Business;
 using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Rummage.Model;
 using Lanteno.Rummage.Model.Connection.Helpers;
@@ -43,6 +44,7 @@ namespace Lanteno.Rummage
             typeof(LinkedInModule),
             typeof(GoogleModule),
             typeof(IndexerModule),
+            typeof(RummageBusinessModule),
         };
 
         /// <summary>

@@ -91,7 +91,8 @@ namespace Rummage.Tests.Settings
 
             var screen = new SettingViewModel();
 
-            Assert.Equal(new[] { "UserDefinedFoldersNotToScan", "UserDefinedFoldersToScan" }, screen.UserSettings.Select(s => s.Name).OrderBy(n => n));
+            // CurrentMinorOperation is stored by the business module's progress service at start.
+            Assert.Equal(new[] { "CurrentMinorOperation", "UserDefinedFoldersNotToScan", "UserDefinedFoldersToScan" }, screen.UserSettings.Select(s => s.Name).OrderBy(n => n));
             Assert.Empty(screen.WorkstationSettings);
             Assert.Equal(new[] { "FileExtensionsIgnoredByCapture" }, screen.GlobalSettings.Select(s => s.Name));
 
@@ -109,7 +110,7 @@ namespace Rummage.Tests.Settings
             container.Resolve<SettingAppModule>();
             var screen = new SettingViewModel();
 
-            screen.UserSettings.Single().SettingValueAsObject = @"E:\Photos";
+            screen.UserSettings.Single(s => s.Name == "UserDefinedFoldersToScan").SettingValueAsObject = @"E:\Photos";
             screen.SaveSetting.Execute(null);
 
             Assert.Equal(@"E:\Photos", captureSettings.UserDefinedFoldersToScan);
