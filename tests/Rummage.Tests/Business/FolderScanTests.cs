@@ -233,5 +233,33 @@ namespace Rummage.Tests.Business
                 Assert.Equal(3, (int)queued["NOTES"].FileChangeState);
             }
         }
+        [Fact]
+        public void EachCaptureStageIsHandedTheQueuedFilesOnlyWhileItsWorkOnThemIsLeft()
+        {
+            string fresh = WriteFile("fresh.txt", "1");
+            string hashed = WriteFile("hashed.txt", "22");
+            string throughEveryStage = WriteFile("done.txt", "333");
+            string completed = WriteFile("completed.txt", "4444");
+            string deleted = WriteFile("deleted.txt", "55555");
+            dataLoad.LoadData();
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Action<string, string> set = (path, values) => uow.ExecuteNonQuery(
+                    "update FileImport set " + values + " where FullFileNameForImport = @f", new[] { "@f" }, new object[] { path.ToUpper() });
+                set(hashed, "HashOfFile = 'H'");
+                set(throughEveryStage, "HashOfFile = 'H', FileLinkConnected = 1, CreatedRequiredSupportingRecords = 1, DoneBasicSearchForTags = 1, StoredInContentsInIndex = 1");
+                set(completed, "HashOfFile = 'H', IsCompleted = 1");
+                set(deleted, "FileChangeState = 3");
+            }
+
+            IBusinessUnitFactory bus = container.Resolve<IBusinessUnitFactory>();
+            IUnitOfWork work = repo.GetNewUnitOfWork();
+            Func<IQueryable<IFileImport>, string[]> names = q => q.Select(t => t.FileNameForImport).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "fresh" }, names(bus.FilesNeedingHashing(ref work)));
+            Assert.Equal(new[] { "done", "hashed" }, names(bus.FilesNeedingFileLinkRecordAddingOrUpdating(ref work)));
+            Assert.Equal(new[] { "done" }, names(bus.FileImportRecordsReadyForCleanUp(ref work)));
+            Assert.Equal(new[] { "deleted" }, names(bus.FilesNeedingDeleting(ref work)));
+            work.Dispose();
+        }
     }
 }
