@@ -100,7 +100,7 @@ namespace Lanteno.Rummage.Business
 
                             MultiThreadObjectChangesTransfer obj =
                                 new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileDeleted,
-                                                                     DeleteDict, (int)RummageSettingEnum.MaxThreadsProcessingDeletingFilesQueue);
+                                                                     DeleteDict, (int)FileImportDBOperationEnum.FileDeleted);
                             // The dictionary now belongs to the queued transfer; clearing the
                             // field stops the next run from adding to a batch the DB thread is
                             // already writing.
@@ -350,7 +350,7 @@ namespace Lanteno.Rummage.Business
                             {
                                 backupLoopStatus = LoopStatusEnum.DBOperationPending;
 
-                                MultiThreadObjectChangesTransfer test = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileBackedUp, backupFileDict, (int)RummageSettingEnum.MaxThreadsProcessingBackupFilesQueue);
+                                MultiThreadObjectChangesTransfer test = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileBackedUp, backupFileDict, (int)FileImportDBOperationEnum.FileBackedUp);
                                 // Reset before enqueueing for the same reason as in the delete
                                 // loop: a signal from the DB thread must not be wiped out.
                                 ewhBackup.Reset();

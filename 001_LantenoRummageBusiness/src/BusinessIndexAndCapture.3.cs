@@ -100,8 +100,8 @@ namespace Lanteno.Rummage.Business
                                 fileExists.FileHash = imp.HashOfFile;
                                 fileExists.NTFSLinkFullNameAndPath = imp.NTFSLinkFullNameAndPath;
                                 fileExists.FileSize = imp.FileSize;
-                                fileExists.FileLastModifiedDate = imp.LastModifiedDateOfFile.ToUniversalTime();
-                                fileExists.FileCreatedDate = imp.CreatedDateOfFile.ToUniversalTime();
+                                fileExists.FileLastModifiedDate = imp.LastModifiedDateOfFile;
+                                fileExists.FileCreatedDate = imp.CreatedDateOfFile;
                                 updatedFileLinks.Add(imp.Oid, fileExists);
                                 dupeFilesToSkipHash.Add(imp.FullFileNameForImport);
                             }

@@ -201,11 +201,11 @@ namespace Lanteno.Rummage.Business
                     {
                         if (this.indexLoopStatus == LoopStatusEnum.RepeatOnceMore)
                         {
-                            this.indexLoopStatus = LoopStatusEnum.RepeatOnceMore;
+                            this.indexLoopStatus = LoopStatusEnum.Exit;
                         }
                         else
                         {
-                            this.indexLoopStatus = LoopStatusEnum.Exit;
+                            this.indexLoopStatus = LoopStatusEnum.RepeatOnceMore;
                         }
                         if (this.pauseThread)
                         {
@@ -451,7 +451,8 @@ namespace Lanteno.Rummage.Business
 
         /// <summary>
         /// Only ITagText tags are matched. Tag text is split with the same regex as the file text,
-        /// and both sides are in upper case, so the words compare equal.
+        /// blank pieces dropped on both sides, and both sides are in upper case, so the words
+        /// compare equal.
         /// </summary>
         private void InnerInnerLoopIndex(IFileImport imp, Regex pattern, string[] wordsFromFileArray, HashSet<string> wordsFromFileHashset, IBaseTag tag)
         {
@@ -461,7 +462,9 @@ namespace Lanteno.Rummage.Business
                     var tagPredicted = (ITagText)tag;
                     if (tagPredicted.TagData != null)
                     {
-                        var wordsFromTag = pattern.Split(tagPredicted.TagData.ToUpper());
+                        var wordsFromTag = pattern.Split(tagPredicted.TagData.ToUpper())
+                            .Where(s => !string.IsNullOrWhiteSpace(s))
+                            .ToArray();
 
                         if (wordsFromTag != null && wordsFromFileHashset != null && wordsFromTag.Length > 0)
                         {

@@ -28,9 +28,10 @@ namespace Lanteno.Rummage.Business
             // Resolution is tried at most five times, because count++ > 3 first holds on the fifth
             // pass. If IRummageProgress is not registered, the getter returns null and tries again
             // on the next access. The completion handler is attached once, only on the access that
-            // succeeds.
+            // succeeds; the stage threads ask at the same time, so one asks at a time.
             get
             {
+                lock (lock_StatusManager)
                 if (statusManager == null)
                 {
                     int count = 0;
@@ -82,8 +83,8 @@ namespace Lanteno.Rummage.Business
             IUnitOfWork uow = null;
             try
             {
-                settingsForCapture.CurrentMajorOperation = MajorOperation.Empty;
-                settingsForCapture.CurrentMinorOperation = MinorOperation.None;
+                settingsForCapture.CurrentMajorOperation = MajorOperation.NoAction;
+                settingsForCapture.CurrentMinorOperation = MinorOperation.Done;
 
                 this.retryingFailedImportJobs = false;
                 this.fileIndexSearcher.ReInitSearcher();
@@ -303,6 +304,9 @@ namespace Lanteno.Rummage.Business
                                                 IFileImport ifileToUpdate = uow.GetObjectByKey<IFileImport>(kvp.Key);
                                                 ifileToUpdate.IFileLink = ifileLink;
                                                 ifileToUpdate.DoneFileLink = true;
+                                                // The link record now holds the NTFS link path
+                                                // too, so the row leaves the file-link queue.
+                                                ifileToUpdate.CreatedNTFSLink = true;
                                             }
 
                                             try
@@ -364,8 +368,10 @@ namespace Lanteno.Rummage.Business
                                                 IFileImport ifileToUpdate = uow.GetObjectByKey<IFileImport>(kvp.Key);
                                                 // A deleted source file is treated as finished
                                                 // rather than failed, so it drops out of the
-                                                // outstanding counts.
-                                                ifileToUpdate.IsCompleted = true;
+                                                // outstanding counts; one whose removal failed is
+                                                // kept, so it is tried again.
+                                                if (kvp.Value.Item1)
+                                                    ifileToUpdate.IsCompleted = true;
                                             }
 
                                             resultsDic = null;
@@ -401,7 +407,7 @@ namespace Lanteno.Rummage.Business
                                                     if (!String.IsNullOrWhiteSpace(kvp.Value.Item2))
                                                         ifileToUpdate.FailureCount = 0;
 
-                                                    ifileToUpdate.FullFileNameToUseDuringProcessing = ifileToUpdate.FullFileNameForImport;
+                                                    ifileToUpdate.FullFileNameToUseDuringProcessing = Path.Combine(ifileToUpdate.FilePathForImport, ifileToUpdate.FileNameForImport + ifileToUpdate.FileExtensionForImport);
                                                 }
                                                 else
                                                 {
@@ -741,14 +747,11 @@ namespace Lanteno.Rummage.Business
         /// <summary>Resume background processing </summary>
         public void StartAllProcesses()
         {
-            // The first call starts the threads. Later calls only release the pause.
+            // The first call starts the threads; every call releases the pause.
             if (!indexAndCaptureStarted)
                 this.StartIndexAndCaptureThreads();
-            else
-            {
-                this.pauseThread = false;
-                ewh.Set();
-            }
+            this.pauseThread = false;
+            ewh.Set();
         }
 
         /// <summary>
@@ -777,6 +780,8 @@ namespace Lanteno.Rummage.Business
                         cleanQueueQueueThread.Priority = workerThreadPriority;
                     if (createAnyMissingTagsInDBQueueThread != null)
                         createAnyMissingTagsInDBQueueThread.Priority = workerThreadPriority;
+                    if (indexQueueThread != null)
+                        indexQueueThread.Priority = workerThreadPriority;
                 }
             }
         }

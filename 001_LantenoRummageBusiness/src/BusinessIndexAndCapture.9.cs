@@ -85,16 +85,12 @@ namespace Lanteno.Rummage.Business
 
         /// <summary>
         /// Scans the folders into FileImport, then starts the capture, or wakes its stages when it
-        /// runs already.
+        /// runs already; a pause asked for stays.
         /// </summary>
         private void LoadDataAndStartCapture()
         {
             initialDataLoad.LoadData();
-            if (indexAndCaptureStarted)
-            {
-                ProcessQueue();
-            }
-            StartAllProcesses();
+            StartIndexAndCaptureThreads();
         }
 
         /// <summary>
@@ -226,7 +222,7 @@ namespace Lanteno.Rummage.Business
 
         void folderWatcher_Changed(object sender, FileSystemEventArgs e)
         {
-            if (rummageFolders.Any(folder => e.FullPath.StartsWith(folder, StringComparison.OrdinalIgnoreCase)))
+            if (abortAllThreads || rummageFolders.Any(folder => e.FullPath.StartsWith(folder, StringComparison.OrdinalIgnoreCase)))
             {
                 return;
             }

@@ -513,9 +513,12 @@ namespace Lanteno.Rummage.Business
             IdleTimeFinder.SleepProcessIfUsingToMuchCPUAndUserUsingComputer();
             if (LantenoLoggingCore.SendToDebugView)
                 LantenoLoggingCore.Log(LoggingAppComponentEnums.BusinessIndexAndCapture, "ProcessHashingFileLoop", "Start Hashing File: " + imp.Oid + "-" + imp.FullFileNameForImport);
+            // FullFileNameForImport is the upper-cased name kept for comparing; the file is read
+            // through the folder, name and extension it was found under.
+            string fileName = System.IO.Path.Combine(imp.FilePathForImport, imp.FileNameForImport + imp.FileExtensionForImport);
             // A missing file is still recorded as (false, null) and still decrements the status
             // counter. This keeps the to-hash count in step with the files that were queued.
-            if (System.IO.File.Exists(imp.FullFileNameForImport))
+            if (System.IO.File.Exists(fileName))
             {
 
                 string hash = null;
@@ -525,7 +528,7 @@ namespace Lanteno.Rummage.Business
                     // exception escapes to the caller; in parallel mode it ends up in an
                     // AggregateException caught by the outer loop, and the results from that pass
                     // are not queued.
-                    hash = Hashing.Hash(imp.FullFileNameForImport);
+                    hash = Hashing.Hash(fileName);
                 }
                 catch (System.IO.IOException ex)
                 {

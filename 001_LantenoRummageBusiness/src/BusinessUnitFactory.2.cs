@@ -23,10 +23,11 @@ namespace Lanteno.Rummage.Business
         public IQueryable<IFileImport> FilesNeedingFileLinkRecordAddingOrUpdating(ref IUnitOfWork uow)
         {
             // A hashed record missing its NTFS link or its file link is returned only while it is
-            // not completed, not deleted and not in change state 2 or 3.
+            // not completed, not deleted and not in change state 3; a changed file (state 2) has
+            // its existing link brought up to date.
             return
                  repository.GetIQuerableListOfRecords<IFileImport>(uow).
-                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=2 && (int)t.FileChangeState !=3))
+                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=3))
                         .OrderByDescending(x => x.LastModifiedDateOfFile)
                         .Take<IFileImport>(500);
         }

@@ -58,7 +58,24 @@ namespace Lanteno.Rummage.Business
             newTag.IsPrimaryTag = primaryTag;
             newTag.RummageHardCodedMasterTagType = primaryTagType;
             newTag.Save();
-            uow.CommitChanges();
+            try
+            {
+                uow.CommitChanges();
+            }
+            catch (Exception e)
+            {
+                // Another capture thread stored a tag with this data and type first (the pair is
+                // unique): that one is used.
+                if (!e.GetType().FullName.Contains("ConstraintViolationException"))
+                {
+                    throw;
+                }
+                newTag.Delete();
+                int typeOid = typeOfTag == null ? 0 : typeOfTag.Oid;
+                return repository.GetIQuerableListOfRecords<T>(uow)
+                    .Where(x => x.HashOfTagData == hashOfTagData && (x.ITypeOfTag == null ? 0 : x.ITypeOfTag.Oid) == typeOid)
+                    .First();
+            }
             return newTag;
         }
 

@@ -104,8 +104,8 @@ namespace Lanteno.Rummage.Business
 
         /// <summary>
         /// Scans the folders, then queues in FileImport what changed since the last scan, counting
-        /// the queued files in the progress service. While nothing is recorded in FileLink yet,
-        /// every file found is queued as new.
+        /// the queued files in the progress service, and notes when the scan was done. While
+        /// nothing is recorded in FileLink yet, every file found is queued as new.
         /// </summary>
         public void LoadData()
         {
@@ -132,6 +132,7 @@ namespace Lanteno.Rummage.Business
                         }
                     }
                     settingsForCapture.CurrentMinorOperation = MinorOperation.DoAlgorythmicPartForFiles;
+                    settingsForCapture.LastUTCDateTimeDrivesFullyScanned = DateTime.UtcNow;
                 }
                 finally
                 {

@@ -286,6 +286,7 @@ namespace Lanteno.Rummage.Settings
         public DateTime? LastUTCDateTimeDrivesFullyScanned
         {
             get { return GetSettingValue<DateTime?>(RummageSettingEnum.LastUTCDateTimeDrivesFullyScanned, null); }
+            set { SetSettingValue(RummageSettingEnum.LastUTCDateTimeDrivesFullyScanned, value); }
         }
 
         /// <summary>

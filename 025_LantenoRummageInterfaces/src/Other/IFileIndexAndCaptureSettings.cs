@@ -21,7 +21,7 @@ namespace Lanteno.Rummage.Interfaces.Other
         /// <summary>
         /// When all the drives were last fully scanned (UTC); null if never
         /// </summary>
-        DateTime? LastUTCDateTimeDrivesFullyScanned { get; }
+        DateTime? LastUTCDateTimeDrivesFullyScanned { get; set; }
 
         /// <summary>
         /// Folders the user added to the scan, ';' separated

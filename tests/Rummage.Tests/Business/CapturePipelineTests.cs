@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Lanteno.Rummage.Business;
+using Lanteno.Rummage.Interfaces;
+using Lanteno.Rummage.Interfaces.Business;
+using Lanteno.Rummage.Interfaces.Enums;
+using Lanteno.Rummage.Interfaces.Other;
+using Lanteno.Rummage.Interfaces.Repository;
+using Lanteno.Utils.Interfaces.Other;
+using Lanteno.Utils.Interfaces.Repository;
+using Rummage.Tests.Start;
+using Unity;
+using Xunit;
+
+namespace Rummage.Tests.Business
+{
+    /// <summary>
+    /// The capture pipeline as the start runs it: Rummage.exe's modules with the data folder in a
+    /// temp folder, a folder tree beside it named as the folder to scan, and the index commands'
+    /// calls on IIndexAndCapture.
+    /// </summary>
+    [Collection("Database")]
+    public class CapturePipelineTests : IDisposable
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
+
+        private readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly string files;
+        private readonly IUnityContainer container;
+        private readonly IRummageRepository repo;
+        private readonly BusinessIndexAndCapture capture;
+        private readonly IRummageProgress progress;
+        private readonly AutoResetEvent complete = new AutoResetEvent(false);
+
+        public CapturePipelineTests()
+        {
+            files = Path.Combine(root, "Files");
+            Directory.CreateDirectory(Path.Combine(files, "Sub"));
+            container = new RummageHeadlessBootstrapper(Path.Combine(root, "Data")).RunAndGetContainer();
+            repo = container.Resolve<IRummageRepository>();
+            IFileIndexAndCaptureSettings settings = container.Resolve<IFileIndexAndCaptureSettings>();
+            settings.UserDefinedFoldersToScan = files;
+            settings.UseDefaultRummageFolderScan = false;
+            settings.UseDefaultRummageFolderExcludes = true;
+            // Asked for its progress, the capture subscribes to IndexingComplete before the test
+            // does, so its own handler has run when the test's runs.
+            capture = (BusinessIndexAndCapture)container.Resolve<IIndexAndCapture>();
+            progress = capture.StatusManager;
+            progress.IndexingComplete += (sender, e) => complete.Set();
+        }
+
+        public void Dispose()
+        {
+            // The stage threads end before the next test opens its database on the static connection.
+            capture.AbortProcessing();
+            WaitUntil(() => !capture.AreProcessingThreadsActive());
+            container.Resolve<IIndexer>().CloseDownIndexer();
+            ((IDisposable)repo).Dispose();
+            Directory.Delete(root, true);
+        }
+
+        private string WriteFile(string name, string text)
+        {
+            string path = Path.Combine(files, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        private void WaitForIndexingComplete()
+        {
+            Assert.True(complete.WaitOne(Timeout), "indexing did not complete");
+        }
+
+        private static bool WaitUntil(Func<bool> condition)
+        {
+            DateTime giveUp = DateTime.UtcNow + Timeout;
+            while (!condition())
+            {
+                if (DateTime.UtcNow > giveUp)
+                {
+                    return false;
+                }
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        private bool AllImportsCompleted()
+        {
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                return !repo.GetIQuerableListOfRecords<IFileImport>(uow).Any(t => t.IsCompleted == false && t.IsDeletedLANTENO == false);
+            }
+        }
+
+        private IFileLink Link(IUnitOfWork uow, string path)
+        {
+            string name = path.ToUpper();
+            return repo.GetIQuerableListOfRecords<IFileLink>(uow).SingleOrDefault(x => x.FileFullPathAndNameInUCase == name);
+        }
+
+        private List<string> Search(string text)
+        {
+            return container.Resolve<IIndexSearcher>().FileSearch(text, true);
+        }
+
+        [Fact]
+        public void InitialDataLoadCapturesEachFileIntoFileLinkTagsAndTheTextIndex()
+        {
+            string alpha = WriteFile("alpha.txt", "alpha words shared by all");
+            string bravo = WriteFile("bravo.txt", "bravo words shared by all");
+            string charlie = WriteFile(Path.Combine("Sub", "charlie.txt"), "charlie words shared by all");
+            int progressChanges = 0;
+            progress.IndexingProgressChanged += (sender, e) => Interlocked.Increment(ref progressChanges);
+
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                List<IFileImport> imports = repo.GetIQuerableListOfRecords<IFileImport>(uow).ToList();
+                Assert.Equal(3, imports.Count);
+                Assert.All(imports, imp => Assert.True(imp.IsCompleted == true && imp.IsDeletedLANTENO == false && imp.StoredInContentsInIndex == true));
+
+                List<IFileTagAssociation> associations = repo.GetIQuerableListOfRecords<IFileTagAssociation>(uow).ToList();
+                foreach (string path in new[] { alpha, bravo, charlie })
+                {
+                    IFileLink link = Link(uow, path);
+                    Assert.NotNull(link);
+                    Assert.Equal(Path.GetFileNameWithoutExtension(path), link.OriginalName);
+                    List<string> tags = associations.Where(a => a.IFileToBeAssociatedWith.Oid == link.Oid)
+                        .Select(a => ((ITagText)a.IAssociatedTag).TagData).ToList();
+                    Assert.Contains(".TXT", tags);
+                    Assert.Contains("Files", tags);
+                }
+                Assert.Contains("Sub", associations.Where(a => a.IFileToBeAssociatedWith.Oid == Link(uow, charlie).Oid)
+                    .Select(a => ((ITagText)a.IAssociatedTag).TagData));
+
+                Assert.Equal(new[] { Link(uow, bravo).FileHash }, Search("bravo"));
+                Assert.Equal(3, Search("shared").Count);
+            }
+            Assert.True(progressChanges > 0);
+            Assert.Equal(0, progress.RemainingTotalNumberOfItemsToProcess);
+            Assert.False(((StatusManager)progress).InconsistencyDetected);
+            Assert.False(progress.IsIndexing);
+            IFileIndexAndCaptureSettings settings = container.Resolve<IFileIndexAndCaptureSettings>();
+            Assert.Equal(MajorOperation.NoAction, settings.CurrentMajorOperation);
+            Assert.Equal(MinorOperation.Done, settings.CurrentMinorOperation);
+            Assert.NotNull(settings.LastUTCDateTimeDrivesFullyScanned);
+        }
+
+        /// <summary>
+        /// A tag as the main window makes it, looked for in the text of files.
+        /// </summary>
+        private void AddCustomTag(string text)
+        {
+            IBusinessUnitFactory bus = container.Resolve<IBusinessUnitFactory>();
+            IUnitOfWork uow = repo.GetNewUnitOfWork();
+            ITagText tag = repo.CreateRecord<ITagText>(uow);
+            tag.ITypeOfTag = bus.GetHardCodedTagTypeAddIfMissing(ref uow, RummageHardCodedTagTypes.CustomTagType);
+            tag.IParentTag = bus.GetHardCodedMasterTagAddIfMissing(ref uow, RummageHardCodedMasterTags.CustomTags);
+            tag.RummageHardCodedMasterTagType = RummageHardCodedMasterTags.CustomTags;
+            tag.IncludeTagInTxtContentSearches = true;
+            tag.TagData = text;
+            tag.Description = "";
+            tag.Save();
+            uow.CommitChanges();
+            uow.Dispose();
+        }
+
+        [Fact]
+        public void TagsLookedForInTextAreLinkedToTheFilesWhoseWordsHoldThem()
+        {
+            AddCustomTag("New York");
+            AddCustomTag("C#");
+            AddCustomTag("Boston");
+            string trip = WriteFile("trip.txt", "Flights to new york, then some C# code.");
+            string other = WriteFile("other.txt", "York is new; nothing in C.");
+
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Func<string, string[]> customTags = path => repo.GetIQuerableListOfRecords<IFileTagAssociation>(uow).ToList()
+                    .Where(a => a.IFileToBeAssociatedWith.Oid == Link(uow, path).Oid && a.IAssociatedTag.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.CustomTags)
+                    .Select(a => ((ITagText)a.IAssociatedTag).TagData).OrderBy(t => t).ToArray();
+                Assert.Equal(new[] { "C#", "New York" }, customTags(trip));
+                Assert.Equal(new[] { "C#" }, customTags(other));
+            }
+        }
+
+        [Fact]
+        public void DeletedFileLeavesFileLinkAndTheTextIndexOnTheNextLoad()
+        {
+            string kept = WriteFile("kept.txt", "kept words");
+            string deleted = WriteFile(Path.Combine("Sub", "deleted.txt"), "deleted words");
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+
+            File.Delete(deleted);
+            capture.CallInitialDataLoad(true);
+            WaitForIndexingComplete();
+            Assert.True(WaitUntil(AllImportsCompleted));
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.Null(Link(uow, deleted));
+                Assert.Empty(Search("deleted"));
+                Assert.Equal(new[] { Link(uow, kept).FileHash }, Search("words"));
+            }
+        }
+
+        [Fact]
+        public void RenamedFileKeepsItsFileLinkAndIndexedTextUnderItsNewName()
+        {
+            string before = WriteFile("before.txt", "renamed words");
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+            int linkOid;
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                linkOid = Link(uow, before).Oid;
+            }
+
+            string after = Path.Combine(files, "Sub", "after.txt");
+            File.Move(before, after);
+            capture.CallInitialDataLoad(true);
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.Null(Link(uow, before));
+                IFileLink link = Link(uow, after);
+                Assert.Equal(linkOid, link.Oid);
+                Assert.Equal(new[] { link.FileHash }, Search("renamed"));
+            }
+            Assert.True(AllImportsCompleted());
+        }
+
+        [Fact]
+        public void FileCreatedInAWatchedFolderIsCaptured()
+        {
+            WriteFile("first.txt", "first words");
+            capture.CallContactsLoadFollowedByDataLoadAndInitWatcher(false, false, false, false, false, true, true);
+            WaitForIndexingComplete();
+
+            string created = WriteFile(Path.Combine("Sub", "created.txt"), "created later");
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.Equal(new[] { Link(uow, created).FileHash }, Search("later"));
+            }
+        }
+
+        [Fact]
+        public void PauseAllProcessesHoldsTheCaptureUntilStartAllProcesses()
+        {
+            WriteFile("one.txt", "one");
+            WriteFile("two.txt", "two");
+            capture.PauseAllProcesses();
+            capture.CallInitialDataLoad(false);
+            // Each queued file counts once in each of the six stages it goes through.
+            Assert.True(WaitUntil(() => progress.RemainingTotalNumberOfItemsToProcess == 12));
+
+            Thread.Sleep(1000);
+            Assert.Equal(12, progress.RemainingTotalNumberOfItemsToProcess);
+            Assert.StartsWith("Left to Hash:2 ", capture.DetailOfOutStandingTasks);
+
+            capture.StartAllProcesses();
+            WaitForIndexingComplete();
+            Assert.StartsWith("Left to Hash:0 ", capture.DetailOfOutStandingTasks);
+            Assert.True(AllImportsCompleted());
+        }
+
+        [Fact]
+        public void StartAllProcessesReleasesAPauseAskedForBeforeTheCaptureStarted()
+        {
+            capture.PauseAllProcesses();
+            capture.StartAllProcesses();
+            WriteFile("one.txt", "one");
+
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+            Assert.True(AllImportsCompleted());
+        }
+    }
+}
