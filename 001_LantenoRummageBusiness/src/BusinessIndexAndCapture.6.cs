@@ -533,8 +533,7 @@ namespace Lanteno.Rummage.Business
                             {
                                 // nornmal track changes based on a fileimport record.
                                 IFileImport ifileToUpdate = uow.GetObjectByKey<IFileImport>(dataToUpdate.ObjectID);
-                                // A record that no longer exists is skipped silently. Its unit of
-                                // work is not disposed here.
+                                // A record that no longer exists is skipped silently.
                                 if (ifileToUpdate != null)
                                 {
                                     if (pauseThread)
@@ -626,6 +625,7 @@ namespace Lanteno.Rummage.Business
                                     LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessDBChangesQueue", "Indexed Link Set So calling Process Clean Queue", LogLevels.Diagnostic);
                                 CallProcessCleanQueueAsync();
                             }
+                            uow.Dispose();
                         }
                     }
 
@@ -635,6 +635,7 @@ namespace Lanteno.Rummage.Business
                     {
                         uow = repository.GetNewUnitOfWork();
                         this.CheckStatusWithDBAndSynch(uow);
+                        uow.Dispose();
                     }
 
                     carryOutDbChangesThread.IsBackground = true;
