@@ -3,7 +3,8 @@ using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Utils.Interfaces.UI;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 namespace Lanteno.Rummage.TrayService
 {

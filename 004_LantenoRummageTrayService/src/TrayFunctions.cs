@@ -10,7 +10,7 @@ using Lanteno.Utils.Interfaces.UI;
 using Lanteno.Utils.LoggingCore;
 using Hardcodet.Wpf.TaskbarNotification;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lanteno.Rummage.TrayService
 {
