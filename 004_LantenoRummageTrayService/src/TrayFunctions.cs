@@ -102,8 +102,9 @@ namespace Lanteno.Rummage.TrayService
 
         void showDebuggingOptions()
         {
-            // Each insert goes to index 0, so the final order is indexing, trace, priority.
-            // Calling this twice before a close would add the same items again.
+            // Each insert goes to index 0, so the final order is indexing, trace, priority. Items
+            // already shown by an earlier right-click are taken out first, so none is added twice.
+            hideDebuggingOptions();
             tb.ContextMenu.Items.Insert(0, setIndexingPriority);
             tb.ContextMenu.Items.Insert(0, turnOnOffTrace);
             tb.ContextMenu.Items.Insert(0, indexing);
@@ -203,7 +204,7 @@ namespace Lanteno.Rummage.TrayService
             {
                 if (LantenoLoggingCore.SendToDebugView)
                 {
-                    Trace.WriteLine("Set clipboard Data Error: ", ex.Message);
+                    Trace.WriteLine("Set clipboard Data Error: " + ex.Message);
                 }
             }
 

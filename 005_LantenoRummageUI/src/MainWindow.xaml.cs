@@ -46,8 +46,8 @@ namespace Lanteno.Rummage.UI
             SelectedNavigationBarItem = new NavigationBarItem("ALL TAGS", "suggestedtags", null, null);
             this.NavigationBarItems.Add(SelectedNavigationBarItem);
 
-            this.NavigationBarItems.Add(new NavigationBarItem("FILE TYPES", "filetypes", "FILE TYPES", RummageHardCodedMasterTags.FileType));
-            this.NavigationBarItems.Add(new NavigationBarItem("FOLDERS", "folders", "FOLDERS", RummageHardCodedMasterTags.MasterFolders));
+            this.NavigationBarItems.Add(new NavigationBarItem("FILE TYPES", "filetypes", "FileType", RummageHardCodedMasterTags.FileType));
+            this.NavigationBarItems.Add(new NavigationBarItem("FOLDERS", "folders", "MasterFolders", RummageHardCodedMasterTags.MasterFolders));
             this.NavigationBarItems.Add(new NavigationBarItem("PEOPLE", "people", "PEOPLE", RummageHardCodedMasterTags.People));
             this.NavigationBarItems.Add(new NavigationBarItem("DATES", "calendar", "DATE", RummageHardCodedMasterTags.Date));
 
@@ -241,7 +241,7 @@ namespace Lanteno.Rummage.UI
             {
                 e.Handled = true;
                 DataGrid grid = sender as DataGrid;
-                if (grid != null)
+                if (grid != null && grid.SelectedItem != null)
                 {
                     ExecuteDefaultAction(grid.SelectedItem);
                 }
@@ -749,8 +749,9 @@ namespace Lanteno.Rummage.UI
         }
 
         /// <summary>
-        /// The send button is collapsed rather than disabled while the message is sent. The finally
-        /// block restores only the cursor.
+        /// The send button is collapsed rather than disabled while the message is sent. It comes
+        /// back only after a failure, so the user can try again; the finally block restores the
+        /// cursor.
         /// </summary>
         private void contactUs_Click(object sender, RoutedEventArgs e)
         {
@@ -771,7 +772,7 @@ namespace Lanteno.Rummage.UI
                     client.UploadValues("http://www.vendor.example/ajax/mail-send-rummage.php", "POST", values);
                 }
 
-                referFriendEmailTextBox.Text = string.Empty;
+                contactTextBox.Text = string.Empty;
                 contactForm.Visibility = System.Windows.Visibility.Collapsed;
                 contactText.Visibility = System.Windows.Visibility.Collapsed;
                 contactThankYou.Visibility = System.Windows.Visibility.Visible;
@@ -779,6 +780,7 @@ namespace Lanteno.Rummage.UI
             catch (Exception)
             {
                 contactSubmissionErrorTextBox.Visibility = System.Windows.Visibility.Visible;
+                ((Button)sender).Visibility = Visibility.Visible;
             }
             finally
             {

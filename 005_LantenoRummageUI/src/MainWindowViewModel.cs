@@ -10,7 +10,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using LANTENO.Utils.LoggingCore;
+using Lanteno.Utils.LoggingCore;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
@@ -25,7 +25,7 @@ using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.Interfaces.Settings;
 using Lanteno.Utils.Interfaces.UI;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using DevExpress.Xpo;
 using System.Timers;
@@ -106,7 +106,7 @@ namespace Lanteno.Rummage.UI
 			Lanteno.Rummage.Model.Helpers.Repository.CreateTemporaryTable(fUow, resultsTableName);
 			// The term list is created before the first search, because result updates read it.
 			// Its setter also hooks the handler that reruns the search on every change.
-			SearchTermList = new Lanteno.Utils.Data.ThreadSafeObservableCollection<ISearchTermItemRummage>();
+			SearchTermList = new Lanteno.Utils.Data.ThreadSafeTypedObservableCollection<ISearchTermItemRummage>(new List<ISearchTermItemRummage>());
 			InitSearchAssitant();
 
 			if (IsIndexing)
@@ -380,7 +380,7 @@ namespace Lanteno.Rummage.UI
 		public MainWindowViewModel()
 		{
 			InitStaticData();
-			SearchTermList = new Lanteno.Utils.Data.ThreadSafeObservableCollection<ISearchTermItemRummage>();
+			SearchTermList = new Lanteno.Utils.Data.ThreadSafeTypedObservableCollection<ISearchTermItemRummage>(new List<ISearchTermItemRummage>());
 			SearchTermList.Add(new SearchTermItem(null, "Tag1"));
 			SearchTermList.Add(new SearchTermItem(null, "This is Tag2"));
 			SearchTermList.Add(new SearchTermItem(null, "Very Long Tag Name Goes Here"));
@@ -672,8 +672,8 @@ namespace Lanteno.Rummage.UI
 		#region Views SearchTerms
 		#region Search Box
 
-		IThreadSafeObservableCollection<ISearchTermItemRummage> searchTermList;
-		public IThreadSafeObservableCollection<ISearchTermItemRummage> SearchTermList
+		IThreadSafeTypedObservableCollection<ISearchTermItemRummage> searchTermList;
+		public IThreadSafeTypedObservableCollection<ISearchTermItemRummage> SearchTermList
 		{
 			get
 			{
@@ -1874,8 +1874,8 @@ namespace Lanteno.Rummage.UI
 		}
 
 		/// <summary>
-		/// If the typed text names an existing manual tag, ignoring case, that tag is linked unless
-		/// the file already has it. Otherwise a custom tag is created under the custom master, or
+		/// A tag picked from the suggestions, or else an existing manual tag the typed text names
+		/// ignoring case, is linked unless the file already has it. Otherwise a custom tag is created under the custom master, or
 		/// reused when one with the same text ignoring case exists, then linked and applied to
 		/// other files by RetrospectiveTag. Empty or whitespace text with no match does nothing.
 		/// The inputs are cleared afterwards either way.
@@ -1883,13 +1883,13 @@ namespace Lanteno.Rummage.UI
 		void AddFileTagExecute()
 		{
 			var tags = TagsForManualTagging;
-			SelectedTagToAdd = tags.FirstOrDefault(t => t.TagAsTxt.ToLower() == NewTagText.ToLower());
-			if (SelectedTagToAdd != null)
+			var tagToAdd = SelectedTagToAdd ?? tags.FirstOrDefault(t => NewTagText != null && t.TagAsTxt.ToLower() == NewTagText.ToLower());
+			if (tagToAdd != null)
 			{
-				if (!SelectedFile.LinkedTags.Contains(SelectedTagToAdd))
+				if (!SelectedFile.LinkedTags.Contains(tagToAdd))
 				{
 					var ft = repository.CreateRecord<IFileTagAssociation>(fUow);
-					ft.IAssociatedTag = SelectedTagToAdd;
+					ft.IAssociatedTag = tagToAdd;
 					ft.IFileToBeAssociatedWith = SelectedFile;
 					ft.Save();
 					fUow.CommitChanges();
@@ -2383,8 +2383,8 @@ namespace Lanteno.Rummage.UI
 
 		void FullIndexExecute()
 		{
-			settingsForCapture.UserDefinedFoldersToScan = string.Join(";", userDefinedFoldersToScan);
-			settingsForCapture.UserDefinedFoldersNotToScan = string.Join(";", userDefinedFoldersNotToScan);
+			settingsForCapture.UserDefinedFoldersToScan = string.Join(";", UserDefinedFoldersToScan);
+			settingsForCapture.UserDefinedFoldersNotToScan = string.Join(";", UserDefinedFoldersNotToScan);
 			settingsForCapture.UseDefaultRummageFolderExcludes = true;
 			settingsForCapture.CurrentMajorOperation = MajorOperation.FullRescan;
 			settingsForCapture.CurrentMinorOperation = MinorOperation.Start;
@@ -2707,8 +2707,8 @@ namespace Lanteno.Rummage.UI
 			{
 				System.Action caller = () =>
 				{
-					settingsForCapture.UserDefinedFoldersToScan = string.Join(";", userDefinedFoldersToScan);
-					settingsForCapture.UserDefinedFoldersNotToScan = string.Join(";", userDefinedFoldersNotToScan);
+					settingsForCapture.UserDefinedFoldersToScan = string.Join(";", UserDefinedFoldersToScan);
+					settingsForCapture.UserDefinedFoldersNotToScan = string.Join(";", UserDefinedFoldersNotToScan);
 					RefreshIndexCommand.Execute(null);
 
 				};

@@ -1,6 +1,7 @@
 using Microsoft.Practices.Composite.Wpf.Commands;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Rummage.Interfaces.Business;
 using Microsoft.Practices.Prism.Regions;
@@ -11,10 +12,10 @@ using Lanteno.Utils.Interfaces.UI;
 namespace Lanteno.Rummage.UI
 {
     /// <summary>
-    /// Loaded after the modules named ModelModule and BusinessModule.
+    /// Loaded after the modules named ModelModule and RummageBusinessModule.
     /// </summary>
     [ModuleDependency("ModelModule")]
-    [ModuleDependency("BusinessModule")]
+    [ModuleDependency("RummageBusinessModule")]
     [Module(ModuleName = "RummageUIModule")]
     public class RummageUIModule : IModule
     {

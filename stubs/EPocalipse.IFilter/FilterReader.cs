@@ -18,7 +18,7 @@ namespace EPocalipse.IFilter
         /// <summary>
         /// The extensions the plain-text filter is registered for.
         /// </summary>
-        private static readonly HashSet<string> plainTextExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly HashSet<string> PlainTextExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             ".txt", ".text", ".log", ".csv", ".ini", ".inf", ".bat", ".cmd"
         };
@@ -30,7 +30,7 @@ namespace EPocalipse.IFilter
         /// </summary>
         public FilterReader(string fileName)
         {
-            if (!plainTextExtensions.Contains(Path.GetExtension(fileName)))
+            if (!PlainTextExtensions.Contains(Path.GetExtension(fileName)))
             {
                 throw new ArgumentException("no filter defined for " + fileName);
             }
