@@ -55,7 +55,7 @@ namespace Lanteno.Rummage.UI
             IRummageSettings settings = Container.Resolve<IRummageSettings>();
             // The stored list has dots removed and is split on commas, semicolons and spaces, so a
             // name containing any of these characters never matches.
-            var listOfRead = (settings.GuidanceRead ?? string.Empty).Replace(".", "").Split(',', ';', ' ').ToList();
+            var listOfRead = settings.GuidanceRead.Replace(".", "").Split(',', ';', ' ').ToList();
 
             return listOfRead.Contains(name);
         }
@@ -66,7 +66,7 @@ namespace Lanteno.Rummage.UI
         private static void MarkGuidanceRead(string name)
         {
             IRummageSettings settings = Container.Resolve<IRummageSettings>();
-            var listOfRead = (settings.GuidanceRead ?? string.Empty).Replace(".", "").Split(',', ';', ' ').ToList();
+            var listOfRead = settings.GuidanceRead.Replace(".", "").Split(',', ';', ' ').ToList();
 
             listOfRead.Add(name);
             if (listOfRead.Count == 1)
@@ -88,7 +88,7 @@ namespace Lanteno.Rummage.UI
             if (Container != null)
             {
                 IRummageSettings settings = Container.Resolve<IRummageSettings>();
-                listOfRead = (settings.GuidanceRead ?? string.Empty).Replace(".", "").Split(',', ';', ' ').ToList();
+                listOfRead = settings.GuidanceRead.Replace(".", "").Split(',', ';', ' ').ToList();
 
             }
             foreach (var kvp in Guidance)
@@ -127,7 +127,7 @@ namespace Lanteno.Rummage.UI
                     if (Container != null)
                     {
                         IRummageSettings settings = Container.Resolve<IRummageSettings>();
-                        listOfRead = (settings.GuidanceRead ?? string.Empty).Replace(".", "").Split(',', ';', ' ').ToList();
+                        listOfRead = settings.GuidanceRead.Replace(".", "").Split(',', ';', ' ').ToList();
                     }
                     gtext.Control = d as FrameworkElement;
                     // A duplicate throws, but hints added earlier from the same collection stay
