@@ -6,6 +6,8 @@ using Lanteno.Rummage.Interfaces.UI;
 using Lanteno.Rummage.Model;
 using Lanteno.Rummage.Model.Connection.Helpers;
 using Lanteno.Rummage.Settings;
+using Lanteno.Rummage.TrayService;
+using Lanteno.Rummage.UI;
 using Lanteno.Utils.CSVImport;
 using Lanteno.Utils.Facebook;
 using Lanteno.Utils.Google;
@@ -50,6 +52,8 @@ namespace Lanteno.Rummage
         /// </summary>
         public static readonly Type[] ViewModules =
         {
+            typeof(RummageUIModule),
+            typeof(RummageTrayServiceModule),
             typeof(SettingAppModule),
         };
 
