@@ -14,9 +14,11 @@ namespace Lanteno.Rummage.UI
 
 		/// <summary>
 		/// Brings the results table in line with the search terms, then recounts the tags and
-		/// publishes the files in the table as SearchResults. A full refresh rebuilds the table
-		/// from every term; otherwise only the added term narrows it, unless it is the first term,
-		/// which fills it afresh. With no terms there are no results.
+		/// publishes the files in the table as SearchResults. An added term that is still the
+		/// newest of several only narrows the table; otherwise (a full refresh, the first term, or
+		/// more terms added since, whose updates may not have run yet) the table is rebuilt from
+		/// every term. Narrowing twice by the same term changes nothing. With no terms there are
+		/// no results.
 		/// </summary>
 		public void UpdateSearchResults(bool refreshAll, ISearchTermItem addedItem = null)
 		{
@@ -27,7 +29,7 @@ namespace Lanteno.Rummage.UI
 				{
 					terms = SearchTermList.ToList();
 				}
-				if (refreshAll || addedItem == null || terms.Count <= 1)
+				if (refreshAll || addedItem == null || terms.Count <= 1 || terms.Last() != addedItem)
 				{
 					Lanteno.Rummage.Model.Helpers.Repository.DropTemporaryTable(fUow, resultsTableName);
 					Lanteno.Rummage.Model.Helpers.Repository.CreateTemporaryTable(fUow, resultsTableName);
