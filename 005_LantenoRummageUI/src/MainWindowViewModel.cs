@@ -1875,9 +1875,9 @@ namespace Lanteno.Rummage.UI
 
 		/// <summary>
 		/// A tag picked from the suggestions, or else an existing manual tag the typed text names
-		/// ignoring case, is linked unless the file already has it. Otherwise a custom tag is created under the custom master, or
-		/// reused when one with the same text ignoring case exists, then linked and applied to
-		/// other files by RetrospectiveTag. Empty or whitespace text with no match does nothing.
+		/// ignoring case, is linked unless the file already has it. Otherwise a custom tag is
+		/// created under the custom master, or reused when one with the same text ignoring case
+		/// exists, then linked and applied to other files by RetrospectiveTag. Empty or whitespace text with no match does nothing.
 		/// The inputs are cleared afterwards either way.
 		/// </summary>
 		void AddFileTagExecute()
