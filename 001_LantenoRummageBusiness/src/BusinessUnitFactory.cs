@@ -5,13 +5,12 @@ using System.Linq;
 using Lanteno.Rummage.Interfaces;
 using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Repository;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Utils.Data;
 using Lanteno.Utils.Interfaces.Other;
 using Lanteno.Utils.ProgramDetectors;
 using Lanteno.Utils.Interfaces.Repository;
-using Lanteno.Rummage.Business.Export;
 
 
 namespace Lanteno.Rummage.Business
@@ -222,7 +221,7 @@ namespace Lanteno.Rummage.Business
             var pictureHash = Lanteno.Utils.Data.Hashing.Hash(imageData);
             return
                 repository.GetRecordAddIfDoesntExist<IAssociatedImage>(uow,
-                    x => x.ImageHash == pictureHash, false);
+                    x => x.ImageHash == pictureHash, s => GetAssociatedImageAddIfMissing(imageData, pictureHash, name));
         }
 
         public T AddTagIfMissing<T, U>(ref IUnitOfWork uow, U tag, string desc,
