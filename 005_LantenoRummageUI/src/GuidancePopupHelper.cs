@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Controls;
 using Lanteno.Rummage.Interfaces.Other;
 using Unity;
-using Lanteno.Utils.Settings.UI;
 using System.Windows.Input;
 
 namespace Lanteno.Rummage.UI
