@@ -91,7 +91,7 @@ namespace Lanteno.Rummage.Business
                         firstName.Value.Second.ITypeOfTag = contactsTagType;
                         firstName.Value.Second.IncludeTagInTxtContentSearches = true;
                         firstName.Value.Second.IParentTag = parentTag;
-                        firstName.Value.Second.TagData = firstName.Value.First;
+                        firstName.Value.Second.TagData = firstName.Value.First.Trim();
                         firstName.Value.Second.IsPrimaryTag = false;
                         firstName.Value.Second.RummageHardCodedMasterTagType = Enums.RummageHardCodedMasterTags.Contacts;
                         firstName.Value.Second.Save();
@@ -118,7 +118,7 @@ namespace Lanteno.Rummage.Business
                         lastName.Value.Second.ITypeOfTag = contactsLastName;
                         lastName.Value.Second.IncludeTagInTxtContentSearches = true;
                         lastName.Value.Second.IParentTag = parentTag;
-                        lastName.Value.Second.TagData = lastName.Value.First;
+                        lastName.Value.Second.TagData = lastName.Value.First.Trim();
                         lastName.Value.Second.IsPrimaryTag = false;
                         lastName.Value.Second.RummageHardCodedMasterTagType = Enums.RummageHardCodedMasterTags.Contacts;
                         lastName.Value.Second.Save();
@@ -167,7 +167,7 @@ namespace Lanteno.Rummage.Business
                         fullName.Value.Second.ITypeOfTag = mobileEmailTokenCollectionType;
                         fullName.Value.Second.IncludeTagInTxtContentSearches = true;
                         fullName.Value.Second.IParentTag = parentTag;
-                        fullName.Value.Second.TagData = fullName.Value.First;
+                        fullName.Value.Second.TagData = fullName.Value.First.Trim();
                         fullName.Value.Second.IsPrimaryTag = false;
                         fullName.Value.Second.RummageHardCodedMasterTagType = Enums.RummageHardCodedMasterTags.Contacts;
                         fullName.Value.Second.Save();
@@ -186,6 +186,7 @@ namespace Lanteno.Rummage.Business
                     if (!existingTagCollectionNames.Contains(person.Key))
                     {
                         var collectionHeader = repository.CreateRecord<ITagCollectionHeader>(unitOfWork);
+                        collectionHeader.Name = person.Key;
                         // A person without a picture still gets a collection, just with no image.
                         if (person.Value.First != null)
                         {
@@ -195,7 +196,7 @@ namespace Lanteno.Rummage.Business
 
                         if (person.Value.Second != null)
                         {
-                            foreach (Pair<string, ITagText> fullName in person.Value.Second)
+                            foreach (Pair<string, ITagText> fullName in person.Value.Second.Where(t => t.Second != null))
                             {
                                 // Only tags of the full-name type receive the person's picture.
                                 // First- and last-name tags are shared between people, so they are

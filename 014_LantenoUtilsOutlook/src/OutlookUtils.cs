@@ -184,11 +184,10 @@ namespace Lanteno.Utils.Outlook
                     // StoreID of the folder.
                     outlookContact.ContactUniqueKey = contactItem.EntryID;
 
-                    if (contactItem.HasPicture)
+                    // Empty when the contact has no picture or it could not be saved.
+                    string pictureDir = GetContactPicturePath(contactItem);
+                    if (pictureDir != "")
                     {
-                        // The returned path can be empty; Image.FromFile then throws and the
-                        // exception leaves this method uncaught.
-                        string pictureDir = GetContactPicturePath(contactItem);
                         // Image.FromFile holds the file open until the Image is disposed; the
                         // Image is not disposed here.
                         Image target = Image.FromFile(pictureDir);
