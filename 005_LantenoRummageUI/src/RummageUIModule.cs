@@ -1,6 +1,7 @@
 using Microsoft.Practices.Composite.Wpf.Commands;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Rummage.Interfaces.Business;
 using Microsoft.Practices.Prism.Regions;
