@@ -7,8 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Controls;
 using Lanteno.Rummage.Interfaces.Other;
-using Microsoft.Practices.Unity;
-using Lanteno.Utils.Settings.UI;
+using Unity;
 using System.Windows.Input;
 
 namespace Lanteno.Rummage.UI
