@@ -45,7 +45,7 @@ using Microsoft.WindowsAPICodePack.Shell;
 
 namespace Lanteno.Rummage.UI
 {
-	public partial class MainWindowViewModel : LantenoViewModelBase, IRummageMainVM
+	public partial class MainWindowViewModel : LantenoViewModelBase, IRummageMainVM, IRummageMainScreenController
 	{
 		#region Clear All
 
