@@ -18,7 +18,9 @@ using Lanteno.Utils.Indexer;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.Outlook;
 using Lanteno.Utils.Settings.UI;
+using Lanteno.Utils.LoggingCore;
 using Lanteno.Utils.SimpleFiles;
+using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Unity;
@@ -68,6 +70,14 @@ namespace Lanteno.Rummage
         protected virtual string DataFolder
         {
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Rummage"); }
+        }
+
+        /// <summary>
+        /// Prism's own messages go to Rummage's log.
+        /// </summary>
+        protected override ILoggerFacade CreateLogger()
+        {
+            return new LoggingForPrism();
         }
 
         protected override void ConfigureModuleCatalog()

@@ -1,5 +1,6 @@
 // Stand-in for Prism 4's Microsoft.Practices.Prism.UnityExtensions (Prism is not served by any registry).
 using System.Windows;
+using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Unity;
@@ -18,12 +19,16 @@ namespace Microsoft.Practices.Prism.UnityExtensions
     {
         protected IUnityContainer Container { get; private set; }
 
+        protected ILoggerFacade Logger { get; private set; }
+
         protected IModuleCatalog ModuleCatalog { get; private set; }
 
         protected DependencyObject Shell { get; set; }
 
         public void Run()
         {
+            Logger = CreateLogger();
+            Logger.Log("Bootstrapper sequence starting", Category.Debug, Priority.Low);
             ModuleCatalog = CreateModuleCatalog();
             ConfigureModuleCatalog();
 
@@ -38,7 +43,24 @@ namespace Microsoft.Practices.Prism.UnityExtensions
                 InitializeShell();
             }
 
+            Logger.Log("Initializing modules", Category.Debug, Priority.Low);
             InitializeModules();
+            Logger.Log("Bootstrapper sequence completed", Category.Debug, Priority.Low);
+        }
+
+        /// <summary>
+        /// The logger the framework writes to; by default one that discards the messages.
+        /// </summary>
+        protected virtual ILoggerFacade CreateLogger()
+        {
+            return new DiscardingLogger();
+        }
+
+        private class DiscardingLogger : ILoggerFacade
+        {
+            public void Log(string message, Category category, Priority priority)
+            {
+            }
         }
 
         protected virtual IModuleCatalog CreateModuleCatalog()
@@ -65,6 +87,7 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         /// </summary>
         protected virtual void ConfigureContainer()
         {
+            Container.RegisterInstance<ILoggerFacade>(Logger);
             Container.RegisterInstance<IModuleCatalog>(ModuleCatalog, new ContainerControlledLifetimeManager());
             Container.RegisterType<IModuleManager, ModuleManager>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IRegionManager, RegionManager>(new ContainerControlledLifetimeManager());
