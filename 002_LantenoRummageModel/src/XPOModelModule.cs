@@ -38,6 +38,18 @@ namespace Lanteno.Rummage.Model
       Container = container;
     }
 
+    private InjectionConstructor fIc;
+
+    /// <summary>
+    /// Unity ties an injection member to the one registration it is given, so each read hands out
+    /// a new copy of the constructor selector last assigned.
+    /// </summary>
+    private InjectionConstructor ic
+    {
+      get { return new InjectionConstructor(fIc.Data); }
+      set { fIc = value; }
+    }
+
     protected void RegisterViewsAndServices()
     {
       // The connection details must already be registered in the container by the start, before
@@ -51,57 +63,59 @@ namespace Lanteno.Rummage.Model
       Container.RegisterInstance<IRummageRepository>(rrepository, new ContainerControlledLifetimeManager());
 
 
-      // Each record and query mapping below gets its own InjectionConstructor (Unity does not
-      // let registrations share one); it makes Unity call the constructor that takes a Session,
-      // so each resolve needs a Session from the container or a resolver override.
-      Container.RegisterType<IBaseTag, BaseTag>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagDate, TagDate>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagText, TagText>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagLongText, TagLongText>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagBool, TagBool>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagDecimal, TagDecimal>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagInt, TagInt>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IFileLink, FileLink>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITypeTag, TypeTag>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IFileTagCollectionAssociation, FileTagCollectionAssociation>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IFileTagAssociation, FileTagAssociation>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagCollectionMember, TagCollectionMember>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<ITagAssociation, TagAssociation>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IAssociatedImage, AssociatedImage>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IAssociatedImageFileThumbNail, AssociatedImageFileThumbNail>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IBaseTagLocalMetadata, BaseTagLocalMetadata>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IFileImport, FileImport>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IFoldersForSearching, FoldersForSearching>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IFileForAnalysis, FileForAnalysis>(new InjectionConstructor(typeof(Session)));
+      // Every record and query mapping below takes the same InjectionConstructor (a copy each, see
+      // ic); it makes Unity call the constructor that takes a Session, so each resolve needs a
+      // Session from the container or a resolver override.
+      ic = new InjectionConstructor(typeof(Session));
+
+      Container.RegisterType<IBaseTag, BaseTag>(ic);
+      Container.RegisterType<ITagDate, TagDate>(ic);
+      Container.RegisterType<ITagText, TagText>(ic);
+      Container.RegisterType<ITagLongText, TagLongText>(ic);
+      Container.RegisterType<ITagBool, TagBool>(ic);
+      Container.RegisterType<ITagDecimal, TagDecimal>(ic);
+      Container.RegisterType<ITagInt, TagInt>(ic);
+      Container.RegisterType<IFileLink, FileLink>(ic);
+      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(ic);
+      Container.RegisterType<ITypeTag, TypeTag>(ic);
+      Container.RegisterType<IFileTagCollectionAssociation, FileTagCollectionAssociation>(ic);
+      Container.RegisterType<IFileTagAssociation, FileTagAssociation>(ic);
+      Container.RegisterType<ITagCollectionHeader, TagCollectionHeader>(ic);
+      Container.RegisterType<ITagCollectionMember, TagCollectionMember>(ic);
+      Container.RegisterType<ITagAssociation, TagAssociation>(ic);
+      Container.RegisterType<IAssociatedImage, AssociatedImage>(ic);
+      Container.RegisterType<IAssociatedImageFileThumbNail, AssociatedImageFileThumbNail>(ic);
+      Container.RegisterType<IBaseTagLocalMetadata, BaseTagLocalMetadata>(ic);
+      Container.RegisterType<IFileImport, FileImport>(ic);
+      Container.RegisterType<IFoldersForSearching, FoldersForSearching>(ic);
+      Container.RegisterType<IFileForAnalysis, FileForAnalysis>(ic);
       
 
 
       // Each IQueryable mapping lets callers build LINQ queries over the stored class while seeing
       // only its interface; a later RegisterType for the same interface replaces the earlier one.
-      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IBaseTag>, XPQuery<BaseTag>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagText>, XPQuery<TagText>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagLongText>, XPQuery<TagLongText>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagBool>, XPQuery<TagBool>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagDecimal>, XPQuery<TagDecimal>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagInt>, XPQuery<TagInt>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IFileLink>, XPQuery<FileLink>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITypeTag>, XPQuery<TypeTag>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IFileTagCollectionAssociation>, XPQuery<FileTagCollectionAssociation>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IFileTagAssociation>, XPQuery<FileTagAssociation>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagCollectionMember>, XPQuery<TagCollectionMember>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ITagAssociation>, XPQuery<TagAssociation>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IAssociatedImage>, XPQuery<AssociatedImage>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IAssociatedImageFileThumbNail>, XPQuery<AssociatedImageFileThumbNail>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IBaseTagLocalMetadata>, XPQuery<BaseTagLocalMetadata>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IFileImport>, XPQuery<FileImport>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IFoldersForSearching>, XPQuery<FoldersForSearching>>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<IFileForAnalysis>, XPQuery<FileForAnalysis>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(ic);
+      Container.RegisterType<IQueryable<IBaseTag>, XPQuery<BaseTag>>(ic);
+      Container.RegisterType<IQueryable<ITagDate>, XPQuery<TagDate>>(ic);
+      Container.RegisterType<IQueryable<ITagText>, XPQuery<TagText>>(ic);
+      Container.RegisterType<IQueryable<ITagLongText>, XPQuery<TagLongText>>(ic);
+      Container.RegisterType<IQueryable<ITagBool>, XPQuery<TagBool>>(ic);
+      Container.RegisterType<IQueryable<ITagDecimal>, XPQuery<TagDecimal>>(ic);
+      Container.RegisterType<IQueryable<ITagInt>, XPQuery<TagInt>>(ic);
+      Container.RegisterType<IQueryable<IFileLink>, XPQuery<FileLink>>(ic);
+      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(ic);
+      Container.RegisterType<IQueryable<ITypeTag>, XPQuery<TypeTag>>(ic);
+      Container.RegisterType<IQueryable<IFileTagCollectionAssociation>, XPQuery<FileTagCollectionAssociation>>(ic);
+      Container.RegisterType<IQueryable<IFileTagAssociation>, XPQuery<FileTagAssociation>>(ic);
+      Container.RegisterType<IQueryable<ITagCollectionHeader>, XPQuery<TagCollectionHeader>>(ic);
+      Container.RegisterType<IQueryable<ITagCollectionMember>, XPQuery<TagCollectionMember>>(ic);
+      Container.RegisterType<IQueryable<ITagAssociation>, XPQuery<TagAssociation>>(ic);
+      Container.RegisterType<IQueryable<IAssociatedImage>, XPQuery<AssociatedImage>>(ic);
+      Container.RegisterType<IQueryable<IAssociatedImageFileThumbNail>, XPQuery<AssociatedImageFileThumbNail>>(ic);
+      Container.RegisterType<IQueryable<IBaseTagLocalMetadata>, XPQuery<BaseTagLocalMetadata>>(ic);
+      Container.RegisterType<IQueryable<IFileImport>, XPQuery<FileImport>>(ic);
+      Container.RegisterType<IQueryable<IFoldersForSearching>, XPQuery<FoldersForSearching>>(ic);
+      Container.RegisterType<IQueryable<IFileForAnalysis>, XPQuery<FileForAnalysis>>(ic);
       
 
       // Registered without a lifetime manager, so each resolve of IUnitOfWork yields a new
@@ -111,14 +125,16 @@ namespace Lanteno.Rummage.Model
       //
       //  type name mapping
       //
+      ic = new InjectionConstructor(typeof(Session));
       // Settings get a Session-based constructor of their own, separate from the tag records.
-      Container.RegisterType<ISettingBaseItem, Setting>(new InjectionConstructor(typeof(Session)));
-      Container.RegisterType<IQueryable<ISettingBaseItem>, XPQuery<Setting>>(new InjectionConstructor(typeof(Session)));
+      Container.RegisterType<ISettingBaseItem, Setting>(ic);
+      Container.RegisterType<IQueryable<ISettingBaseItem>, XPQuery<Setting>>(ic);
 
       //hardcoded date group
+      ic = new InjectionConstructor(typeof(DateTimeSpecialEnum), typeof(IBaseTag));
       // This mapping is built from a DateTimeSpecialEnum value and an IBaseTag rather than a
       // Session, so both must be supplied when it is resolved.
-      Container.RegisterType<ITagHardCodedDateGroup, TagHardCodedDateGroup>(new InjectionConstructor(typeof(DateTimeSpecialEnum), typeof(IBaseTag)));
+      Container.RegisterType<ITagHardCodedDateGroup, TagHardCodedDateGroup>(ic);
 
 
 
