@@ -80,11 +80,12 @@ namespace Lanteno.Rummage.Business
         }
 
         public T AddTagIfMissing<T, U>(ref IUnitOfWork uow, U tag, string desc,
-            ITypeTag typeOfTag, IBaseTag parentTag, bool primaryTag, RummageHardCodedMasterTags primaryTagType)
+            ITypeTag typeOfTag, IBaseTag parentTag, bool includeTagInTxtContentSearches, RummageHardCodedMasterTags primaryTagType)
             where T : ITagBaseTagWithData<U>
         {
-            // This overload attaches no image and leaves the tag out of the text searches.
-            return AddTagIfMissing<T, U>(ref uow, tag, desc, typeOfTag, parentTag, null, false, primaryTag, primaryTagType);
+            // This overload attaches no image and makes a non-primary tag; the caller decides whether
+            // its text is looked for in the text of files.
+            return AddTagIfMissing<T, U>(ref uow, tag, desc, typeOfTag, parentTag, null, includeTagInTxtContentSearches, false, primaryTagType);
         }
 
         /// <summary>

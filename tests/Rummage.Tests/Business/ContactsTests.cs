@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Facebook;
+using Lanteno.Rummage.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
@@ -77,6 +78,9 @@ namespace Rummage.Tests.Business
 
         public void Dispose()
         {
+            var capture = (BusinessIndexAndCapture)container.Resolve<IIndexAndCapture>();
+            capture.AbortProcessing();
+            SpinWait.SpinUntil(() => !capture.AreProcessingThreadsActive(), 30000);
             listener.Close();
             FacebookClient.BaseAddress = graphAddressBefore;
             container.Resolve<IIndexer>().CloseDownIndexer();
@@ -117,6 +121,36 @@ namespace Rummage.Tests.Business
                     .Select(m => m.ITagCollectionHeader.Name + ": " + ((ITagText)m.ITag).TagData).OrderBy(m => m);
                 Assert.Equal(new[] { "Ann Lee: Ann", "Ann Lee: Ann Lee", "Ann Lee: Lee", "Bob Marsh: Bob", "Bob Marsh: Bob Marsh", "Bob Marsh: Marsh" }, members);
                 Assert.Equal(2, repo.GetIQuerableListOfRecords<ITagCollectionHeader>(uow).Count());
+            }
+        }
+
+        [Fact]
+        public void AnIndexAfterTheContactsLoadTagsTheFilesWhoseTextNamesAContact()
+        {
+            string files = Path.Combine(dataFolder, "Files");
+            Directory.CreateDirectory(files);
+            File.WriteAllText(Path.Combine(files, "minutes.txt"), "Bob Marsh and Ann Carter met");
+            File.WriteAllText(Path.Combine(files, "other.txt"), "Nobody met");
+            IFileIndexAndCaptureSettings settings = container.Resolve<IFileIndexAndCaptureSettings>();
+            settings.UserDefinedFoldersToScan = files;
+            settings.UseDefaultRummageFolderScan = false;
+            settings.UseDefaultRummageFolderExcludes = true;
+            var complete = new ManualResetEvent(false);
+            IIndexAndCapture capture = container.Resolve<IIndexAndCapture>();
+            ((BusinessIndexAndCapture)capture).StatusManager.IndexingComplete += (sender, e) => complete.Set();
+
+            capture.CallContactsLoadFollowedByDataLoadAndInitWatcher(true, false, false, false, false, true, true);
+            Assert.True(complete.WaitOne(60000), "indexing did not complete");
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Func<string, string[]> people = name => repo.GetIQuerableListOfRecords<IFileTagAssociation>(uow).ToList()
+                    .Where(a => a.IFileToBeAssociatedWith.OriginalName == name && a.IAssociatedTag.IParentTag != null
+                        && a.IAssociatedTag.IParentTag.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.People)
+                    .Select(a => ((ITagText)a.IAssociatedTag).TagData).OrderBy(t => t).ToArray();
+                // Ann Carter is no contact, but Ann is the first name of one.
+                Assert.Equal(new[] { "Ann", "Bob", "Bob Marsh", "Marsh" }, people("minutes"));
+                Assert.Empty(people("other"));
             }
         }
     }
