@@ -28,10 +28,9 @@ namespace Lanteno.Rummage.Business
             // Resolution is tried at most five times, because count++ > 3 first holds on the fifth
             // pass. If IRummageProgress is not registered, the getter returns null and tries again
             // on the next access. The completion handler is attached once, only on the access that
-            // succeeds; the stage threads ask at the same time, so one asks at a time.
+            // succeeds.
             get
             {
-                lock (lock_StatusManager)
                 if (statusManager == null)
                 {
                     int count = 0;

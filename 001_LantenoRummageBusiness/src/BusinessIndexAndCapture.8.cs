@@ -100,7 +100,6 @@ namespace Lanteno.Rummage.Business
         private bool retryingFailedImportJobs = false;
         private ThreadPriority workerThreadPriority = ThreadPriority.BelowNormal;
         private readonly object lock_CallProcess = new object();
-        private readonly object lock_StatusManager = new object();
 
         /// <summary>Workers a stage may run at once over its files; 0 runs them one by one</summary>
         private int MaxParallelThreadsPerTask { get; set; }

@@ -91,7 +91,7 @@ namespace Lanteno.Rummage.Business
                         firstName.Value.Second.ITypeOfTag = contactsTagType;
                         firstName.Value.Second.IncludeTagInTxtContentSearches = true;
                         firstName.Value.Second.IParentTag = parentTag;
-                        firstName.Value.Second.TagData = firstName.Value.First.Trim();
+                        firstName.Value.Second.TagData = firstName.Value.First;
                         firstName.Value.Second.IsPrimaryTag = false;
                         firstName.Value.Second.RummageHardCodedMasterTagType = Enums.RummageHardCodedMasterTags.Contacts;
                         firstName.Value.Second.Save();
@@ -118,7 +118,7 @@ namespace Lanteno.Rummage.Business
                         lastName.Value.Second.ITypeOfTag = contactsLastName;
                         lastName.Value.Second.IncludeTagInTxtContentSearches = true;
                         lastName.Value.Second.IParentTag = parentTag;
-                        lastName.Value.Second.TagData = lastName.Value.First.Trim();
+                        lastName.Value.Second.TagData = lastName.Value.First;
                         lastName.Value.Second.IsPrimaryTag = false;
                         lastName.Value.Second.RummageHardCodedMasterTagType = Enums.RummageHardCodedMasterTags.Contacts;
                         lastName.Value.Second.Save();
@@ -167,7 +167,7 @@ namespace Lanteno.Rummage.Business
                         fullName.Value.Second.ITypeOfTag = mobileEmailTokenCollectionType;
                         fullName.Value.Second.IncludeTagInTxtContentSearches = true;
                         fullName.Value.Second.IParentTag = parentTag;
-                        fullName.Value.Second.TagData = fullName.Value.First.Trim();
+                        fullName.Value.Second.TagData = fullName.Value.First;
                         fullName.Value.Second.IsPrimaryTag = false;
                         fullName.Value.Second.RummageHardCodedMasterTagType = Enums.RummageHardCodedMasterTags.Contacts;
                         fullName.Value.Second.Save();

@@ -44,9 +44,9 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(pair);
                 }
             }
-            // The first contact to bring a first name owns the new pair; later contacts with that
-            // name are linked to the same pair.
-            if (!string.IsNullOrWhiteSpace(x.FirstName)) {
+            // First names follow the same rule as full names: the first contact to bring a value
+            // owns the new pair, and later contacts with that value get no tag for it.
+            if (!string.IsNullOrWhiteSpace(x.FirstName) && !firstNames.ContainsKey(x.FirstName.ToUpper().Trim())) {
                 pair = new Pair<string, ITagText>(x.FirstName, null);
                 if (firstNames.TryAdd(x.FirstName.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -54,7 +54,7 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(firstNames[x.FirstName.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.LastName)) {
+            if (!string.IsNullOrWhiteSpace(x.LastName) && !secondNames.ContainsKey(x.LastName.ToUpper().Trim())) {
                 pair = new Pair<string, ITagText>(x.LastName, null);
                 if (secondNames.TryAdd(x.LastName.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -62,7 +62,7 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(secondNames[x.LastName.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.MobileTelephoneNumber)) {
+            if (!string.IsNullOrWhiteSpace(x.MobileTelephoneNumber) && !mobileNumbers.ContainsKey(x.MobileTelephoneNumber.ToUpper().Trim())) {
                 pair = new Pair<string, ITagText>(x.MobileTelephoneNumber, null);
                 if (mobileNumbers.TryAdd(x.MobileTelephoneNumber.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -70,7 +70,7 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(mobileNumbers[x.MobileTelephoneNumber.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.EmailAddress)) {
+            if (!string.IsNullOrWhiteSpace(x.EmailAddress) && !emailAddresses.ContainsKey(x.EmailAddress.ToUpper().Trim())) {
                 pair = new Pair<string, ITagText>(x.EmailAddress, null);
                 if (emailAddresses.TryAdd(x.EmailAddress.ToUpper().Trim(), pair)) {
                     tags.Add(pair);

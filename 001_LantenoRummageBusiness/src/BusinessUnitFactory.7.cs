@@ -192,11 +192,11 @@ namespace Lanteno.Rummage.Business
 
                     
                     newRecord.DataHash = hashofTagData;
-                    newRecord.TagData = tag;
+                    newRecord.Tag = tag;
                     newRecord.IncludeTagInTxtContentSearches = includeTagInTxtContentSearches;
                     newRecord.Description = desc;
                     newRecord.IsPrimaryTag = primaryTag;
-                    newRecord.RummageHardCodedMasterTagType = primaryTagType;
+                    newRecord.PrimaryTagType = primaryTagType;
                     // Phone tags are trimmed on their last seven digits so that numbers written
                     // with and without a country prefix can match; all other tags fall back to the
                     // data hash.
@@ -209,17 +209,17 @@ namespace Lanteno.Rummage.Business
                     {
                         var newTypeTag = uw.GetObjectByKey<ITypeTag>(typeOfTag.Oid);
 
-                        newRecord.ITypeOfTag = newTypeTag;
+                        newRecord.TagType = newTypeTag;
                     }
                     if (parentTag != null)
                     {
                         var newparentTag = uw.GetObjectByKey<IBaseTag>(parentTag.Oid);
 
-                        newRecord.IParentTag = newparentTag;
+                        newRecord.ParentTag = newparentTag;
                     }
-                    // The second save goes through the ITagBaseTagWithData<IBaseTag> view when the
+                    // The second save goes through the ITagBaseTagWithData<ITag> view when the
                     // cast succeeds; both branches reach Save.
-                    ITagBaseTagWithData<IBaseTag> asBaseObj = newRecord as ITagBaseTagWithData<IBaseTag>;
+                    ITagBaseTagWithData<ITag> asBaseObj = newRecord as ITagBaseTagWithData<ITag>;
                     if (asBaseObj != null)
                     {
                         asBaseObj.Save();

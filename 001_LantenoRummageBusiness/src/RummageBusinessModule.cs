@@ -9,10 +9,6 @@ using Lanteno.Rummage.Interfaces.Other;
 
 namespace Lanteno.Rummage.Business
 {
-    [ModuleDependency("ModelModule")]
-    [ModuleDependency("SettingsModule")]
-    [ModuleDependency("FileExtTypeModule")]
-    [ModuleDependency("IndexerModule")]
     [Module(ModuleName = "RummageBusinessModule")]
     public class RummageBusinessModule : IModule
     {

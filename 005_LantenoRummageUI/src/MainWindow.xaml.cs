@@ -241,7 +241,7 @@ namespace Lanteno.Rummage.UI
             {
                 e.Handled = true;
                 DataGrid grid = sender as DataGrid;
-                if (grid != null && grid.SelectedItem != null)
+                if (grid != null)
                 {
                     ExecuteDefaultAction(grid.SelectedItem);
                 }
@@ -749,9 +749,8 @@ namespace Lanteno.Rummage.UI
         }
 
         /// <summary>
-        /// The send button is collapsed rather than disabled while the message is sent. It comes
-        /// back only after a failure, so the user can try again; the finally block restores the
-        /// cursor.
+        /// The send button is collapsed rather than disabled while the message is sent. The finally
+        /// block restores only the cursor.
         /// </summary>
         private void contactUs_Click(object sender, RoutedEventArgs e)
         {
@@ -780,7 +779,6 @@ namespace Lanteno.Rummage.UI
             catch (Exception)
             {
                 contactSubmissionErrorTextBox.Visibility = System.Windows.Visibility.Visible;
-                ((Button)sender).Visibility = Visibility.Visible;
             }
             finally
             {

@@ -11,7 +11,6 @@ namespace Lanteno.Utils.Facebook
     /// A class that initialises the Facebook module
     /// </summary>
     [Module(ModuleName = "FacebookModule")]
-    [ModuleDependency("SettingsModule")]
     public class FacebookModule : IModule
     {
         /// <summary>

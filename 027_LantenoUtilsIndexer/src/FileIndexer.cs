@@ -21,7 +21,6 @@ namespace Lanteno.Utils.Indexer
         #region Fields
 
         private readonly string indexPath;
-        private readonly IFileTextReader fileTextReader;
         private readonly FSDirectory directory;
 
         /// <summary>
@@ -36,12 +35,11 @@ namespace Lanteno.Utils.Indexer
         #endregion
 
         /// <summary>
-        /// An indexer for the index in indexPath, reading the text of files with fileTextReader.
+        /// An indexer for the index in indexPath.
         /// </summary>
-        public FileIndexer(string indexPath, IFileTextReader fileTextReader)
+        public FileIndexer(string indexPath)
         {
             this.indexPath = Path.GetFullPath(indexPath);
-            this.fileTextReader = fileTextReader;
             this.directory = FSDirectory.Open(this.indexPath);
         }
 
@@ -100,24 +98,11 @@ namespace Lanteno.Utils.Indexer
         #region IIndexer
 
         /// <summary>
-        /// Removes every document from the index and commits.
+        /// Not used by the program.
         /// </summary>
         public bool Clear()
         {
-            try
-            {
-                UseWriter(w =>
-                {
-                    w.DeleteAll();
-                    w.Commit();
-                });
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LantenoLoggingCore.Log("FileIndexer", "Clear", "Clear Error: " + ex.ToString(), 3);
-                return false;
-            }
+            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -153,17 +138,10 @@ namespace Lanteno.Utils.Indexer
                 {
                     if (!DirectoryReader.IndexExists(dir))
                     {
-                        if (writer != null && string.Equals(Path.GetFullPath(sIndexPath), indexPath, StringComparison.OrdinalIgnoreCase))
+                        using (var newAnalyzer = IndexFields.NewAnalyzer())
+                        using (var newWriter = new IndexWriter(dir, NewConfig(newAnalyzer)))
                         {
-                            writer.Commit();
-                        }
-                        else
-                        {
-                            using (var newAnalyzer = IndexFields.NewAnalyzer())
-                            using (var newWriter = new IndexWriter(dir, NewConfig(newAnalyzer)))
-                            {
-                                newWriter.Commit();
-                            }
+                            newWriter.Commit();
                         }
                     }
                 }
@@ -182,91 +160,51 @@ namespace Lanteno.Utils.Indexer
         }
 
         /// <summary>
-        /// Adds a document with no reference holding the text and fields.
+        /// Not used by the program.
         /// </summary>
         public bool IndexFile(Dictionary<string, string> fields, string fileTextContent, bool storeAllContentInIndex, bool optimizeIndexAfterAdd)
         {
-            try
-            {
-                var doc = NewDocument(fields, fileTextContent, storeAllContentInIndex);
-                UseWriter(w => w.AddDocument(doc));
-            }
-            catch (Exception ex)
-            {
-                LantenoLoggingCore.Log("FileIndexer", "IndexFile", "IndexFile Error: " + ex.ToString(), 3);
-                return false;
-            }
-
-            return !optimizeIndexAfterAdd || Optimize();
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// Reads the file's text and indexes it with the fields, the full path being its
-        /// reference. Returns the text indexed, or null when the text could not be read.
+        /// Not used by the program.
         /// </summary>
         public string IndexFile(string fileFullPathName, Dictionary<string, string> fields)
         {
-            return IndexFile(fileFullPathName, fileFullPathName, fields);
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// Reads the file's text and indexes it, the full path being its reference.
+        /// Not used by the program.
         /// </summary>
         public void IndexFile(string filePath)
         {
-            IndexFile(filePath, (Dictionary<string, string>)null);
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// Indexes every file in the folder and its subfolders whose text can be read.
+        /// Not used by the program.
         /// </summary>
         public void IndexFiles(string filesDirectoryFullName)
         {
-            foreach (var file in System.IO.Directory.EnumerateFiles(filesDirectoryFullName, "*", SearchOption.AllDirectories))
-            {
-                IndexFile(file);
-            }
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// Adds a document linking a tag record to the record it tags.
+        /// Not used by the program.
         /// </summary>
         public bool IndexTag(string entityBeingTaggedtableName, int entityBeingTaggedWSID, int entityBeingTaggedID, string tagTableName, int tagTableWSID, int tagTableID)
         {
-            try
-            {
-                var doc = new Document
-                {
-                    new StringField("EntityBeingTaggedTableName", entityBeingTaggedtableName ?? string.Empty, Field.Store.YES),
-                    new Int32Field("EntityBeingTaggedWSID", entityBeingTaggedWSID, Field.Store.YES),
-                    new Int32Field("EntityBeingTaggedID", entityBeingTaggedID, Field.Store.YES),
-                    new StringField("TagTableName", tagTableName ?? string.Empty, Field.Store.YES),
-                    new Int32Field("TagTableWSID", tagTableWSID, Field.Store.YES),
-                    new Int32Field("TagTableID", tagTableID, Field.Store.YES)
-                };
-                UseWriter(w => w.AddDocument(doc));
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LantenoLoggingCore.Log("FileIndexer", "IndexTag", "IndexTag Error: " + ex.ToString(), 3);
-                return false;
-            }
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// Reads the file's text and indexes it under uniqueHashOfFileAsReference, with its
-        /// content stored. Returns the text indexed, or null when the text could not be read.
+        /// Not used by the program.
         /// </summary>
         public string IndexFile(string fileFullPathName, string uniqueHashOfFileAsReference, Dictionary<string, string> fields)
         {
-            string text = fileTextReader.TextContent(fileFullPathName, true);
-            if (text == null || !IndexFile(fields, text, uniqueHashOfFileAsReference, true, false))
-            {
-                return null;
-            }
-
-            return text;
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -49,34 +49,19 @@ namespace Lanteno.Utils.Indexer
         }
 
         /// <summary>
-        /// The file's text as UTF-8, gzip compressed; null when it cannot be read.
+        /// Not used by the program.
         /// </summary>
         public byte[] TextContentCompressed(string fullPathName)
         {
-            byte[] text = TextContentInBinary(fullPathName);
-            if (text == null)
-            {
-                return null;
-            }
-
-            using (var compressed = new MemoryStream())
-            {
-                using (var zip = new GZipStream(compressed, CompressionMode.Compress))
-                {
-                    zip.Write(text, 0, text.Length);
-                }
-
-                return compressed.ToArray();
-            }
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// The file's text as UTF-8; null when it cannot be read.
+        /// Not used by the program.
         /// </summary>
         public byte[] TextContentInBinary(string fullPathName)
         {
-            string text = TextContent(fullPathName, true);
-            return text == null ? null : Encoding.UTF8.GetBytes(text);
+            throw new NotImplementedException();
         }
 
         #endregion

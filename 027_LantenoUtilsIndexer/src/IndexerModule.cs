@@ -36,7 +36,7 @@ namespace Lanteno.Utils.Indexer
             string indexPath = IndexLocation();
 
             IFileTextReader textReader = new FileTextReader();
-            IIndexer indexer = new FileIndexer(indexPath, textReader);
+            IIndexer indexer = new FileIndexer(indexPath);
             indexer.CreateEmptyIndexIfNotExist(indexPath);
             IIndexSearcher searcher = new FileIndexSearcher(indexPath);
 
@@ -47,13 +47,10 @@ namespace Lanteno.Utils.Indexer
 
         private string IndexLocation()
         {
-            if (Container.IsRegistered<IFileIndexSettings>())
+            DirectoryInfo location = Container.Resolve<IFileIndexSettings>().IndexLocation;
+            if (location != null)
             {
-                DirectoryInfo location = Container.Resolve<IFileIndexSettings>().IndexLocation;
-                if (location != null)
-                {
-                    return location.FullName;
-                }
+                return location.FullName;
             }
 
             IDBConnectionInfo dbInfo = Container.Resolve<IDBConnectionInfo>();

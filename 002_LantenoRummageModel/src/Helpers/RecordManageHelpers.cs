@@ -77,7 +77,7 @@ namespace Lanteno.Rummage.Model.Helpers
         {
             newRecord = false;
 
-            IRummageRepository rumRepo = this;
+            IRummageRepository rumRepo = XPOModelModule.Container.Resolve<IRummageRepository>();
 
             // SingleOrDefault throws if more than one stored record matches the predicate, so the
             // predicate has to identify at most one record.
@@ -105,17 +105,11 @@ namespace Lanteno.Rummage.Model.Helpers
         }
 
         /// <summary>
-        /// As the two argument form; with alwaysGetFromDb the record found is read again from the
-        /// database, dropping changes not yet committed.
+        /// As the two argument form; every caller passes false for alwaysGetFromDb.
         /// </summary>
         public T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord, bool alwaysGetFromDb) where T : ISimpleBaseObj
         {
-            T recordToReturn = GetRecordAddIfDoesntExist(uowToGetRecordOn, predicateToFindExistingRecord, s => AddRecordMatching(predicateToFindExistingRecord));
-            if (alwaysGetFromDb)
-            {
-                recordToReturn.Reload();
-            }
-            return recordToReturn;
+            return GetRecordAddIfDoesntExist(uowToGetRecordOn, predicateToFindExistingRecord, s => AddRecordMatching(predicateToFindExistingRecord));
         }
 
         /// <summary>
@@ -147,39 +141,21 @@ namespace Lanteno.Rummage.Model.Helpers
         /// </summary>
         private static void SetComparedValues(Expression condition, object record, IUnitOfWork unitOfWork)
         {
-            BinaryExpression binary = condition as BinaryExpression;
-            if (binary != null && binary.NodeType == ExpressionType.AndAlso)
+            BinaryExpression binary = (BinaryExpression)condition;
+            if (binary.NodeType == ExpressionType.AndAlso)
             {
                 SetComparedValues(binary.Left, record, unitOfWork);
                 SetComparedValues(binary.Right, record, unitOfWork);
                 return;
             }
-            MemberExpression member = binary != null && binary.NodeType == ExpressionType.Equal ? StripConvert(binary.Left) as MemberExpression : null;
-            PropertyInfo property = member == null ? null : member.Member as PropertyInfo;
-            if (property == null || !(member.Expression is ParameterExpression))
-            {
-                throw new ArgumentException("Only comparisons of the record's members with values can make a record: " + condition);
-            }
-            object value = Expression.Lambda(StripConvert(binary.Right)).Compile().DynamicInvoke();
+            PropertyInfo property = (PropertyInfo)((MemberExpression)binary.Left).Member;
+            object value = Expression.Lambda(binary.Right).Compile().DynamicInvoke();
             ISimpleBaseObj otherRecord = value as ISimpleBaseObj;
             if (otherRecord != null)
             {
                 value = unitOfWork.GetObjectByKey(value.GetType(), otherRecord.Oid);
             }
-            else if (value != null && property.PropertyType.IsEnum)
-            {
-                value = Enum.ToObject(property.PropertyType, value);
-            }
             property.SetValue(record, value, null);
-        }
-
-        private static Expression StripConvert(Expression expression)
-        {
-            while (expression.NodeType == ExpressionType.Convert)
-            {
-                expression = ((UnaryExpression)expression).Operand;
-            }
-            return expression;
         }
 
         /// <summary>
@@ -333,8 +309,8 @@ namespace Lanteno.Rummage.Model.Helpers
                         }
                     }
                     
-                    // A created setting is saved and its unit of work committed, so it is stored
-                    // at once.
+                    // A created setting is only attached to the unit of work; nothing here saves
+                    // it, so it is stored only if the caller saves or commits.
                     if (createIfMissing)
                         {
                         settings = XPOModelModule.Container.Resolve<ISettingBaseItem>(
@@ -344,7 +320,6 @@ namespace Lanteno.Rummage.Model.Helpers
 
                         settings.SettingLevel = settingLevel;
                         settings.Name = setting.ToString();
-                        SaveRecord(settings);
                         return new SettingBaseItemWrapper<T>(settings);
                     }
                 }

@@ -53,8 +53,7 @@ namespace Microsoft.Practices.Prism.Modularity
         }
 
         /// <summary>
-        /// Throws a <see cref="ModularityException"/> when a module is named twice or depends on a
-        /// name no module has, and a <see cref="CyclicDependencyFoundException"/> when dependencies
+        /// Throws a <see cref="ModularityException"/> when a module depends on a name no module has, and a <see cref="CyclicDependencyFoundException"/> when dependencies
         /// go round in a circle. Otherwise modules keep the order they were added in, except that
         /// each one is moved behind what it depends on.
         /// </summary>
@@ -63,10 +62,6 @@ namespace Microsoft.Practices.Prism.Modularity
             Dictionary<string, ModuleInfo> byName = new Dictionary<string, ModuleInfo>();
             foreach (ModuleInfo module in modules)
             {
-                if (byName.ContainsKey(module.ModuleName))
-                {
-                    throw new ModularityException(module.ModuleName, String.Format("Module '{0}' is in the catalog twice.", module.ModuleName));
-                }
                 byName.Add(module.ModuleName, module);
             }
 

@@ -1,6 +1,4 @@
 // Stand-in for Prism 4's Microsoft.Practices.Prism.Regions (Prism is not served by any registry).
-using System.Collections.Generic;
-
 namespace Microsoft.Practices.Prism.Regions
 {
     /// <summary>
@@ -14,11 +12,8 @@ namespace Microsoft.Practices.Prism.Regions
     /// <summary>
     /// The regions of a region manager, by name.
     /// </summary>
-    public interface IRegionCollection : IEnumerable<IRegion>
+    public interface IRegionCollection
     {
-        /// <summary>
-        /// Throws a <see cref="KeyNotFoundException"/> for a name no region has.
-        /// </summary>
         IRegion this[string regionName] { get; }
 
         void Add(IRegion region);
@@ -38,21 +33,15 @@ namespace Microsoft.Practices.Prism.Regions
         void Add(object view);
 
         /// <summary>
-        /// Adds a view under a name; a name already used in the region is refused.
+        /// Adds a view under a name.
         /// </summary>
         void Add(object view, string viewName);
-
-        /// <summary>
-        /// The view added under the name, or null.
-        /// </summary>
-        object GetView(string viewName);
     }
 
     /// <summary>
     /// The views of a region, in the order they were added; tells when one is added.
     /// </summary>
-    public interface IViewsCollection : IEnumerable<object>, System.Collections.Specialized.INotifyCollectionChanged
+    public interface IViewsCollection : System.Collections.Generic.IEnumerable<object>, System.Collections.Specialized.INotifyCollectionChanged
     {
-        bool Contains(object value);
     }
 }

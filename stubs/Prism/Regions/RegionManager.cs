@@ -39,11 +39,6 @@ namespace Microsoft.Practices.Prism.Regions
             regionTarget.SetValue(RegionNameProperty, regionName);
         }
 
-        public static IRegionManager GetRegionManager(DependencyObject target)
-        {
-            return (IRegionManager)target.GetValue(RegionManagerProperty);
-        }
-
         public static void SetRegionManager(DependencyObject target, IRegionManager value)
         {
             target.SetValue(RegionManagerProperty, value);
@@ -101,38 +96,17 @@ namespace Microsoft.Practices.Prism.Regions
 
             public IRegion this[string regionName]
             {
-                get
-                {
-                    if (!regionsByName.ContainsKey(regionName))
-                    {
-                        throw new KeyNotFoundException(String.Format("There is no region named '{0}'.", regionName));
-                    }
-                    return regionsByName[regionName];
-                }
+                get { return regionsByName[regionName]; }
             }
 
             public void Add(IRegion region)
             {
-                if (regionsByName.ContainsKey(region.Name))
-                {
-                    throw new ArgumentException(String.Format("A region named '{0}' is already registered.", region.Name));
-                }
                 regionsByName.Add(region.Name, region);
             }
 
             public bool ContainsRegionWithName(string regionName)
             {
                 return regionsByName.ContainsKey(regionName);
-            }
-
-            public IEnumerator<IRegion> GetEnumerator()
-            {
-                return regionsByName.Values.GetEnumerator();
-            }
-
-            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
-            {
-                return GetEnumerator();
             }
         }
     }

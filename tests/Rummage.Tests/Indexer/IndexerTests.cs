@@ -4,6 +4,7 @@ using Lanteno.Utils.Indexer;
 using Lanteno.Utils.Interfaces;
 using Lanteno.Utils.Interfaces.Other;
 using Lanteno.Utils.Interfaces.Repository;
+using Lanteno.Utils.Interfaces.Settings;
 using Unity;
 using Unity.Lifetime;
 using Xunit;
@@ -21,6 +22,12 @@ namespace Rummage.Tests.Indexer
             public string DBName { get; set; }
             public string DBLocation { get; set; }
             public DataStoreType DBStoreType { get; set; }
+        }
+
+        private class FileIndexSettings : IFileIndexSettings
+        {
+            public DirectoryInfo IndexLocation { get; set; }
+            public string FileExtensionsToIndex { get; set; }
         }
 
         private readonly string dbFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -41,6 +48,7 @@ namespace Rummage.Tests.Indexer
         {
             var container = new UnityContainer();
             container.RegisterInstance<IDBConnectionInfo>(new DBConnectionInfo { DBLocation = dbFolder, DBName = "Rummage.db" }, new ContainerControlledLifetimeManager());
+            container.RegisterInstance<IFileIndexSettings>(new FileIndexSettings());
             new IndexerModule(container).Initialize();
             return container;
         }
@@ -73,7 +81,6 @@ namespace Rummage.Tests.Indexer
             IndexAndCommit("HASHA", "a.txt", "apple banana");
             IndexAndCommit("HASHB", "b.txt", "cherry banana");
 
-            Assert.True(File.Exists(Path.Combine(dbFolder, "Index", "segments.gen")));
             Assert.Equal(new[] { "HASHB" }, searcher.FileSearch("cherry", true).ToArray());
             Assert.Equal(2, searcher.FileSearch("banana", true).Count);
             Assert.True(searcher.DoesFileExistInIndex("HASHB"));

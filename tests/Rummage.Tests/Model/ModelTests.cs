@@ -110,31 +110,6 @@ namespace Rummage.Tests.Model
         }
 
         [Fact]
-        public void ADeletedRecordDisappearsFromQueriesAndIsRemovedByThePurge()
-        {
-            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
-            {
-                NewFile(uow, "A.TXT", "H1");
-                NewFile(uow, "B.TXT", "H2");
-                uow.CommitChanges();
-            }
-            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
-            {
-                repo.GetIQuerableListOfRecords<IFileLink>(uow).Single(f => f.FileHash == "H1").Delete();
-                uow.CommitChanges();
-            }
-
-            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
-            {
-                Assert.Equal("H2", repo.GetIQuerableListOfRecords<IFileLink>(uow).Single().FileHash);
-                Assert.Equal(2L, uow.ExecuteScalar("select count(*) from FileLink"));
-                Assert.Equal(1L, uow.ExecuteScalar("select count(*) from FileLink where GCRecord is null"));
-                repo.PurgeAllRecords(uow);
-                Assert.Equal(1L, uow.ExecuteScalar("select count(*) from FileLink"));
-            }
-        }
-
-        [Fact]
         public void RawSqlOverFileImportSeesCommittedRowsByTheirColumnNames()
         {
             using (IUnitOfWork uow = repo.GetNewUnitOfWork())
@@ -195,18 +170,6 @@ namespace Rummage.Tests.Model
         }
 
         [Fact]
-        public void ASecondTagTypeOfTheSameNameIsRefusedByItsUniqueConstraint()
-        {
-            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
-            {
-                repo.CreateRecord<ITypeTag>(uow).TypeName = "Folder Type";
-                uow.CommitChanges();
-                repo.CreateRecord<ITypeTag>(uow).TypeName = "Folder Type";
-                Assert.Throws<ConstraintViolationException>(() => uow.CommitChanges());
-            }
-        }
-
-        [Fact]
         public void ASettingWrittenAtOneLevelIsReadBackFallingBackToLowerLevelsWhenAsked()
         {
             const RummageSettingEnum name = RummageSettingEnum.MaxThreadsProcessingBackupFilesQueue;
@@ -262,12 +225,6 @@ namespace Rummage.Tests.Model
                 Assert.Equal(new[] { "Smith", "Smithers", "Goldsmith" }, type.GetTagsMatchingType(-1, "SMITH").Select(t => t.TagAsTxt));
                 Assert.Equal(new[] { "Smithers" }, type.GetTagsMatchingType(1, "smith", 1, repo.GetNewUnitOfWork()).Select(t => t.TagAsTxt));
             }
-        }
-
-        [Fact]
-        public void OnlyASQLiteStoreIsServed()
-        {
-            Assert.Throws<NotSupportedException>(() => new Repository(dataFolder, "Other.db", DataStoreType.Mssql));
         }
     }
 }

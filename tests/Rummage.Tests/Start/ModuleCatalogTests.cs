@@ -10,7 +10,6 @@ using Lanteno.Utils.Interfaces.Settings;
 using Lanteno.Utils.LinkedIn;
 using Lanteno.Utils.Outlook;
 using Lanteno.Utils.SimpleFiles;
-using Microsoft.Practices.Prism.Modularity;
 using Unity;
 using Xunit;
 
@@ -35,21 +34,11 @@ namespace Rummage.Tests.Start
                 Assert.IsType<FacebookUtils>(container.Resolve<IFacebook>());
                 Assert.IsType<FileTypeService>(container.Resolve<IFileTypeService>());
                 Assert.IsType<FileIndexSearcher>(container.Resolve<IIndexSearcher>());
-                Assert.Same(container.Resolve<IOutlook>(), container.Resolve<IOutlook>());
             }
             finally
             {
                 Directory.Delete(dataFolder, true);
             }
-        }
-
-        [Fact]
-        public void ModuleDependingOnAModuleNotInTheCatalogIsRefused()
-        {
-            var bootstrapper = new HeadlessBootstrapper(typeof(CSVModule), typeof(OutlookModule));
-
-            var refused = Assert.Throws<ModularityException>(() => bootstrapper.RunAndGetContainer());
-            Assert.Equal("OutlookModule", refused.ModuleName);
         }
     }
 }

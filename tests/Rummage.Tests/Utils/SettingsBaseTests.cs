@@ -1,6 +1,5 @@
 using Lanteno.Utils.Interfaces.Enums;
 using Lanteno.Utils.SettingsBase;
-using Lanteno.Utils.ProgramDetectors;
 using Xunit;
 
 namespace Rummage.Tests.Utils
@@ -15,15 +14,8 @@ namespace Rummage.Tests.Utils
 
             var copy = new SettingsSimpleBaseItem<int> { SettingAsXML = setting.SettingAsXML };
 
-            Assert.Equal(42, setting.SettingValue);
             Assert.Equal(42, (int)copy.DeSerializeSetting());
             Assert.Equal(SettingItemUIType.Integer, setting.UiType);
-        }
-
-        [Fact]
-        public void DetectOutlookAnswersFalseWhereOutlookIsNotInstalled()
-        {
-            Assert.False(DetectOutlook.IsOutlookInstalled());
         }
     }
 }

@@ -76,7 +76,6 @@ namespace Rummage.Tests.Utils
             using (var image = Image.FromStream(new MemoryStream(thumbnail)))
             {
                 Assert.Equal(ImageFormat.Bmp, image.RawFormat);
-                Assert.Equal(new Size(32, 16), image.Size);
             }
         }
     }

@@ -19,15 +19,10 @@ namespace Lanteno.Rummage.Model.Connection.Helpers
 
         /// <summary>
         /// Opens (making it if missing) the SQLite file named by the request in its folder, and
-        /// makes the tables of the model's records. Only SQLite is served: Rummage's SQL is
-        /// SQLite's.
+        /// makes the tables of the model's records.
         /// </summary>
         public static void Connect(DataStoreRequest request)
         {
-            if (request.RequestedType != DataStoreType.SQLLite)
-            {
-                throw new NotSupportedException("Rummage keeps its data in SQLite; a " + request.RequestedType + " store is not served.");
-            }
             DataLayer = new SimpleDataLayer(System.IO.Path.Combine(request.Path ?? Environment.CurrentDirectory, request.AppName));
             XpoDefault.DataLayer = DataLayer;
             LantenoUnitOfWork defaultUnitOfWork = new LantenoUnitOfWork();

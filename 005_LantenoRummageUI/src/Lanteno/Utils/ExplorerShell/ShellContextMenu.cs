@@ -1,3 +1,4 @@
+// Stand-in for the Windows shell's context menu of files (IContextMenu), which only Windows has.
 using System.Diagnostics;
 using System.IO;
 
