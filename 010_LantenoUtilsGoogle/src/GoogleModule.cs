@@ -1,4 +1,5 @@
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
+using Lanteno.Utils.Interfaces.Settings;
 using Microsoft.Practices.Prism.Modularity;
 using Unity;
 using Unity.Lifetime;
@@ -9,6 +10,7 @@ namespace Lanteno.Utils.Google
     /// Prism's module catalog finds this module by this name.
     /// </summary>
     [Module(ModuleName = "GoogleModule")]
+    [ModuleDependency("SettingsModule")]
     public class GoogleModule : IModule
     {
         private IUnityContainer Container;
@@ -32,8 +34,8 @@ namespace Lanteno.Utils.Google
 
         protected void RegisterViewsAndServices()
         {
-            // One shared instance on Google's contacts feed.
-            IGoogle default3rdPartyApp = new GoogleUtils();
+            // One shared instance on Google's contacts feed, keeping its refresh token in the settings.
+            IGoogle default3rdPartyApp = new GoogleUtils(Container.Resolve<IGoogleSettings>());
 
             Container.RegisterInstance(default3rdPartyApp, new ContainerControlledLifetimeManager());
         }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using Lanteno.Utils.Interfaces.Interfaces3rdParty;
+using Lanteno.Utils.Interfaces.Settings;
 using System.Net;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Lanteno.Utils.LoggingCore;
@@ -20,38 +23,63 @@ namespace Lanteno.Utils.Google
         public const string DefaultContactsFeedAddress = "https://www.google.com/m8/feeds/contacts/default/full?alt=json&max-results=10000";
 
         /// <summary>
+        /// Google's OAuth 2 token endpoint, which gives access tokens for the sign-in code and for
+        /// the refresh token
+        /// </summary>
+        public const string DefaultTokenAddress = "https://accounts.google.com/o/oauth2/token";
+
+        /// <summary>
+        /// The client GoogleLogin (Lanteno.Utils.UI.Google) signs in as, and its out-of-band redirect
+        /// </summary>
+        private const string Id = "YOUR_CLIENT_ID.apps.googleusercontent.com";
+        private const string Secret = "YOUR_CLIENT_SECRET";
+        private const string RedirectUrl = "urn:ietf:wg:oauth:2.0:oob";
+
+        /// <summary>
         /// The feed address this instance reads
         /// </summary>
         private string contactsFeedAddress;
 
         /// <summary>
-        /// Creates the utils on Google's contacts feed
+        /// The token endpoint this instance asks
         /// </summary>
-        public GoogleUtils() : this(DefaultContactsFeedAddress)
+        private string tokenAddress;
+
+        /// <summary>
+        /// Where the refresh token is kept
+        /// </summary>
+        private IGoogleSettings settings;
+
+        /// <summary>
+        /// Creates the utils on Google's contacts feed and token endpoint
+        /// </summary>
+        public GoogleUtils(IGoogleSettings settings) : this(settings, DefaultContactsFeedAddress, DefaultTokenAddress)
         {
         }
 
         /// <summary>
-        /// Creates the utils on the given contacts feed address
+        /// Creates the utils on the given contacts feed and token endpoint addresses
         /// </summary>
-        /// <param name="contactsFeedAddress"></param>
-        public GoogleUtils(string contactsFeedAddress)
+        public GoogleUtils(IGoogleSettings settings, string contactsFeedAddress, string tokenAddress)
         {
+            this.settings = settings;
             this.contactsFeedAddress = contactsFeedAddress;
+            this.tokenAddress = tokenAddress;
         }
 
         #region IGoogle Members
 
         /// <summary>
         /// Never returns null: any failure is logged and whatever contacts were read before it are
-        /// returned.
+        /// returned. The feed is read with an access token got for the code GoogleLogin gave.
         /// </summary>
-        public List<IContact> GetContactsFromGoogle(string accessToken)
+        public List<IContact> GetContactsFromGoogle(string code)
         {
             List<IContact> returnContacts = new List<IContact>();
 
             try
             {
+                string accessToken = GetAccessToken(code);
                 foreach (JObject entry in DownloadFeed(accessToken)["entry"] ?? new JArray())
                 {
                     GoogleContact tempContact = new GoogleContact();
@@ -132,6 +160,35 @@ namespace Lanteno.Utils.Google
         }
 
         #endregion
+
+        /// <summary>
+        /// An access token from the token endpoint: for the stored refresh token when there is one,
+        /// else for the sign-in code, whose refresh token is then stored for the later loads
+        /// </summary>
+        private string GetAccessToken(string code)
+        {
+            NameValueCollection form = new NameValueCollection { { "client_id", Id }, { "client_secret", Secret } };
+            if (settings.GoogleRefreshToken != null)
+            {
+                form.Add("grant_type", "refresh_token");
+                form.Add("refresh_token", settings.GoogleRefreshToken);
+            }
+            else
+            {
+                form.Add("grant_type", "authorization_code");
+                form.Add("code", code);
+                form.Add("redirect_uri", RedirectUrl);
+            }
+            using (WebClient webClient = new WebClient())
+            {
+                JObject answer = JObject.Parse(Encoding.UTF8.GetString(webClient.UploadValues(tokenAddress, form)));
+                if (answer["refresh_token"] != null)
+                {
+                    settings.GoogleRefreshToken = (string)answer["refresh_token"];
+                }
+                return (string)answer["access_token"];
+            }
+        }
 
         /// <summary>
         /// Reads the contacts feed and returns its "feed" object

@@ -1,17 +1,27 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Lanteno.Rummage.Interfaces.Repository;
 using Lanteno.Utils.Google;
+using Lanteno.Utils.Interfaces.Settings;
+using Rummage.Tests.Start;
+using Unity;
 using Xunit;
 
 namespace Rummage.Tests.Utils
 {
     /// <summary>
     /// Serves a two-entry contacts feed (and one photo) on 127.0.0.1 to requests carrying the
-    /// bearer token "good-token"; anything else is answered 401.
+    /// bearer token "good-token", and a token endpoint giving that token for the code "good-code"
+    /// (with the refresh token "refresh-1") and for "refresh-1"; anything else is answered 401. The
+    /// settings are the start's, on a database in a temp folder.
     /// </summary>
+    [Collection("Database")]
     public class GoogleContactsTests : IDisposable
     {
         private const string Feed = @"{""feed"":{""author"":[{""email"":{""$t"":""me@example.com""}}],""entry"":[
@@ -23,9 +33,15 @@ namespace Rummage.Tests.Utils
 
         private readonly HttpListener listener = new HttpListener();
         private readonly string address;
+        private readonly string dataFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly IUnityContainer container;
+        private readonly IGoogleSettings settings;
+        private readonly List<string> grantsServed = new List<string>();
 
         public GoogleContactsTests()
         {
+            container = new RummageHeadlessBootstrapper(dataFolder).RunAndGetContainer();
+            settings = container.Resolve<IGoogleSettings>();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
@@ -42,8 +58,15 @@ namespace Rummage.Tests.Utils
                 while (true)
                 {
                     HttpListenerContext context = listener.GetContext();
+                    string form = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    string grant = form.Contains("code=good-code") ? "authorization_code" : form.Contains("refresh_token=refresh-1") ? "refresh_token" : null;
                     byte[] body = new byte[0];
-                    if (context.Request.Headers["Authorization"] != "Bearer good-token")
+                    if (context.Request.Url.AbsolutePath == "/token" && grant != null && form.Contains("grant_type=" + grant))
+                    {
+                        grantsServed.Add(grant);
+                        body = Encoding.UTF8.GetBytes(@"{""access_token"":""good-token"",""refresh_token"":""refresh-1""}");
+                    }
+                    else if (context.Request.Headers["Authorization"] != "Bearer good-token")
                         context.Response.StatusCode = 401;
                     else if (context.Request.Url.AbsolutePath == "/photo")
                         body = new byte[] { 1, 2, 3 };
@@ -59,12 +82,19 @@ namespace Rummage.Tests.Utils
         public void Dispose()
         {
             listener.Close();
+            ((IDisposable)container.Resolve<IRummageRepository>()).Dispose();
+            Directory.Delete(dataFolder, true);
+        }
+
+        private GoogleUtils Google()
+        {
+            return new GoogleUtils(settings, address + "feed?alt=json", address + "token");
         }
 
         [Fact]
-        public void ContactsAreReadFromTheFeedWithNamesEmailPhonesKeyAndPicture()
+        public void SignInCodeIsExchangedAndContactsAreReadWithTheAccessToken()
         {
-            var contacts = new GoogleUtils(address + "feed?alt=json").GetContactsFromGoogle("good-token");
+            var contacts = Google().GetContactsFromGoogle("good-code");
 
             Assert.Equal(2, contacts.Count);
             var ann = contacts[0];
@@ -78,9 +108,31 @@ namespace Rummage.Tests.Utils
         }
 
         [Fact]
-        public void RefusedTokenGivesAnEmptyContactList()
+        public void RefreshTokenIsStoredAndGivesTheAccessTokenOfTheNextLoad()
         {
-            Assert.Empty(new GoogleUtils(address + "feed?alt=json").GetContactsFromGoogle("stale-token"));
+            Google().GetContactsFromGoogle("good-code");
+            Assert.Equal("refresh-1", settings.GoogleRefreshToken);
+
+            Assert.Equal(2, Google().GetContactsFromGoogle("good-code").Count);
+            Assert.Equal(new[] { "authorization_code", "refresh_token" }, grantsServed);
+        }
+
+        [Fact]
+        public void RefusedExchangeIsLoggedAndLoadsNothing()
+        {
+            var log = new StringWriter();
+            var logListener = new TextWriterTraceListener(log);
+            Trace.Listeners.Add(logListener);
+            try
+            {
+                Assert.Empty(Google().GetContactsFromGoogle("stale-code"));
+                Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("GoogleUtils:GetContactsFromGoogle"), 5000));
+                Assert.Null(settings.GoogleRefreshToken);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(logListener);
+            }
         }
     }
 }
