@@ -207,11 +207,11 @@ namespace Lanteno.Rummage.Settings
         }
 
         /// <summary>
-        /// AppId for the app key the user is currently using
+        /// AppId for the app key the user is currently using; a placeholder app id until one is stored
         /// </summary>
         public string AppId
         {
-            get { return GetSettingValue<string>(RummageSettingEnum.AppId, null); }
+            get { return GetSettingValue<string>(RummageSettingEnum.AppId, "YOUR_APP_ID"); }
         }
 
         #endregion
