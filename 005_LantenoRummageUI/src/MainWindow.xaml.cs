@@ -46,7 +46,7 @@ namespace Lanteno.Rummage.UI
             SelectedNavigationBarItem = new NavigationBarItem("ALL TAGS", "suggestedtags", null, null);
             this.NavigationBarItems.Add(SelectedNavigationBarItem);
 
-            this.NavigationBarItems.Add(new NavigationBarItem("FILE TYPES", "filetypes", "FileType", RummageHardCodedMasterTags.FileType));
+            this.NavigationBarItems.Add(new NavigationBarItem("FILE TYPES", "filetypes", "FileExtensionType", RummageHardCodedMasterTags.FileExtensionType));
             this.NavigationBarItems.Add(new NavigationBarItem("FOLDERS", "folders", "MasterFolders", RummageHardCodedMasterTags.MasterFolders));
             this.NavigationBarItems.Add(new NavigationBarItem("PEOPLE", "people", "PEOPLE", RummageHardCodedMasterTags.People));
             this.NavigationBarItems.Add(new NavigationBarItem("DATES", "calendar", "DATE", RummageHardCodedMasterTags.Date));
