@@ -324,9 +324,10 @@ namespace Lanteno.Rummage.UI
 		}
 
 		/// <summary>
-		/// Ensures the master tag type exists before loading dynamic data. The suggested-tag list
-		/// is built only once, while MasterTags is null. Building stops early if another assistant
-		/// update is waiting.
+		/// Ensures the master tag type exists before loading dynamic data. The master list is built
+		/// again on each call (at start, when indexing completes and after a custom tag is made),
+		/// so masters made since are listed. Building stops early if another assistant update is
+		/// waiting.
 		/// </summary>
 		void InitSearchAssitant()
 		{
@@ -337,8 +338,10 @@ namespace Lanteno.Rummage.UI
 			{
 				return;
 			}
-			if (MasterTags == null && masterTagType != null)
+			if (masterTagType != null)
 			{
+				// A master the user has opened stays shown; only the list of all masters is replaced.
+				bool showingAllMasters = selectedTopLevelTags == MasterTags;
 				MasterTags = new List<FilterableMasterTag>();
 				foreach (var bt in masterTagType.GetTagsMatchingType(-1, -1))
 				{
@@ -350,6 +353,10 @@ namespace Lanteno.Rummage.UI
 					t.BaseTag = bt;
 
 					MasterTags.Add(t);
+				}
+				if (!showingAllMasters)
+				{
+					return;
 				}
 				// Assigns the field directly, so the setter's background assistant refresh is not
 				// started here; only the change notification is raised.
@@ -1939,6 +1946,7 @@ namespace Lanteno.Rummage.UI
 					});
 
 					tmpTag.RetrospectiveTag(freeTxtIndexer, null);
+					InitSearchAssitant();
 				}
 			}
 			SelectedTagToAdd = null;
@@ -2158,6 +2166,7 @@ namespace Lanteno.Rummage.UI
 			{
 				fUow = repository.GetNewUnitOfWork();
 				RaisePropertyChanged(() => TagsForManualTagging);
+				InitSearchAssitant();
 				UpdateSearchAssistant();
 				CallUpdateSearchResults(true);
 			}));

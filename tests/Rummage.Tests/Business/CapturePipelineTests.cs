@@ -153,6 +153,27 @@ namespace Rummage.Tests.Business
         }
 
         /// <summary>
+        /// The main window's assistant builds its master list with these calls again when indexing
+        /// completes; FILE TYPES and FOLDERS open the masters by these texts.
+        /// </summary>
+        [Fact]
+        public void AfterAFirstIndexTheAssistantListsTheFileTypeAndFolderMasters()
+        {
+            WriteFile("alpha.txt", "alpha");
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+
+            IBusinessUnitFactory bus = container.Resolve<IBusinessUnitFactory>();
+            IUnitOfWork uow = repo.GetNewUnitOfWork();
+            ITypeTag masterType = bus.GetMasterTagTypeAddIfMissing(ref uow);
+            bus.SetupDynamicData(ref uow);
+            List<string> masters = masterType.GetTagsMatchingType(-1, -1).Select(t => t.HashOfTagData.ToLower()).ToList();
+            uow.Dispose();
+            Assert.Contains("fileextensiontype", masters);
+            Assert.Contains("masterfolders", masters);
+        }
+
+        /// <summary>
         /// A tag as the main window makes it, looked for in the text of files.
         /// </summary>
         private void AddCustomTag(string text)
