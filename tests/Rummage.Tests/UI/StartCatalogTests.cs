@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using Lanteno.Rummage;
 using Microsoft.Practices.Prism.Modularity;
@@ -27,6 +29,18 @@ namespace Rummage.Tests.UI
             Assert.True(order.IndexOf("RummageUIModule") > order.IndexOf("ModelModule"));
             Assert.True(order.IndexOf("RummageUIModule") > order.IndexOf("RummageBusinessModule"));
             Assert.True(order.IndexOf("RummageTrayService") > order.IndexOf("RummageUIModule"));
+        }
+
+        /// <summary>
+        /// The update check and the statistics post read Rummage.exe's product version as a
+        /// Version.
+        /// </summary>
+        [Fact]
+        public void RummageExeProductVersionIsAVersion()
+        {
+            string productVersion = FileVersionInfo.GetVersionInfo(typeof(RummageBootstrapper).Assembly.Location).ProductVersion;
+
+            Assert.True(Version.TryParse(productVersion, out Version version), productVersion);
         }
     }
 }
