@@ -412,7 +412,8 @@ namespace Lanteno.Rummage.Settings
         }
 
         /// <summary>
-        /// Stores every setting got from GetAllSettings, with the values they now hold
+        /// Stores every setting got from GetAllSettings, with the values they now hold; a value is
+        /// put into its XML when it is set, so a setting never read keeps its stored value
         /// </summary>
         public void SaveAllSettings()
         {
@@ -422,7 +423,6 @@ namespace Lanteno.Rummage.Settings
             }
             foreach (ISettingBaseItem setting in allSettings)
             {
-                setting.SerializeSetting();
                 setting.Save();
             }
             settingsUnitOfWork.CommitChanges();

@@ -103,10 +103,11 @@ namespace Rummage.Tests.Settings
         }
 
         [Fact]
-        public void ValuesEditedOnTheSettingsScreenAreStoredBySave()
+        public void SaveStoresTheValuesEditedOnTheSettingsScreenAndKeepsTheOthers()
         {
             var captureSettings = container.Resolve<IFileIndexAndCaptureSettings>();
             captureSettings.UserDefinedFoldersToScan = @"C:\Docs";
+            container.Resolve<IRummageSettings>().NumberOfTimesSoftwareLoaded = 3;
             container.Resolve<SettingAppModule>();
             var screen = new SettingViewModel();
 
@@ -114,6 +115,7 @@ namespace Rummage.Tests.Settings
             screen.SaveSetting.Execute(null);
 
             Assert.Equal(@"E:\Photos", captureSettings.UserDefinedFoldersToScan);
+            Assert.Equal(3, container.Resolve<IRummageSettings>().NumberOfTimesSoftwareLoaded);
         }
     }
 }
