@@ -10,7 +10,6 @@ namespace Lanteno.Utils.Google
     /// Prism's module catalog finds this module by this name.
     /// </summary>
     [Module(ModuleName = "GoogleModule")]
-    [ModuleDependency("SettingsModule")]
     public class GoogleModule : IModule
     {
         private IUnityContainer Container;
