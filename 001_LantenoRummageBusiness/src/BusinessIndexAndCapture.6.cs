@@ -387,6 +387,9 @@ namespace Lanteno.Rummage.Business
                                             }
 
                                             ewhDelete.Set();
+                                            // A file of the same path waits in the file-link
+                                            // stage for this delete.
+                                            createFileLink_ForFiles = true;
                                         }
 
 
@@ -748,9 +751,14 @@ namespace Lanteno.Rummage.Business
         /// <summary>Resume background processing </summary>
         public void StartAllProcesses()
         {
-            // The first call starts the threads; every call releases the pause.
+            // The first call starts the threads and, once a first scan has been done, watches its
+            // folders (the start's call); every call releases the pause.
             if (!indexAndCaptureStarted)
+            {
                 this.StartIndexAndCaptureThreads();
+                if (settingsForCapture.LastUTCDateTimeDrivesFullyScanned.HasValue)
+                    InitWatcher();
+            }
             this.pauseThread = false;
             ewh.Set();
         }

@@ -58,11 +58,19 @@ namespace Lanteno.Rummage.Business
         }
 
         /// <summary>
-        /// On a pool thread: loads the files of the folders to scan and starts the capture.
+        /// On a pool thread: loads the files of the folders to scan and starts the capture. A
+        /// running watcher is first pointed at the folders to scan as they are now.
         /// </summary>
         public void CallInitialDataLoad(bool refresh)
         {
-            CallDataLoad(LoadDataAndStartCapture);
+            CallDataLoad(() =>
+            {
+                if (watcherQuietTimer != null)
+                {
+                    InitWatcher();
+                }
+                LoadDataAndStartCapture();
+            });
         }
 
         private void CallDataLoad(Action load)

@@ -24,10 +24,14 @@ namespace Lanteno.Rummage.Business
         {
             // A hashed record missing its NTFS link or its file link is returned only while it is
             // not completed, not deleted and not in change state 3; a changed file (state 2) has
-            // its existing link brought up to date.
+            // its existing link brought up to date. A file whose path still waits for its deleted
+            // file's record (state 3) to be dealt with is left for after it, so the delete stage
+            // never removes the link this stage has just taken over.
+            List<string> pathsBeingDeleted = repository.GetIQuerableListOfRecords<IFileImport>(uow)
+                .Where(d => (int)d.FileChangeState == 3 && d.IsCompleted == false && d.IsDeletedLANTENO == false).Select(d => d.FullFileNameForImport).ToList();
             return
                  repository.GetIQuerableListOfRecords<IFileImport>(uow).
-                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=3))
+                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=3) && !pathsBeingDeleted.Contains(t.FullFileNameForImport))
                         .OrderByDescending(x => x.LastModifiedDateOfFile)
                         .Take<IFileImport>(500);
         }
@@ -247,8 +251,9 @@ namespace Lanteno.Rummage.Business
         }
 
         /// <summary>
-        /// Builds a one-line status text with one count per processing step. Deleted records and
-        /// records with any failures are left out.
+        /// Builds a one-line status text with one count per step a running stage still has to do
+        /// on a queued record. Finished and deleted records and records with any failures are left
+        /// out.
         /// </summary>
         public string DetailOfFileImportRecordsStillNeedingSomeProcessing(ref IUnitOfWork uow)
         {
@@ -262,35 +267,30 @@ namespace Lanteno.Rummage.Business
                 int break_point_ct = -1;
                 // TryParse sets the out value to 0 when parsing fails, so the -1 preset never
                 // reaches the text.
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
                 res = "Left to Hash:" + break_point_ct;
 
                 break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where BackedUpFile is null  AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Backup: " + break_point_ct;
-
-                break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
                 res += "  Left to Create NTFS Links:" + break_point_ct;
 
                 break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null  AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
                 res += "  Left to Store Contents in Index:" + break_point_ct;
 
                 break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
                 res += "  Left to do basic tagging: " + break_point_ct;
 
                 break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
                 res += "  Left to Create FileLink Record:" + break_point_ct;
 
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
                 res += "  Left to Create Supporting Data:" + break_point_ct;
 
-
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedAndConnectedThumbnail is null  AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Create Thumbnails:" + break_point_ct;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileChangeState=3 AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
+                res += "  Left to Delete:" + break_point_ct;
 
 
                 // This total comes from FileImportRecordsNeedingSomeProcessing, which is a
@@ -306,9 +306,8 @@ namespace Lanteno.Rummage.Business
         }
 
         /// <summary>
-        /// Sums the per-step counts, so a record missing several steps is counted once per step.
-        /// For example, one record lacking both hash and backup adds 2. Unlike the detail text,
-        /// this total does not leave out deleted records.
+        /// Sums the per-step counts of the detail text, so a record missing several steps is
+        /// counted once per step. For example, one record lacking both hash and file link adds 2.
         /// </summary>
         public int FileImportRecordsStillNeedingSomeProcessing(ref IUnitOfWork uow)
         {
@@ -319,25 +318,25 @@ namespace Lanteno.Rummage.Business
 
             // Each count adds only records with no recorded failure. A record with FailureCount of
             // 1 or more never adds to the total.
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where BackedUpFile is null  AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null   AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null   AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null  AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null  AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null  AND FailureCount<1").ToString(), out hold);
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileChangeState=3 AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out hold);
             break_point_ct += hold;
 
 

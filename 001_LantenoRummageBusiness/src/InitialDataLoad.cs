@@ -146,8 +146,9 @@ namespace Lanteno.Rummage.Business
 
         /// <summary>
         /// Every file in the folders to scan and their subfolders, leaving out the folders not to
-        /// scan and, with the default excludes, hidden, system and temporary folders. A folder met
-        /// twice (one folder to scan inside another) is taken once.
+        /// scan, files of the extensions the capture ignores and, with the default excludes,
+        /// hidden, system and temporary folders. A folder met twice (one folder to scan inside
+        /// another) is taken once.
         /// </summary>
         /// <returns>Per file: full path and name, name without extension, extension with its dot,
         /// last modified (UTC), created (UTC), size in bytes, folder</returns>
@@ -158,6 +159,7 @@ namespace Lanteno.Rummage.Business
             List<string> userFolders = UserDefinedFoldersToScan();
             bool useDefaultExcludes = settingsForCapture.UseDefaultRummageFolderExcludes;
             HashSet<string> foldersDone = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            string[] extensionsIgnored = (settingsForCapture.FileExtensionsIgnoredByCapture ?? "").ToUpper().Replace(".", string.Empty).Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string root in FoldersToScan())
             {
@@ -179,6 +181,10 @@ namespace Lanteno.Rummage.Business
                         {
                             foreach (FileInfo fi in folder.Folder.EnumerateFiles("*", SearchOption.TopDirectoryOnly))
                             {
+                                if (extensionsIgnored.Contains(fi.Extension.TrimStart('.').ToUpper()))
+                                {
+                                    continue;
+                                }
                                 filesFound.Add(new Tuple<string, string, string, DateTime, DateTime, long, string>(
                                     fi.FullName, Path.GetFileNameWithoutExtension(fi.Name), fi.Extension,
                                     fi.LastWriteTimeUtc, fi.CreationTimeUtc, fi.Length, fi.DirectoryName));

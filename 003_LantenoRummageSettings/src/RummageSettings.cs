@@ -335,7 +335,7 @@ namespace Lanteno.Rummage.Settings
         }
 
         /// <summary>
-        /// File extensions the capture skips
+        /// File extensions the capture skips, separated by ',', ';' or ' '
         /// </summary>
         public string FileExtensionsIgnoredByCapture
         {

@@ -11,6 +11,9 @@ namespace Lanteno.Rummage
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             new RummageBootstrapper().Run();
+            // Shown once the modules are initialised: the tray module, finding it hidden, has
+            // started the capture.
+            MainWindow.Show();
         }
     }
 }

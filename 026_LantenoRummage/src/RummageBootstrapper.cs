@@ -113,10 +113,12 @@ namespace Lanteno.Rummage
             return shell;
         }
 
+        /// <summary>
+        /// The shell becomes the main window; App shows it after the modules are initialised.
+        /// </summary>
         protected override void InitializeShell()
         {
             Application.Current.MainWindow = (Window)Shell;
-            ((Window)Shell).Show();
         }
     }
 }

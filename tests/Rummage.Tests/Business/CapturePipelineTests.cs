@@ -9,6 +9,7 @@ using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
+using Lanteno.Utils.Data;
 using Lanteno.Utils.Interfaces.Other;
 using Lanteno.Utils.Interfaces.Repository;
 using Rummage.Tests.Start;
@@ -29,22 +30,27 @@ namespace Rummage.Tests.Business
 
         private readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly string files;
-        private readonly IUnityContainer container;
-        private readonly IRummageRepository repo;
-        private readonly BusinessIndexAndCapture capture;
-        private readonly IRummageProgress progress;
+        private IUnityContainer container;
+        private IRummageRepository repo;
+        private BusinessIndexAndCapture capture;
+        private IRummageProgress progress;
         private readonly AutoResetEvent complete = new AutoResetEvent(false);
 
         public CapturePipelineTests()
         {
             files = Path.Combine(root, "Files");
             Directory.CreateDirectory(Path.Combine(files, "Sub"));
-            container = new RummageHeadlessBootstrapper(Path.Combine(root, "Data")).RunAndGetContainer();
-            repo = container.Resolve<IRummageRepository>();
+            Start();
             IFileIndexAndCaptureSettings settings = container.Resolve<IFileIndexAndCaptureSettings>();
             settings.UserDefinedFoldersToScan = files;
             settings.UseDefaultRummageFolderScan = false;
             settings.UseDefaultRummageFolderExcludes = true;
+        }
+
+        private void Start()
+        {
+            container = new RummageHeadlessBootstrapper(Path.Combine(root, "Data")).RunAndGetContainer();
+            repo = container.Resolve<IRummageRepository>();
             // Asked for its progress, the capture subscribes to IndexingComplete before the test
             // does, so its own handler has run when the test's runs.
             capture = (BusinessIndexAndCapture)container.Resolve<IIndexAndCapture>();
@@ -52,13 +58,18 @@ namespace Rummage.Tests.Business
             progress.IndexingComplete += (sender, e) => complete.Set();
         }
 
-        public void Dispose()
+        private void Close()
         {
-            // The stage threads end before the next test opens its database on the static connection.
+            // The stage threads end before the next start opens its database on the static connection.
             capture.AbortProcessing();
             WaitUntil(() => !capture.AreProcessingThreadsActive());
             container.Resolve<IIndexer>().CloseDownIndexer();
             ((IDisposable)repo).Dispose();
+        }
+
+        public void Dispose()
+        {
+            Close();
             Directory.Delete(root, true);
         }
 
@@ -273,8 +284,10 @@ namespace Rummage.Tests.Business
 
             capture.StartAllProcesses();
             WaitForIndexingComplete();
-            Assert.StartsWith("Left to Hash:0 ", capture.DetailOfOutStandingTasks);
             Assert.True(AllImportsCompleted());
+            Assert.Equal(0, capture.NumberOfOutStandingTasks);
+            Assert.Equal("Left to Hash:0  Left to Create NTFS Links:0  Left to Store Contents in Index:0  Left to do basic tagging: 0  Left to Create FileLink Record:0"
+                + "  Left to Create Supporting Data:0  Left to Delete:0  Remaining Files to process:0", capture.DetailOfOutStandingTasks);
         }
 
         [Fact]
@@ -286,6 +299,113 @@ namespace Rummage.Tests.Business
 
             capture.CallInitialDataLoad(false);
             WaitForIndexingComplete();
+            Assert.True(AllImportsCompleted());
+        }
+
+        [Fact]
+        public void ALaterStartWatchesTheFoldersOfTheFirstScan()
+        {
+            WriteFile("first.txt", "first words");
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+            Close();
+
+            Start();
+            // What the tray module does when the start finds the window not shown yet.
+            capture.SetToTrayModeCapture();
+            capture.StartAllProcesses();
+            string later = WriteFile("later.txt", "written after the start");
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.Equal(new[] { Link(uow, later).FileHash }, Search("after"));
+            }
+        }
+
+        [Fact]
+        public void AFolderAddedBySaveIsWatched()
+        {
+            WriteFile("first.txt", "first words");
+            capture.CallContactsLoadFollowedByDataLoadAndInitWatcher(false, false, false, false, false, true, true);
+            WaitForIndexingComplete();
+            string added = Path.Combine(root, "Added");
+            Directory.CreateDirectory(added);
+            File.WriteAllText(Path.Combine(added, "there.txt"), "there before");
+            container.Resolve<IFileIndexAndCaptureSettings>().UserDefinedFoldersToScan = files + ";" + added;
+            // The configuration screen's Save.
+            capture.UpdateContacts(false, false, false, false, false);
+            capture.CallInitialDataLoad(true);
+            WaitForIndexingComplete();
+
+            string created = Path.Combine(added, "created.txt");
+            File.WriteAllText(created, "created later");
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.Equal(new[] { Link(uow, created).FileHash }, Search("later"));
+            }
+        }
+
+        [Fact]
+        public void FilesOfAnIgnoredExtensionAreNotCaptured()
+        {
+            container.Resolve<IFileIndexAndCaptureSettings>().FileExtensionsIgnoredByCapture = "tmp, .LOG";
+            string kept = WriteFile("kept.txt", "kept words");
+            string ignored = WriteFile("ignored.log", "ignored words");
+
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.NotNull(Link(uow, kept));
+                Assert.Null(Link(uow, ignored));
+                Assert.Equal(1, repo.GetIQuerableListOfRecords<IFileImport>(uow).Count());
+            }
+        }
+
+        [Fact]
+        public void AFileReplacedUnderTheSameNameKeepsAFileLinkAndTheRunCompletes()
+        {
+            string same = WriteFile("same.txt", "old words");
+            for (int i = 0; i < 30; i++)
+            {
+                WriteFile(Path.Combine("Sub", "gone" + i + ".txt"), "gone " + i);
+            }
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+            Close();
+
+            // While Rummage is closed the file is replaced and thirty others are deleted, so the
+            // delete stage's batch is still open when the file-link stage could take the new file.
+            Directory.Delete(Path.Combine(files, "Sub"), true);
+            File.Delete(same);
+            WriteFile("same.txt", "new words");
+            File.SetCreationTimeUtc(same, DateTime.UtcNow.AddDays(-1));
+            File.SetLastWriteTimeUtc(same, DateTime.UtcNow.AddDays(-1));
+            Start();
+            container.Resolve<IInitialDataLoad>().LoadData();
+            // The new file's record hashed as the hashing stage does, so both stages start on the
+            // one path together.
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                IFileImport added = repo.GetIQuerableListOfRecords<IFileImport>(uow).Single(t => t.IsCompleted == false && t.FileChangeState == EnumFileChangeState.NEW_TMP_FILE);
+                added.HashOfFile = Hashing.Hash(same);
+                added.FullFileNameToUseDuringProcessing = same;
+                added.Save();
+                uow.CommitChanges();
+            }
+            // Only the run that starts here counts.
+            complete.Reset();
+            capture.StartAllProcesses();
+            WaitForIndexingComplete();
+
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                Assert.Equal(new[] { Link(uow, same).FileHash }, Search("new"));
+            }
             Assert.True(AllImportsCompleted());
         }
     }
