@@ -177,9 +177,8 @@ namespace Lanteno.Rummage.UI
         #region Included Folders
 
         /// <summary>
-        /// Index into UserDefinedFoldersToScan used by removal. It must be a valid index when
-        /// remove runs, because the guard below covers only an empty list. Setting it raises
-        /// nothing.
+        /// Index into UserDefinedFoldersToScan used by removal; removal does nothing while it is
+        /// not a valid index (-1 when nothing is selected). Setting it raises nothing.
         /// </summary>
         public int SelectedInclusion { get; set; }
 
@@ -205,10 +204,10 @@ namespace Lanteno.Rummage.UI
 
         private void RemoveIncludedFolderExecute()
         {
-            // Does nothing unless the DataContext is a MainWindowViewModel with at least one
-            // folder listed.
+            // Does nothing unless the DataContext is a MainWindowViewModel and a listed folder is
+            // selected.
             var viewModel = DataContext as MainWindowViewModel;
-            if (viewModel != null && viewModel.UserDefinedFoldersToScan.Any())
+            if (viewModel != null && SelectedInclusion >= 0 && SelectedInclusion < viewModel.UserDefinedFoldersToScan.Count)
             {
                 viewModel.UserDefinedFoldersToScan.RemoveAt(SelectedInclusion);
                 // Reset to the first entry and announced by hand, since the auto-property raises
@@ -248,7 +247,7 @@ namespace Lanteno.Rummage.UI
         private void RemoveExcludedFolderExecute()
         {
             var viewModel = DataContext as MainWindowViewModel;
-            if (viewModel != null && viewModel.UserDefinedFoldersNotToScan.Any())
+            if (viewModel != null && SelectedExclusion >= 0 && SelectedExclusion < viewModel.UserDefinedFoldersNotToScan.Count)
             {
                 viewModel.UserDefinedFoldersNotToScan.RemoveAt(SelectedExclusion);
                 // Reset and announced as in the inclusion case.

@@ -60,12 +60,16 @@ namespace Lanteno.Rummage.UI
         }
         /// <summary>
         /// Appends the name and writes the list back joined with semicolons, e.g. "a;b" plus "c"
-        /// gives "a;b;c".
+        /// gives "a;b;c". A name already in the list is not added again.
         /// </summary>
         private static void MarkGuidanceRead(string name)
         {
             IRummageSettings settings = Container.Resolve<IRummageSettings>();
             var listOfRead = settings.GuidanceRead.Replace(".", "").Split(',', ';', ' ').ToList();
+            if (listOfRead.Contains(name))
+            {
+                return;
+            }
 
             listOfRead.Add(name);
             if (listOfRead.Count == 1)
@@ -207,7 +211,7 @@ namespace Lanteno.Rummage.UI
             var gtext = Guidance.Where(g => g.Value.Trigger == trigger && g.Value.Control == sender && !g.Value.HasBeenClosed).FirstOrDefault().Value;
             if(gtext != null)
             {
-                if (Displaying == null || Guidance.Where(g=> g.Value != Displaying.Value.Key).Any())
+                if (Displaying == null || gtext != Displaying.Value.Key)
                 {
                     if (trigger == GuidanceTriggersEnum.Load || trigger == GuidanceTriggersEnum.Visible)
                     {

@@ -275,12 +275,13 @@ namespace Lanteno.Rummage.UI
         }
 
         /// <summary>
-        /// Items that do not implement IDefaultAction are ignored. A Win32Exception from the action
-        /// is reported as a missing file association; any other exception goes to the caller.
+        /// A null item (no row selected) and items that do not implement IDefaultAction are
+        /// ignored. A Win32Exception from the action is reported as a missing file association; any
+        /// other exception goes to the caller.
         /// </summary>
         private static void ExecuteDefaultAction(Object item)
         {
-            if (typeof(IDefaultAction).IsAssignableFrom(item.GetType()))
+            if (item != null && typeof(IDefaultAction).IsAssignableFrom(item.GetType()))
             {
                 try
                 {
@@ -537,7 +538,7 @@ namespace Lanteno.Rummage.UI
             finally
             {
                 button.IsEnabled = true;
-                System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                System.Windows.Input.Mouse.OverrideCursor = null;
             }
         }
 
@@ -744,13 +745,13 @@ namespace Lanteno.Rummage.UI
             finally
             {
                 ((Button)sender).IsEnabled = true;
-                System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                System.Windows.Input.Mouse.OverrideCursor = null;
             }
         }
 
         /// <summary>
-        /// The send button is collapsed rather than disabled while the message is sent. The finally
-        /// block restores only the cursor.
+        /// The send button is collapsed rather than disabled while the message is sent, and shown
+        /// again when it fails so the user can retry. The finally block restores only the cursor.
         /// </summary>
         private void contactUs_Click(object sender, RoutedEventArgs e)
         {
@@ -779,10 +780,11 @@ namespace Lanteno.Rummage.UI
             catch (Exception)
             {
                 contactSubmissionErrorTextBox.Visibility = System.Windows.Visibility.Visible;
+                ((Button)sender).Visibility = Visibility.Visible;
             }
             finally
             {
-                System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                System.Windows.Input.Mouse.OverrideCursor = null;
             }
         }
         private void shareFacebook_Click(object sender, RoutedEventArgs e)
@@ -850,7 +852,7 @@ namespace Lanteno.Rummage.UI
                 donateButton.Visibility = System.Windows.Visibility.Visible;
             }
 
-            if (this.ActualWidth < finalProgressBarGateSmall || !((MainWindowViewModel)this.DataContext).ShowSocialBar)
+            if (this.ActualWidth < finalProgressBarGateSmall || !(this.DataContext is MainWindowViewModel) || !((MainWindowViewModel)this.DataContext).ShowSocialBar)
             {
                 socialBar.Visibility = System.Windows.Visibility.Collapsed;
             }

@@ -97,7 +97,7 @@ namespace Lanteno.Rummage.UI
 			}
 
 			var mj = this.settingsForCapture.CurrentMajorOperation;
-			if (mj == MajorOperation.FullRescan && this.StatusManager.IsIndexing)
+			if (mj == MajorOperation.FullRescan && this.StatusManager != null && this.StatusManager.IsIndexing)
 			{
 				ShowWelcomeIndexing = true;
 				SetProgress();
@@ -1656,7 +1656,7 @@ namespace Lanteno.Rummage.UI
 		/// <summary>
 		/// In this fixed-width form, text comparison matches time order, which the BETWEEN filters
 		/// rely on. Milliseconds are dropped, so a range ending at 23:59:59.999 is compared as
-		/// 23:59:59.
+		/// 23:59:59. It is applied with the invariant culture, as the stored dates are written.
 		/// </summary>
 		string sqlLiteDateFormat = "yyyy-MM-dd HH:mm:ss";
 
@@ -1776,8 +1776,8 @@ namespace Lanteno.Rummage.UI
 						fUow.ExecuteNonQuery("insert into " + resultsTableName + "(OID, FileHash) Select Distinct FileLink.OID, FileLink.FileHash" +
 											" from FileLink" +
 											" inner join FileTagAssociation on FileLink.OID = FileTagAssociation.FileToBeAssociatedWith" +
-											" where ((FileLink.FileLastModifiedDate Between '" + t.Start.ToString(sqlLiteDateFormat) + "' AND '" + t.End.ToString(sqlLiteDateFormat) + "')" +
-											" OR (FileLink.FileCreatedDate Between '" + t.Start.ToString(sqlLiteDateFormat) + "' AND '" + t.End.ToString(sqlLiteDateFormat) + "'))" +
+											" where ((FileLink.FileLastModifiedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "')" +
+											" OR (FileLink.FileCreatedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "'))" +
 											" and FileLink.GCRecord is null");
 					}
 					else
@@ -1785,8 +1785,8 @@ namespace Lanteno.Rummage.UI
 						fUow.ExecuteNonQuery("DELETE FROM " + resultsTableName + " WHERE Oid not in (Select Distinct FileLink.Oid" +
 											" from FileLink" +
 											" inner join FileTagAssociation on FileLink.OID = FileTagAssociation.FileToBeAssociatedWith" +
-											" where ((FileLink.FileLastModifiedDate Between '" + t.Start.ToString(sqlLiteDateFormat) + "' AND '" + t.End.ToString(sqlLiteDateFormat) + "')" +
-											" OR (FileLink.FileCreatedDate Between '" + t.Start.ToString(sqlLiteDateFormat) + "' AND '" + t.End.ToString(sqlLiteDateFormat) + "'))" +
+											" where ((FileLink.FileLastModifiedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "')" +
+											" OR (FileLink.FileCreatedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "'))" +
 											" and FileLink.GCRecord is null)");
 					}
 				}

@@ -45,7 +45,7 @@ namespace Lanteno.Rummage.UI
 
         /// <summary>
         /// The default is null and no collection is created here. One must be assigned before the
-        /// add and remove handlers run, since they call Any, Contains, Add and RemoveAt on it.
+        /// add and remove handlers run, since they call Count, Contains, Add and RemoveAt on it.
         /// Replacing the collection fires the callback; adding or removing items does not.
         /// </summary>
         public static DependencyProperty UserDefinedFoldersToScanProperty =
@@ -155,7 +155,7 @@ namespace Lanteno.Rummage.UI
 
         /// <summary>
         /// Returns true, so the command never disables itself. RemoveIncludedFolderExecute guards
-        /// the empty list on its own.
+        /// a missing selection on its own.
         /// </summary>
         public bool RemoveIncludedFolderCanExecute()
         {
@@ -165,11 +165,10 @@ namespace Lanteno.Rummage.UI
         private void RemoveIncludedFolderExecute()
         {
             // Remove selection from user folders
-            if (UserDefinedFoldersToScan.Any())
+            if (SelectedInclusion >= 0 && SelectedInclusion < UserDefinedFoldersToScan.Count)
             {
-                // SelectedInclusion must be between 0 and Count - 1, or RemoveAt throws
-                // ArgumentOutOfRangeException. For example, with three folders and
-                // SelectedInclusion 1, the second folder is removed.
+                // Only an index between 0 and Count - 1 is removed; -1 (nothing selected) is not.
+                // For example, with three folders and SelectedInclusion 1, the second folder goes.
                 UserDefinedFoldersToScan.RemoveAt(SelectedInclusion);
                 // Reset to the first entry and announced by hand, since the auto-property raises
                 // no notification of its own.
@@ -197,10 +196,10 @@ namespace Lanteno.Rummage.UI
         private void RemoveExcludedFolderExecute()
         {
             // Remove selection from user folders
-            if (UserDefinedFoldersNotToScan.Any())
+            if (SelectedExclusion >= 0 && SelectedExclusion < UserDefinedFoldersNotToScan.Count)
             {
-                // The inclusion-list rule applies here too: SelectedExclusion must be a valid
-                // index into UserDefinedFoldersNotToScan.
+                // The inclusion-list rule applies here too: only a valid index into
+                // UserDefinedFoldersNotToScan is removed.
                 UserDefinedFoldersNotToScan.RemoveAt(SelectedExclusion);
                 SelectedExclusion = 0;
                 OnPropertyChanged("SelectedExclusion");

@@ -58,9 +58,10 @@ namespace Lanteno.Utils.CSVImport
                         {
                             IContact contact = new CSVContact();
 
-                            // GetString throws on an empty cell read as DBNull.
-                            contact.LastName = item.GetString(lastNameOrdinal);
-                            contact.FirstName = item.GetString(firstNameOrdinal);
+                            // An empty cell (DBNull) gives "", and a cell the driver types as a
+                            // number gives its text.
+                            contact.LastName = Convert.ToString(item[lastNameOrdinal]);
+                            contact.FirstName = Convert.ToString(item[firstNameOrdinal]);
 
                             // For example, "Ann" and "Lee" give "Ann Lee".
                             contact.FullName = contact.FirstName + " " + contact.LastName;

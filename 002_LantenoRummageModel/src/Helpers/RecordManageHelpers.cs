@@ -83,12 +83,10 @@ namespace Lanteno.Rummage.Model.Helpers
             // predicate has to identify at most one record.
             T recordToReturn = rumRepo.GetIQuerableListOfRecords<T>(uowToGetRecordOn).Where(predicateToFindExistingRecord).SingleOrDefault();
 
-            // Keeps calling the add function until the predicate finds a record, so an add
-            // function that never produces a matching record keeps this loop running forever.
-            while (recordToReturn == null)
+            // Calls the add function once when the predicate finds nothing; if it fails or adds a
+            // record the predicate does not match, null is returned.
+            if (recordToReturn == null)
             {
-                // Only the last call's result ends up in newRecord, so it reflects the final pass
-                // through the loop and not whether any earlier pass added something.
                 newRecord = addRecordFunction("");
                 recordToReturn = rumRepo.GetIQuerableListOfRecords<T>(uowToGetRecordOn).Where(predicateToFindExistingRecord).SingleOrDefault();
             }
@@ -249,8 +247,10 @@ namespace Lanteno.Rummage.Model.Helpers
             // Every row is loaded into memory before deleting, so large tables cost one object per
             // row.
             unitOfWork.Delete(reportsToDelete.ToList());
-            // This always commits, whatever comitAfterSave is set to.
-            unitOfWork.CommitTransaction();
+            if (comitAfterSave)
+            {
+                unitOfWork.CommitTransaction();
+            }
         }
 
 

@@ -107,13 +107,12 @@ namespace Lanteno.Rummage.Model.RummageDBSRC {
 		}
 		private IBaseTag simpleTagParentTag;
 		/// <summary>
-		/// This explicit implementation keeps its own field, separate from the private IParentTag
-		/// used by UnitOfWork, so setting it through ISimpleTag does not affect the unit-of-work
-		/// fallback.
+		/// This explicit implementation keeps its own field and also sets the private IParentTag
+		/// used by UnitOfWork, so a tag built without a unit of work falls back to its parent's.
 		/// </summary>
 		IBaseTag ISimpleTag.IParentTag {
 			get { return simpleTagParentTag; }
-			set { simpleTagParentTag = value; }
+			set { simpleTagParentTag = value; IParentTag = value; }
 		}
 
 		/// <summary>

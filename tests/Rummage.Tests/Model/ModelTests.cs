@@ -170,6 +170,29 @@ namespace Rummage.Tests.Model
         }
 
         [Fact]
+        public void GetRecordAddIfDoesntExistCallsAnAddFunctionThatAddsNoMatchOnceAndGivesNull()
+        {
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                int calls = 0;
+                Assert.Null(repo.GetRecordAddIfDoesntExist<ITypeTag>(uow, x => x.TypeName == "Folder Type", s => { Assert.Equal(1, ++calls); return false; }));
+            }
+        }
+
+        [Fact]
+        public void DeleteAllRecordsInTableWithoutTheCommitFlagLeavesTheCommitToTheCaller()
+        {
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                repo.GetRecordAddIfDoesntExist<ITypeTag>(uow, x => x.TypeName == "Folder Type", false);
+                repo.DeleteAllRecordsInTable<ITypeTag>(uow, false);
+                Assert.Equal(1L, uow.ExecuteScalar("select count(*) from TypeTag where GCRecord is null"));
+                uow.CommitChanges();
+                Assert.Equal(0L, uow.ExecuteScalar("select count(*) from TypeTag where GCRecord is null"));
+            }
+        }
+
+        [Fact]
         public void ASettingWrittenAtOneLevelIsReadBackFallingBackToLowerLevelsWhenAsked()
         {
             const RummageSettingEnum name = RummageSettingEnum.MaxThreadsProcessingBackupFilesQueue;
