@@ -32,10 +32,9 @@ namespace Lanteno.Rummage.Business {
             List<Pair<string, ITagText>> tags = new List<Pair<string, ITagText>>();
             Pair<string, ITagText> pair = null;
             // Names are keyed upper-cased and trimmed, so "ann lee " and "ANN LEE" share one tag.
-            // A full name already in the dictionary adds no tag to this contact at all. Only a
-            // concurrent insert between the check and TryAdd reaches the existing entry and marks
-            // the full name as found.
-            if (!string.IsNullOrWhiteSpace(x.FullName) && !fullNames.ContainsKey(x.FullName.ToUpper().Trim())) {
+            // A full name already in the dictionary adds that existing entry to this contact and
+            // marks the full name as found.
+            if (!string.IsNullOrWhiteSpace(x.FullName)) {
                 pair = new Pair<string, ITagText>(x.FullName, null);
                 if (!fullNames.TryAdd(x.FullName.ToUpper().Trim(), pair)) {
                     tags.Add(fullNames[x.FullName.ToUpper().Trim()]);
@@ -45,8 +44,8 @@ namespace Lanteno.Rummage.Business {
                 }
             }
             // First names follow the same rule as full names: the first contact to bring a value
-            // owns the new pair, and later contacts with that value get no tag for it.
-            if (!string.IsNullOrWhiteSpace(x.FirstName) && !firstNames.ContainsKey(x.FirstName.ToUpper().Trim())) {
+            // owns the new pair, and later contacts with that value share it.
+            if (!string.IsNullOrWhiteSpace(x.FirstName)) {
                 pair = new Pair<string, ITagText>(x.FirstName, null);
                 if (firstNames.TryAdd(x.FirstName.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -54,7 +53,7 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(firstNames[x.FirstName.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.LastName) && !secondNames.ContainsKey(x.LastName.ToUpper().Trim())) {
+            if (!string.IsNullOrWhiteSpace(x.LastName)) {
                 pair = new Pair<string, ITagText>(x.LastName, null);
                 if (secondNames.TryAdd(x.LastName.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -62,7 +61,7 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(secondNames[x.LastName.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.MobileTelephoneNumber) && !mobileNumbers.ContainsKey(x.MobileTelephoneNumber.ToUpper().Trim())) {
+            if (!string.IsNullOrWhiteSpace(x.MobileTelephoneNumber)) {
                 pair = new Pair<string, ITagText>(x.MobileTelephoneNumber, null);
                 if (mobileNumbers.TryAdd(x.MobileTelephoneNumber.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -70,7 +69,7 @@ namespace Lanteno.Rummage.Business {
                     tags.Add(mobileNumbers[x.MobileTelephoneNumber.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.EmailAddress) && !emailAddresses.ContainsKey(x.EmailAddress.ToUpper().Trim())) {
+            if (!string.IsNullOrWhiteSpace(x.EmailAddress)) {
                 pair = new Pair<string, ITagText>(x.EmailAddress, null);
                 if (emailAddresses.TryAdd(x.EmailAddress.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
@@ -79,9 +78,8 @@ namespace Lanteno.Rummage.Business {
                 }
             }
             Pair<byte[], IAssociatedImage> associatedImagePair = null;
-            // Pictures are de-duplicated by content hash. Only the contact that first adds a
-            // picture keeps a reference to it, so later contacts with the same image carry a null
-            // image pair.
+            // Pictures are de-duplicated by content hash. Every contact with the image refers to
+            // the one pair stored for it.
             if (x.Picture != null) {
                 string pictureHash = Hashing.Hash(x.Picture);
 
@@ -89,20 +87,23 @@ namespace Lanteno.Rummage.Business {
                     associatedImagePair = new Pair<byte[], IAssociatedImage>(x.Picture, null);
                     pictures.TryAdd(pictureHash, associatedImagePair);
                 }
+                associatedImagePair = pictures[pictureHash];
             }
-            // The full name is the key into connectedContacts. When it is blank, or another thread
-            // added the same full name first, the current time is appended to keep it apart from
-            // the existing key.
+            // The full name is the key into connectedContacts. When it is blank, or another
+            // contact brought the same full name first, a number is appended to keep it apart from
+            // the existing key. The number counts on past keys already taken, so every contact
+            // keeps an entry, and loading the same contacts again gives the same keys.
             string hash = x.FullName;
+            int keyNumber = 1;
             if (haveFoundFullName || string.IsNullOrWhiteSpace(hash)) {
-                hash = hash + "_" + DateTime.UtcNow.ToString();
+                hash = hash + "_" + keyNumber;
             }
 
             Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>> pairToAdd = new Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>(associatedImagePair, tags);
 
-            // If the key is already present, TryAdd returns false and this contact's tags and
-            // picture are not recorded in connectedContacts.
-            connectedContacts.TryAdd(hash, pairToAdd);
+            while (!connectedContacts.TryAdd(hash, pairToAdd)) {
+                hash = x.FullName + "_" + ++keyNumber;
+            }
         }
 
 
@@ -111,8 +112,8 @@ namespace Lanteno.Rummage.Business {
         /// its reccomneded to use iterative set and the sql 'order by' clause. Otherwise if a program
         /// accesses and then updates records in a 'soft not strictly defined order' then some records may be missed.
         /// 
-        /// batchDateTime.ToUniversalTime() is important as C# and SQL server 2008 do not store datetime with its attached timezone.
-        /// C# is UTC by default so shuld be ok
+        /// The batch time is stored as UTC (DateTime.UtcNow), and SQL server 2008 does not store datetime with its attached timezone,
+        /// so the value read is marked UTC, not converted from local time.
         /// </summary>
         /// <param name="uow"></param>
         /// <param name="batchDateTime"></param>
@@ -127,9 +128,10 @@ namespace Lanteno.Rummage.Business {
             #endregion
             if (result != null) {
                 // When no row matches, min() yields DBNull rather than null, so its string form
-                // fails to parse and the method returns null instead of a query.
-                if (DateTime.TryParse(result.ToString(), out batchDateTime)) {
-                    batchDateTime = batchDateTime.ToUniversalTime();
+                // fails to parse and the method returns null instead of a query. A DateTime is
+                // taken whole, as its string form drops the fractions of a second.
+                if (result is DateTime || DateTime.TryParse(result.ToString(), out batchDateTime)) {
+                    batchDateTime = DateTime.SpecifyKind(result is DateTime ? (DateTime)result : batchDateTime, DateTimeKind.Utc);
                     // A ref parameter cannot be captured by a lambda, so the value is copied into
                     // a local before it is used in the Where expression.
                     DateTime bdate = batchDateTime;

@@ -21,28 +21,30 @@ namespace Lanteno.Rummage.Business
     public partial class BusinessUnitFactory : IBusinessUnitFactory
     {
         /// <summary>
-        /// Unlike the other add methods, the unit of work here is never disposed.
+        /// Like the other add methods, the unit of work here is disposed whether or not the add succeeds.
         /// </summary>
         public bool AddIfMissingFileTagAssociation(IBaseTag tag, IFileLink file)
         {
             try
             {
 
-                IUnitOfWork uw = repository.GetNewUnitOfWork();
-                IFileTagAssociation newRecord = null;
+                using (IUnitOfWork uw = repository.GetNewUnitOfWork())
+                {
+                    IFileTagAssociation newRecord = null;
                 
-                newRecord = repository.CreateRecord<IFileTagAssociation>(uw);
+                    newRecord = repository.CreateRecord<IFileTagAssociation>(uw);
                 
-                // The tag and the file are reloaded by Oid into this unit of work, so the link
-                // refers to objects it owns rather than to the caller's instances.
-                var associatedTag = uw.GetObjectByKey<IBaseTag>(tag.Oid);
+                    // The tag and the file are reloaded by Oid into this unit of work, so the link
+                    // refers to objects it owns rather than to the caller's instances.
+                    var associatedTag = uw.GetObjectByKey<IBaseTag>(tag.Oid);
 
-                newRecord.IAssociatedTag = associatedTag;
-                var createdFile = uw.GetObjectByKey<IFileLink>(file.Oid);
-                newRecord.IFileToBeAssociatedWith = createdFile;
+                    newRecord.IAssociatedTag = associatedTag;
+                    var createdFile = uw.GetObjectByKey<IFileLink>(file.Oid);
+                    newRecord.IFileToBeAssociatedWith = createdFile;
 
-                newRecord.Save();
-                uw.CommitChanges();
+                    newRecord.Save();
+                    uw.CommitChanges();
+                }
             }
             catch (Exception e)
             {
@@ -276,15 +278,14 @@ namespace Lanteno.Rummage.Business
                     newRecord.IsDeletedLANTENO = false;
                     newRecord.CreatedNTFSLink = false;
                     newRecord.Save();
+                    uw.CommitChanges();
 
                     if (StatusManager != null)
                     {
-                        // The totals are raised before the commit, so a duplicate rejected at
-                        // commit has already been counted once.
+                        // The totals are raised after the commit, so a duplicate rejected at
+                        // commit is not counted.
                         StatusManager.IncrementAllTotalsWithNewFile();
                     }
-
-                    uw.CommitChanges();
                 }
                 catch (Exception e)
                 {
@@ -445,10 +446,11 @@ namespace Lanteno.Rummage.Business
                 foreach (IPhone eCell in x.Phones.Where(p => p.P_Type == "cell"))
                 {
                     DTO_Phone_Value.MobileNumber cell = BusinessStringIndexAndCaptureTasks.PhoneNumberSimple(eCell);
-                    // The list inside the shared entry is a plain List, so adding here assumes no
-                    // other thread adds to the entry for the same contact key at the same time.
-                    connectedContacts[x.GetKey()].Second.Add(
-                        new Pair<string, ITagText>(cell.GetKey(), new MobilePhoneTag {TagText = cell.PhoneFullKey}));
+                    // The list inside the shared entry is a plain List, which contacts of the same key
+                    // on other threads add to as well, so each add holds the list's lock.
+                    lock (connectedContacts[x.GetKey()].Second)
+                        connectedContacts[x.GetKey()].Second.Add(
+                            new Pair<string, ITagText>(cell.GetKey(), new MobilePhoneTag {TagText = cell.PhoneFullKey}));
                     mobileNumbers.TryAdd(cell.GetKey(), new Pair<string, ITagText>(cell.GetKey(),
                                                                                    cell.
 
@@ -460,9 +462,10 @@ namespace Lanteno.Rummage.Business
                     // Unlike the name fields, Address is used without a null check, so an e-mail
                     // with no address throws here and the exception surfaces from
                     // Parallel.ForEach.
-                    connectedContacts[x.GetKey()].Second.Add(
-                        new Pair<string, ITagText>(eEmail.Address.ToUpper(),
-                                                   new EmailAddressTag {TagText = eEmail.Address}));
+                    lock (connectedContacts[x.GetKey()].Second)
+                        connectedContacts[x.GetKey()].Second.Add(
+                            new Pair<string, ITagText>(eEmail.Address.ToUpper(),
+                                                       new EmailAddressTag {TagText = eEmail.Address}));
                     emailAddresses.TryAdd(eEmail.Address.ToUpper(),
                                           new Pair<string, ITagText>(eEmail.Address.ToUpper(),
                                                                      new EmailAddressTag {TagText = eEmail.Address}));

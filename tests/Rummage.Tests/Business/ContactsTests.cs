@@ -7,9 +7,11 @@ using System.Text;
 using System.Threading;
 using Facebook;
 using Lanteno.Rummage.Business;
+using Lanteno.Rummage.Interfaces.Business;
 using Lanteno.Rummage.Interfaces.Enums;
 using Lanteno.Rummage.Interfaces.Other;
 using Lanteno.Rummage.Interfaces.Repository;
+using Lanteno.Utils.CSVImport;
 using Lanteno.Utils.Interfaces.Other;
 using Lanteno.Utils.Interfaces.Repository;
 using Lanteno.Utils.Interfaces.Settings;
@@ -151,6 +153,73 @@ namespace Rummage.Tests.Business
                 // Ann Carter is no contact, but Ann is the first name of one.
                 Assert.Equal(new[] { "Ann", "Bob", "Bob Marsh", "Marsh" }, people("minutes"));
                 Assert.Empty(people("other"));
+            }
+        }
+
+        /// <summary>
+        /// Loads the contacts twice through the bulk contact load; gives each collection as its
+        /// name, the first byte of its picture and its tags.
+        /// </summary>
+        private string[] BulkLoadTwiceAndGetCollections(params CSVContact[] contacts)
+        {
+            var bus = (BusinessUnitFactory)container.Resolve<IBusinessUnitFactory>();
+            bus.BulkAddIContactsToTagsWithAssociatedRecords(contacts);
+            bus.BulkAddIContactsToTagsWithAssociatedRecords(contacts);
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                var members = repo.GetIQuerableListOfRecords<ITagCollectionMember>(uow).ToList();
+                return repo.GetIQuerableListOfRecords<ITagCollectionHeader>(uow).ToList()
+                    .Select(h => h.Name + " " + (h.ITagCollectionImage == null ? "-" : h.ITagCollectionImage.Image[0].ToString()) + ": "
+                        + string.Join(", ", members.Where(m => m.ITagCollectionHeader.Name == h.Name).Select(m => ((ITagText)m.ITag).TagData).OrderBy(t => t)))
+                    .OrderBy(c => c, StringComparer.Ordinal).ToArray();
+            }
+        }
+
+        [Fact]
+        public void BulkLoadGivesEachContactACollectionEvenOfTheSameOrNoNameAndLoadingAgainAddsNothing()
+        {
+            Assert.Equal(new[] { "Ann Lee 1: Ann, Ann Lee, Lee", "Ann Lee_1 2: Ann, Ann Lee, Lee", "_1 3: ", "_2 4: " }, BulkLoadTwiceAndGetCollections(
+                new CSVContact { FirstName = "Ann", LastName = "Lee", FullName = "Ann Lee", Picture = new byte[] { 1 } },
+                new CSVContact { FirstName = "Ann", LastName = "Lee", FullName = "Ann Lee", Picture = new byte[] { 2 } },
+                new CSVContact { EmailAddress = "cy@example.org", Picture = new byte[] { 3 } },
+                new CSVContact { EmailAddress = "di@example.org", Picture = new byte[] { 4 } }));
+        }
+
+        [Fact]
+        public void BulkLoadGivesAContactTheFirstNameAndPictureItSharesWithAnEarlierOne()
+        {
+            Assert.Equal(new[] { "Ann Lee 1: Ann, Ann Lee, Lee", "Ann Marsh 1: Ann, Ann Marsh, Marsh" }, BulkLoadTwiceAndGetCollections(
+                new CSVContact { FirstName = "Ann", LastName = "Lee", FullName = "Ann Lee", Picture = new byte[] { 1 } },
+                new CSVContact { FirstName = "Ann", LastName = "Marsh", FullName = "Ann Marsh", Picture = new byte[] { 1 } }));
+        }
+
+        /// <summary>
+        /// The capture's first waiting import batch is found by the UTC time it was stored with,
+        /// also where the local time zone is not UTC.
+        /// </summary>
+        [Fact]
+        public void TheFirstWaitingImportBatchIsFoundByItsStoredTimeOutsideUtc()
+        {
+            string file = Path.Combine(dataFolder, "minutes.txt");
+            File.WriteAllText(file, "minutes");
+            DateTime batch = new DateTime(2024, 1, 2, 3, 4, 5, 678, DateTimeKind.Utc);
+            IBusinessUnitFactory bus = container.Resolve<IBusinessUnitFactory>();
+            Assert.True(bus.GetAssociatedFileForImportAddIfMissing(file, file, batch));
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+            TimeZoneInfo.ClearCachedData();
+            IUnitOfWork uow = repo.GetNewUnitOfWork();
+            try
+            {
+                DateTime found = default(DateTime);
+                Assert.Single(bus.FilesNeedingRelatedTagsCreating(ref uow, ref found));
+                Assert.Equal(batch, found);
+            }
+            finally
+            {
+                uow.Dispose();
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
             }
         }
     }
