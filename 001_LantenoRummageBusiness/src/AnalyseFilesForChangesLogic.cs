@@ -24,6 +24,7 @@ namespace Lanteno.Rummage.Business
         /// tables.
         /// </summary>
         private static bool isProcessing = false;
+        private static readonly object isProcessingLock = new object();
         #region Public Methods
         /// <summary>
         /// Compares the files found by the scan with the files recorded in FileLink, classifies
@@ -35,8 +36,14 @@ namespace Lanteno.Rummage.Business
         /// </summary>
         public static bool AnalyiseFilesToWorkOutChanges(IUnitOfWork uow, DateTime batchStartDateTime, IRummageRepository repo, IBusinessUnitFactory IBusinessUnitFactory, ConcurrentBag<Tuple<string, string, string, DateTime, DateTime, long , string>> filesToProcess)
         {
-            
-            if (!isProcessing)
+            // The flag is read and set under one lock, so only one of two calls at once runs.
+            bool alreadyProcessing;
+            lock (isProcessingLock)
+            {
+                alreadyProcessing = isProcessing;
+                isProcessing = true;
+            }
+            if (!alreadyProcessing)
             {
                 try
                 {

@@ -164,7 +164,7 @@ namespace Lanteno.Rummage.Business
         /// <summary>
         /// Removes the link record, tag associations, NTFS link and index entry for one import,
         /// then records the result in DeleteDict: true if the import can be removed, false if a
-        /// file delete failed and it should be kept.
+        /// file or database delete failed and it should be kept.
         /// </summary>
         private void ProcessDeletingFileLoop(IFileImport imp, IUnitOfWork uow, IBusinessUnitFactory bu)
         {
@@ -208,9 +208,10 @@ namespace Lanteno.Rummage.Business
                         }
                         catch (Exception)
                         {
-                            // A database failure here rolls back and does not reach the catches
-                            // below, so the import is still recorded as done.
-                            uow.RollbackTransaction();
+                            // A database failure here keeps this import, as a failed file delete
+                            // does below, so it is tried again; the other imports' removals stay.
+                            DeleteDict.TryAdd(imp.Oid, new Tuple<bool, string>(false, null));
+                            return;
                         }
                     }
                 }

@@ -19,7 +19,7 @@ namespace Lanteno.Rummage.Business
                 // which may still be inside a finally block. Polling until the state leaves
                 // AbortRequested keeps Dispose from returning while that worker is still running.
                 while (addFileToFileLinkTableQueueThread !=
-                       null && addFileToFileLinkTableQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (addFileToFileLinkTableQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     // Sleeping 1 ms yields the processor to the aborting thread instead of
                     // spinning.
@@ -31,7 +31,7 @@ namespace Lanteno.Rummage.Business
             {
                 basicTaggingQueueThread.Abort();
                 while (basicTaggingQueueThread !=
-                       null && basicTaggingQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (basicTaggingQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -41,7 +41,7 @@ namespace Lanteno.Rummage.Business
             {
                 indexQueueThread.Abort();
                 while (indexQueueThread !=
-                       null && indexQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (indexQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -51,7 +51,7 @@ namespace Lanteno.Rummage.Business
             {
                 cleanQueueQueueThread.Abort();
                 while (cleanQueueQueueThread !=
-                       null && cleanQueueQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (cleanQueueQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -61,7 +61,7 @@ namespace Lanteno.Rummage.Business
             {
                 createAnyMissingTagsInDBQueueThread.Abort();
                 while (createAnyMissingTagsInDBQueueThread !=
-                       null && createAnyMissingTagsInDBQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (createAnyMissingTagsInDBQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -71,7 +71,7 @@ namespace Lanteno.Rummage.Business
             {
                 hashingFileQueueThread.Abort();
                 while (hashingFileQueueThread !=
-                       null && hashingFileQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (hashingFileQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -81,7 +81,7 @@ namespace Lanteno.Rummage.Business
             {
                 backupFileQueueThread.Abort();
                 while (backupFileQueueThread !=
-                       null && backupFileQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (backupFileQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -91,7 +91,7 @@ namespace Lanteno.Rummage.Business
             {
                 DeletingFileQueueThread.Abort();
                 while (DeletingFileQueueThread !=
-                       null && DeletingFileQueueThread.ThreadState == ThreadState.AbortRequested)
+                       null && (DeletingFileQueueThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -101,7 +101,7 @@ namespace Lanteno.Rummage.Business
             {
                 carryOutDbChangesThread.Abort();
                 while (carryOutDbChangesThread !=
-                       null && carryOutDbChangesThread.ThreadState == ThreadState.AbortRequested)
+                       null && (carryOutDbChangesThread.ThreadState & ThreadState.AbortRequested) != 0)
                 {
                     Thread.Sleep(1);
                 }

@@ -67,6 +67,7 @@ namespace Lanteno.Rummage.Business
 
                     uow = repository.GetNewUnitOfWork();
 
+                    bool tagsNotCommitted = false;
                     DateTime checkThisDate = default(DateTime);
                     // checkThisDate is filled in through ref and later goes into the queued
                     // change. The query can return null, and then both tag-creation blocks are
@@ -98,7 +99,8 @@ namespace Lanteno.Rummage.Business
                                 bus.AddFileExtTagsIfMissing(ref uow, fileExt, fileName);
                             }
                             // A failed commit is logged and rolled back without rethrowing. Folder
-                            // tags are still attempted on the same uow afterwards.
+                            // tags are still attempted on the same uow afterwards, but the batch is
+                            // not handed on, so the next pass tries again.
                             try
                             {
                                 uow.CommitChanges();
@@ -107,6 +109,7 @@ namespace Lanteno.Rummage.Business
                             {
                                 LantenoLoggingCore.Log(LoggingAppComponentEnums.BusinessIndexAndCapture, "ProcessCreateAnyMissingSharedTagsInDB", "Rolling Back Transaction ");
                                 uow.RollbackTransaction();
+                                tagsNotCommitted = true;
                             }
 
                         }
@@ -141,10 +144,10 @@ namespace Lanteno.Rummage.Business
                                 string fullFilePath = "";
                                 foreach (string level in directoryNames)
                                 {
-                                    // fullFilePath grows one segment at a time, for example "C:"
+                                    // fullFilePath grows one segment at a time, for example "C:\"
                                     // then "C:\DOCS" then "C:\DOCS\A". The icon is read from this
                                     // partial path.
-                                    fullFilePath = System.IO.Path.Combine(fullFilePath, level);
+                                    fullFilePath = bFirstTime ? level + System.IO.Path.DirectorySeparatorChar : System.IO.Path.Combine(fullFilePath, level);
                                     // Duplicate checks use only the bare segment name, so two
                                     // folders named "A" under different parents share one tag.
                                     // allFileLocationTags is upper-cased to match the upper-cased
@@ -202,6 +205,7 @@ namespace Lanteno.Rummage.Business
                             {
                                 LantenoLoggingCore.Log(LoggingAppComponentEnums.BusinessIndexAndCapture, "ProcessCreateAnyMissingSharedTagsInDB", "Rolling Back Transaction ");
                                 uow.RollbackTransaction();
+                                tagsNotCommitted = true;
                             }
                         }
                         catch (Exception ex)
@@ -210,11 +214,12 @@ namespace Lanteno.Rummage.Business
                         }
                     }
 
-                    // Any non-empty batch hands a CreatedRequiredSupportingRecords change, stamped
-                    // with checkThisDate, to the DB-changes queue. The status becomes
+                    // Any non-empty batch whose tags were committed hands a
+                    // CreatedRequiredSupportingRecords change, stamped with checkThisDate, to the
+                    // DB-changes queue. The status becomes
                     // DBOperationPending, so the next pass blocks on ewhCreateSharedTags until
                     // that change is applied.
-                    if (filesHashed != null && filesHashed.Count() > 0)
+                    if (filesHashed != null && filesHashed.Count() > 0 && !tagsNotCommitted)
                     {
                         // start up now process all the changes now if you can
                         try

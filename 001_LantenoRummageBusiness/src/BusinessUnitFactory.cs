@@ -211,7 +211,7 @@ namespace Lanteno.Rummage.Business
             // with the same hash share one thumbnail record.
             return
                 repository.GetRecordAddIfDoesntExist<IAssociatedImageFileThumbNail>(uow,
-                    x => x.HashofFile == hashOfFile, false);
+                    x => x.HashofFile == hashOfFile, s => GetAssociatedThumbBailForFileAddIfMissing(imageData, hashOfFile));
         }
 
         public IAssociatedImage GetAssociatedImageAddIfMissing(ref IUnitOfWork uow, byte[] imageData, string name)

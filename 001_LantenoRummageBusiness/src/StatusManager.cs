@@ -811,7 +811,10 @@ namespace Lanteno.Rummage.Business
 
     public void IncrementTotalFilesToDelete(bool alsoIncSessionTotal = true)
     {
-      System.Threading.Interlocked.Increment(ref this.remainingFilesToDelete);
+      lock (lock_remainingFilesToDelete)
+      {
+        System.Threading.Interlocked.Increment(ref this.remainingFilesToDelete);
+      }
       if (alsoIncSessionTotal)
       {
         System.Threading.Interlocked.Increment(ref this.totalSessionFilesToDelete);
@@ -853,7 +856,10 @@ namespace Lanteno.Rummage.Business
 
     public void IncrementTotalFilesToBasicIndex(bool alsoIncSessionTotal = true)
     {
-      System.Threading.Interlocked.Increment(ref this.remainingFilesToBasicIndex);
+      lock (lock_remainingFilesToBasicIndex)
+      {
+        System.Threading.Interlocked.Increment(ref this.remainingFilesToBasicIndex);
+      }
       if (alsoIncSessionTotal)
       {
         System.Threading.Interlocked.Increment(ref this.totalSessionFilesToBasicIndex);
@@ -873,7 +879,10 @@ namespace Lanteno.Rummage.Business
 
     public void IncrementTotalFilesToCreateFileLinks(bool alsoIncSessionTotal = true)
     {
-      System.Threading.Interlocked.Increment(ref this.remainingFilesToCreateFileLinks);
+      lock (lock_remainingFilesToCreateFileLinks)
+      {
+        System.Threading.Interlocked.Increment(ref this.remainingFilesToCreateFileLinks);
+      }
       if (alsoIncSessionTotal)
       {
         System.Threading.Interlocked.Increment(ref this.totalSessionFilesToCreateFileLinks);

@@ -143,9 +143,9 @@ namespace Lanteno.Rummage.Model.RummageDBSRC
         public DateTime CreatedDateOfFile
         {
             // The stored value is kept exactly as set and converted only on read. A value with
-            // Kind Utc returns unchanged. Local or Unspecified is shifted by the machine's offset,
-            // so 10:00 stored at UTC+2 reads back as 08:00.
-            get { return fcreatedDateOfFile.ToUniversalTime(); }
+            // Kind Utc returns unchanged and Local is shifted by the machine's offset. Unspecified,
+            // as a record read back from the database has it, is already UTC and only marked so.
+            get { return fcreatedDateOfFile.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(fcreatedDateOfFile, DateTimeKind.Utc) : fcreatedDateOfFile.ToUniversalTime(); }
             set { SetPropertyValue<DateTime>("CreatedDateOfFile", ref fcreatedDateOfFile, value); }
         }
 
@@ -156,7 +156,7 @@ namespace Lanteno.Rummage.Model.RummageDBSRC
         {
             // The same read-time conversion as CreatedDateOfFile. Comparing a raw local time with
             // this getter can be off by the local offset.
-            get { return flastModifiedDateOfFile.ToUniversalTime(); }
+            get { return flastModifiedDateOfFile.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(flastModifiedDateOfFile, DateTimeKind.Utc) : flastModifiedDateOfFile.ToUniversalTime(); }
             set { SetPropertyValue<DateTime>("LastModifiedDateOfFile", ref flastModifiedDateOfFile, value); }
         }
 
@@ -320,7 +320,7 @@ namespace Lanteno.Rummage.Model.RummageDBSRC
         {
             // Converted to UTC on read, like the file dates. Writing it changes the record so the
             // FileLink data is saved again even when nothing else changed.
-            get { return fBatchStartDateTime.ToUniversalTime(); }
+            get { return fBatchStartDateTime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(fBatchStartDateTime, DateTimeKind.Utc) : fBatchStartDateTime.ToUniversalTime(); }
             set { SetPropertyValue<DateTime>("BatchStartDateTime", ref fBatchStartDateTime, value); }
         }
 

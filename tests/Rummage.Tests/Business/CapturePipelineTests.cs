@@ -184,6 +184,21 @@ namespace Rummage.Tests.Business
             Assert.Contains("masterfolders", masters);
         }
 
+        [Fact]
+        public void AThumbnailAskedForAFileIsStoredWithItsImage()
+        {
+            BusinessUnitFactory bus = (BusinessUnitFactory)container.Resolve<IBusinessUnitFactory>();
+            byte[] image = { 1, 2, 3 };
+            IUnitOfWork uow = repo.GetNewUnitOfWork();
+            bus.GetAssociatedThumbNailForFileAddIfMissing(ref uow, image, "HASH OF FILE");
+            uow.Dispose();
+
+            using (IUnitOfWork check = repo.GetNewUnitOfWork())
+            {
+                Assert.Equal(image, repo.GetIQuerableListOfRecords<IAssociatedImageFileThumbNail>(check).Single().Image);
+            }
+        }
+
         /// <summary>
         /// A tag as the main window makes it, looked for in the text of files.
         /// </summary>
@@ -244,6 +259,38 @@ namespace Rummage.Tests.Business
                 Assert.Empty(Search("deleted"));
                 Assert.Equal(new[] { Link(uow, kept).FileHash }, Search("words"));
             }
+        }
+
+        [Fact]
+        public void ADeletedFileWhoseRecordsCouldNotBeRemovedIsRemovedOnALaterPass()
+        {
+            string gone = WriteFile("gone.txt", "gone words");
+            string failing = WriteFile("failing.txt", "failing words");
+            capture.CallInitialDataLoad(false);
+            WaitForIndexingComplete();
+            // The database refuses to remove the failing file's tag links until the trigger goes.
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                uow.ExecuteNonQuery("CREATE TRIGGER Refuse BEFORE DELETE ON FileTagAssociation WHEN old.FileToBeAssociatedWith = "
+                    + Link(uow, failing).Oid + " BEGIN SELECT RAISE(ABORT, 'refused'); END");
+            }
+
+            File.Delete(gone);
+            File.Delete(failing);
+            capture.CallInitialDataLoad(true);
+            Func<string, bool> removed = path =>
+            {
+                using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+                {
+                    return Link(uow, path) == null;
+                }
+            };
+            Assert.True(WaitUntil(() => removed(gone)));
+            using (IUnitOfWork uow = repo.GetNewUnitOfWork())
+            {
+                uow.ExecuteNonQuery("DROP TRIGGER Refuse");
+            }
+            Assert.True(WaitUntil(() => removed(failing)));
         }
 
         [Fact]
