@@ -208,7 +208,7 @@ namespace Lanteno.Utils.Data
         /// </value>
         public bool CanCancelEdit
         {
-            get { return true; }
+            get { return false; }
         }
 
         /// <summary>

@@ -29,6 +29,7 @@ namespace Lanteno.Utils.Data
 			: base(list)
 		{
 			UIDispatcherForCollection = uiDispatcher;
+			listThisIsConnectedFrom = list;
 		}
 
 		public TypedObservableCollectionIQuerableThreadSafe(Dispatcher uiDispatcher)
@@ -40,6 +41,7 @@ namespace Lanteno.Utils.Data
 			: base(list)
 		{
 			UIDispatcherForCollection = uiDispatcher;
+			listThisIsConnectedFrom = list;
 		}
 
 		public TypedObservableCollectionIQuerableThreadSafe(Dispatcher uiDispatcher, IQueryable<T> list, IUnitOfWork uow)
@@ -106,7 +108,7 @@ namespace Lanteno.Utils.Data
 		{
 			get
 			{
-				return true;
+				return false;
 			}
 		}
 
@@ -221,7 +223,15 @@ namespace Lanteno.Utils.Data
 				{
 					if (!listFromSource.Contains(this[i]))
 					{
-						RemoveAt(i);
+						//Need to remove these within the UI context, as the adds below
+						if (UIDispatcherForCollection.Thread != System.Threading.Thread.CurrentThread)
+						{
+							UIDispatcherForCollection.Invoke(DispatcherPriority.Render, new System.Threading.ThreadStart(delegate { RemoveAt(i); }));
+						}
+						else
+						{
+							RemoveAt(i);
+						}
 					}
 				}
 			}
@@ -256,7 +266,15 @@ namespace Lanteno.Utils.Data
 
 				if (major)
 				{
-					NotifyChanges();
+					//The Reset as well
+					if (UIDispatcherForCollection.Thread != System.Threading.Thread.CurrentThread)
+					{
+						UIDispatcherForCollection.Invoke(DispatcherPriority.Render, new System.Threading.ThreadStart(NotifyChanges));
+					}
+					else
+					{
+						NotifyChanges();
+					}
 				}
 			}
 		}
@@ -272,6 +290,19 @@ namespace Lanteno.Utils.Data
 		}
 
 		public override event NotifyCollectionChangedEventHandler CollectionChanged;
+
+		/// <summary>
+		/// The base class raises only its own event, so this raises the one above, unless notices
+		/// are suspended.
+		/// </summary>
+		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+		{
+			NotifyCollectionChangedEventHandler handler = CollectionChanged;
+			if (handler != null && !suspendCollectionChangeNotification)
+			{
+				handler(this, e);
+			}
+		}
 
 		/// <summary>
 		/// Clear the suspend flag first, then raise one Reset so bound views rebuild from the whole

@@ -116,7 +116,10 @@ namespace Lanteno.Utils.LinkedIn
                         {
                             // A failed picture download aborts the whole loop, keeping only the
                             // contacts added so far.
-                            tempContact.Picture = new System.Net.WebClient().DownloadData(jValue.GetValue("pictureUrl").Value<string>());
+                            using (var pictureClient = new System.Net.WebClient())
+                            {
+                                tempContact.Picture = pictureClient.DownloadData(jValue.GetValue("pictureUrl").Value<string>());
+                            }
                         }
 
 

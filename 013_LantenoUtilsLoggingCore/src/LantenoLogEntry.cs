@@ -178,10 +178,10 @@ namespace Lanteno.Utils.LoggingCore
 
         public override String ToString()
         {
-            // "hh" is a 12-hour clock with no AM/PM marker, so 14:05:09.1234 and 02:05:09.1234
-            // print alike. Info, Priority and the parameters are left out of the summary.
+            // "HH" is a 24-hour clock. Info, Priority and the parameters are left out of the
+            // summary.
             return String.Format("{0}-{1}: {2}.{3}|{4} ({5} {6}) {7}",
-               threadID, OrderID, Module, Method, Block, LoggingEvent, LoggingType, Timestamp.ToString("hh:mm:ss.ffff"));
+               threadID, OrderID, Module, Method, Block, LoggingEvent, LoggingType, Timestamp.ToString("HH:mm:ss.ffff"));
         }
 
         public int OrderID { get; set; }

@@ -357,7 +357,10 @@ namespace Lanteno.Utils.LoggingCore
 
         private static long GetMemoryBytes()
         {
-            return System.Diagnostics.Process.GetCurrentProcess().WorkingSet64;
+            using (Process process = System.Diagnostics.Process.GetCurrentProcess())
+            {
+                return process.WorkingSet64;
+            }
         }
 
         private static string GetStackTrace()
@@ -394,6 +397,8 @@ namespace Lanteno.Utils.LoggingCore
                     Thread.Sleep(50);
                 }
             }
+            // Counted as the queued entries are, since Add takes each entry off the count.
+            Interlocked.Increment(ref RecsWaitingToLog);
             Add(logEntry);
         }
         #endregion

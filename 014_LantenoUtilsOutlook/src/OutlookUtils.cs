@@ -188,13 +188,14 @@ namespace Lanteno.Utils.Outlook
                     string pictureDir = GetContactPicturePath(contactItem);
                     if (pictureDir != "")
                     {
-                        // Image.FromFile holds the file open until the Image is disposed; the
-                        // Image is not disposed here.
-                        Image target = Image.FromFile(pictureDir);
-                        ImageConverter converter = new ImageConverter();
-                        // ImageConverter turns the Image into its encoded bytes, so Picture holds
-                        // file bytes, not raw pixels.
-                        outlookContact.Picture = (byte[])converter.ConvertTo(target, typeof(byte[]));
+                        // Image.FromFile holds the file open until the Image is disposed.
+                        using (Image target = Image.FromFile(pictureDir))
+                        {
+                            ImageConverter converter = new ImageConverter();
+                            // ImageConverter turns the Image into its encoded bytes, so Picture
+                            // holds file bytes, not raw pixels.
+                            outlookContact.Picture = (byte[])converter.ConvertTo(target, typeof(byte[]));
+                        }
 
                     }
 
@@ -242,7 +243,9 @@ namespace Lanteno.Utils.Outlook
 
             var application = (Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046")));
             var nameSpace =  application.GetNamespace("MAPI");
-            MAPIFolder folder = GetFolder(folderName, OlDefaultFolders.olFolderContacts);
+            // The folder is named as for GetOutlookContacts: a subfolder of the default Contacts.
+            MAPIFolder folder = nameSpace.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
+            if (folderName != null) folder = folder.Folders[folderName];
             // GetItemFromID needs the StoreID so the EntryID is resolved in the store that holds
             // the contact folder.
             object outlookContactItem = nameSpace.GetItemFromID(entryID, folder.StoreID);
@@ -580,7 +583,8 @@ namespace Lanteno.Utils.Outlook
                         {
                             // Any failure while building the path or saving leaves an empty
                             // result, so callers must be ready for "" even when HasPicture is
-                            // true.
+                            // true. A partly saved file is removed, else a later call reuses it.
+                            try { if (picturePath != "") File.Delete(picturePath); } catch { }
                             picturePath = "";
                         }
 

@@ -41,13 +41,16 @@ namespace Lanteno.Utils.ProgramDetectors
                 String path = null;
                 if (officeInstallKey != null)
                 {
-                    // A missing Path value makes GetValue return null, so ToString throws and the
-                    // catch below logs it.
-                    path = officeInstallKey.GetValue("Path").ToString();
-                    // A found key alone does not count; the program file must still be on disk.
-                    if (File.Exists(Path.Combine(path, "outlook.exe")))
+                    using (officeInstallKey)
                     {
-                        return true;
+                        // A missing Path value makes GetValue return null, so ToString throws and
+                        // the catch below logs it.
+                        path = officeInstallKey.GetValue("Path").ToString();
+                        // A found key alone does not count; the program file must still be on disk.
+                        if (File.Exists(Path.Combine(path, "outlook.exe")))
+                        {
+                            return true;
+                        }
                     }
                 }
             }

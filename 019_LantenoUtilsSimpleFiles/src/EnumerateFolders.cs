@@ -62,6 +62,7 @@ namespace Lanteno.Utils.SimpleFiles
         private Stack<FolderWithDetails> foldersToProcess = new Stack<FolderWithDetails>();
         public IEnumerator<FolderWithDetails> GetEnumerator()
         {
+            foldersToProcess.Clear();
             if (_root != null && _root.Exists)
             {
 
@@ -142,7 +143,7 @@ namespace Lanteno.Utils.SimpleFiles
                 folderBeingProcessed.ExcludedAsSystem = true;
             }
 
-            if (!folderBeingProcessed.Excluded && (dir.Name.ToUpper() == "WINDOWS" || dir.Name.ToUpper() == "DRIVERS" || dir.Name.ToUpper() == "PROGRAM FILES" || dir.Name.ToUpper() == "PROGRAM FILES (X86)" || dir.Name.ToUpper() == "PROGRAM DATA"
+            if (!folderBeingProcessed.Excluded && (dir.Name.ToUpper() == "WINDOWS" || dir.Name.ToUpper() == "DRIVERS" || dir.Name.ToUpper() == "PROGRAM FILES" || dir.Name.ToUpper() == "PROGRAM FILES (X86)" || dir.Name.ToUpper() == "PROGRAMDATA"
                || dir.Name.ToUpper() == "DRIVERS" || dir.Name.ToUpper() == ".HG"))
             {
                 folderBeingProcessed.ExcludedAsContainsWindowsOrProgramFilesName = true;

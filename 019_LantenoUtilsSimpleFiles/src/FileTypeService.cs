@@ -70,8 +70,11 @@ namespace Lanteno.Utils.SimpleFiles
                         // Any failure here, including an unreadable icon location or a bad index,
                         // is logged and leaves the result null.
                         icon = GetFileIconFromExtension.ExtractIconFromFile(typeIcon.IconTypeFileAndParam);
-                        Bitmap bitmap = icon.ToBitmap();
-                        bIcon = ToByteArray(bitmap, System.Drawing.Imaging.ImageFormat.Png);
+                        using (icon)
+                        using (Bitmap bitmap = icon.ToBitmap())
+                        {
+                            bIcon = ToByteArray(bitmap, System.Drawing.Imaging.ImageFormat.Png);
+                        }
                         CachedIcons.Add(extension, bIcon);
                     }
                     catch (Exception exception)
@@ -169,7 +172,10 @@ namespace Lanteno.Utils.SimpleFiles
                 }
                 // The bitmap is read inside the using block and encoded after the shell file is
                 // disposed.
-                bytes = ToByteArray(bitmap, System.Drawing.Imaging.ImageFormat.Bmp);
+                using (bitmap)
+                {
+                    bytes = ToByteArray(bitmap, System.Drawing.Imaging.ImageFormat.Bmp);
+                }
 
             }
             catch (Exception e)
@@ -200,10 +206,13 @@ namespace Lanteno.Utils.SimpleFiles
             Icon ico = GetFileTypeIconFromFile.GetFileIcon(file, GetFileTypeIconFromFile.IconSize.Large, false);
             if (ico != null)
             {
-                Bitmap bitmap = ico.ToBitmap();
-                byte[] bytes = ToByteArray(bitmap, ImageFormat.Png);
+                using (ico)
+                using (Bitmap bitmap = ico.ToBitmap())
+                {
+                    byte[] bytes = ToByteArray(bitmap, ImageFormat.Png);
 
-                return bytes;
+                    return bytes;
+                }
             }
             else
                 return null;

@@ -19,13 +19,12 @@ namespace Lanteno.Utils.SimpleFiles
         public static List<string> GetFiles(string directory)
         {
             DirectoryInfo dirInfo = new DirectoryInfo(directory);
-            // Attributes must equal exactly Directory; a folder with any extra attribute flag
-            // fails this test and falls through to the parent-folder lookup.
-            if (!dirInfo.Attributes.Equals(FileAttributes.Directory))
+            // An existing folder is listed whatever its other attribute flags (read-only, hidden).
+            if (!dirInfo.Exists)
             {
                 // Treats the argument as a file path and lists its containing folder instead.
                 dirInfo = new FileInfo(directory).Directory;
-                if (!dirInfo.Attributes.Equals(FileAttributes.Directory))
+                if (!dirInfo.Exists)
                 {
                     return null;
                 }

@@ -183,7 +183,10 @@ namespace Lanteno.Utils.SimpleFiles
                 EmbeddedIconInfo embeddedIconInfo = getEmbeddedIconInfo(fileAndParam);
                 IntPtr LIcon = ExtractIcon(0, embeddedIconInfo.FileName, embeddedIconInfo.IconIndex);
                 // A zero handle from ExtractIcon makes Icon.FromHandle throw, which callers catch.
-                return Icon.FromHandle(LIcon);
+                // The clone owns its own copy, so the extracted handle can be destroyed.
+                Icon icon = (Icon)Icon.FromHandle(LIcon).Clone();
+                User32.DestroyIcon(LIcon);
+                return icon;
             }
             catch (Exception ex)
             {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using System.Windows.Threading;
 using Lanteno.Utils.Data;
 using Lanteno.Utils.Interfaces.Lists;
 using Xunit;
@@ -34,6 +36,24 @@ namespace Rummage.Tests.Utils
             Assert.Equal(0, notices);
             list.NotifyChanges();
             Assert.Equal(1, notices);
+        }
+
+        [Fact]
+        public void QueryableCollectionRaisesItsChangesAndRefreshesFromTheQueryItWasBuiltOn()
+        {
+            var source = new List<string> { "a" };
+            ITypedObservableCollectionIQuerableThreadSafe<string> list = new TypedObservableCollectionIQuerableThreadSafe<string>(Dispatcher.CurrentDispatcher, source.AsQueryable());
+            var seen = new List<NotifyCollectionChangedAction>();
+            list.CollectionChanged += (s, e) => seen.Add(e.Action);
+
+            list.Add("b");
+            list.Remove("b");
+            source.Add("c");
+            list.RefreshListFromSource(false);
+
+            Assert.Equal(new[] { "a", "c" }, list.ToArray());
+            Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Remove, NotifyCollectionChangedAction.Add }, seen.ToArray());
+            if (list.CanCancelEdit) list.CancelEdit();
         }
 
         [Fact]

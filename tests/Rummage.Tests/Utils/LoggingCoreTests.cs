@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
 using System.Threading;
@@ -34,6 +35,28 @@ namespace Rummage.Tests.Utils
             finally
             {
                 Trace.Listeners.Remove(listener);
+            }
+        }
+
+        [Fact]
+        public void EndLogCalledAgainWaitsForTheEntriesLoggedSinceTheLastEnd()
+        {
+            var written = new List<string>();
+            LantenoLoggingCore.WriteLantenoLogEventHandler slowWriter = entry =>
+            {
+                if (entry.Info == "after-end-5d2") { Thread.Sleep(300); lock (written) written.Add(entry.Info); }
+            };
+            LantenoLoggingCore.WriteLantenoLogEvent += slowWriter;
+            try
+            {
+                LantenoLoggingCore.EndLog();
+                LantenoLoggingCore.Log("TestModule", "TestMethod", "after-end-5d2", 5);
+                LantenoLoggingCore.EndLog();
+                lock (written) Assert.Equal(new[] { "after-end-5d2" }, written);
+            }
+            finally
+            {
+                LantenoLoggingCore.WriteLantenoLogEvent -= slowWriter;
             }
         }
 

@@ -61,6 +61,23 @@ namespace Rummage.Tests.Utils
         }
 
         [Fact]
+        public void FilesOfAReadOnlyFolderAreListedFromThatFolder()
+        {
+            string inner = MakeFile(Path.Combine("kept", "a.txt"));
+            MakeFile("other.txt");
+            var folder = new DirectoryInfo(Path.Combine(root, "kept"));
+            folder.Attributes |= FileAttributes.ReadOnly;
+            try
+            {
+                Assert.Equal(new[] { inner }, GetAndDeleteFiles.GetFiles(folder.FullName));
+            }
+            finally
+            {
+                folder.Attributes &= ~FileAttributes.ReadOnly;
+            }
+        }
+
+        [Fact]
         public void FileTypeServiceGivesASmallBitmapThumbnailOfAPicture()
         {
             string picture = Path.Combine(root, "photo.png");
