@@ -583,8 +583,7 @@ namespace Lanteno.Utils.Outlook
                         {
                             // Any failure while building the path or saving leaves an empty
                             // result, so callers must be ready for "" even when HasPicture is
-                            // true. A partly saved file is removed, else a later call reuses it.
-                            try { if (picturePath != "") File.Delete(picturePath); } catch { }
+                            // true.
                             picturePath = "";
                         }
 
