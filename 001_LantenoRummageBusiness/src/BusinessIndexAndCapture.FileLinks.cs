@@ -76,7 +76,7 @@ namespace Lanteno.Rummage.Business
                         {
                             LantenoLoggingCore.Log("BusinessIndexAndCapture", "AddFileToFileLinkTableQueue",
                                 "Start Add File Links to Table File: " + imp.Oid + "-" + imp.FullFileNameForImport,
-                                3);
+                                LogLevels.Diagnostic);
                         }
                         var fileExistsInFileLink = false;
                         IFileLink existingLink = null;
@@ -109,7 +109,7 @@ namespace Lanteno.Rummage.Business
                             {
                                 LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessAddFileToFileLinkTableQueue2",
                                 "Duplicate already in same batch, " + imp.FullFileNameForImport,
-                                3);
+                                LogLevels.Diagnostic);
                             }
                         }
                         else
@@ -148,7 +148,7 @@ namespace Lanteno.Rummage.Business
                                 
                                 var changesTransfer = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileLinkCreation,
                                                                      updatedFileLinks.ToDictionary(mc => mc.Key, mc => mc.Value.Oid),
-                                                                      -3);
+                                                                      (int)FileImportDBOperationEnum.FileLinkCreation);
 
                                 ewhlink.Reset();
 
@@ -161,12 +161,12 @@ namespace Lanteno.Rummage.Business
                                 {
                                     LantenoLoggingCore.Log("BusinessIndexAndCapture", "AddFileToFileLinkTableQueue",
                                         "Add File To FileLink Table End",
-                                        3);
+                                        LogLevels.Diagnostic);
                                 }
                             }
                             catch (Exception ex)
                             {
-                                LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessAddFileToFileLinkTableQueue", "Enqueue " + ex, 3);
+                                LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessAddFileToFileLinkTableQueue", "Enqueue " + ex, LogLevels.Diagnostic);
 
                                 wip.RollbackTransaction();
 
@@ -181,17 +181,17 @@ namespace Lanteno.Rummage.Business
                                     // this happens from time to time when there are multiple crc processes running
                                     // so to keep things simple a short delay is used to let process catch up
 
-                                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "Sleeping", "Sleeping to allow delete job to run " + ex, 3);
+                                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "Sleeping", "Sleeping to allow delete job to run " + ex, LogLevels.Diagnostic);
                                     Thread.Sleep(1);
                                 }
                                 else
                                 {
-                                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "Not Sleeping", "Sql exception not treated as unique constraint " + ex, 3);
+                                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "Not Sleeping", "Sql exception not treated as unique constraint " + ex, LogLevels.Diagnostic);
                                 }
                             }
                             else
                             {
-                                LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessAddFileToFileLinkTableQueue", "Rolling Back Transaction " + ex, 3);
+                                LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessAddFileToFileLinkTableQueue", "Rolling Back Transaction " + ex, LogLevels.Diagnostic);
                             }
                             wip.RollbackTransaction();
                         }
@@ -214,7 +214,7 @@ namespace Lanteno.Rummage.Business
 
                     LantenoLoggingCore.Log("BusinessIndexAndCapture", "AddFileToFileLinkTableQueue",
                                                    "Process Add File To File Link Table Queue Error:" + ex,
-                                                   3);
+                                                   LogLevels.Diagnostic);
                 }
                 finally
                 {

@@ -111,7 +111,7 @@ namespace Lanteno.Rummage.Business
                             }
                             catch (Exception ex)
                             {
-                                LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessIndexFileQueue", "Process IndexFile Queue Innner Error:" + ex.ToString(), 3);
+                                LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessIndexFileQueue", "Process IndexFile Queue Innner Error:" + ex.ToString(), LogLevels.Diagnostic);
                             }
                         }
 
@@ -148,7 +148,7 @@ namespace Lanteno.Rummage.Business
                                     "BusinessIndexAndCapture",
                                     "ProcessIndexFileQueue",
                                     "End Indexing Loop",
-                                    3);
+                                    LogLevels.Diagnostic);
                             }
                         }
                         catch
@@ -157,7 +157,7 @@ namespace Lanteno.Rummage.Business
                                 "BusinessIndexAndCapture",
                                 "ProcessIndexFileQueue",
                                 "Rolling Back Transaction ",
-                                3);
+                                LogLevels.Diagnostic);
                             unitOfWork.RollbackTransaction();
                         }
                     }
@@ -176,7 +176,7 @@ namespace Lanteno.Rummage.Business
                             var indexObj = new MultiThreadObjectChangesTransfer(
                                 FileImportDBOperationEnum.FileIndexed,
                                 this.indexDict, 
-                                -9);
+                                (int)FileImportDBOperationEnum.FileIndexed);
 
                             // The reset must happen before the enqueue. Otherwise the DB thread
                             // could signal first and the reset would erase that signal.
@@ -194,7 +194,7 @@ namespace Lanteno.Rummage.Business
                         catch (Exception ex)
                         {
                             this.indexLoopStatus = LoopStatusEnum.Running;
-                            LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessIndexFileQueue", "Enqueue " + ex.ToString(), 3);
+                            LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessIndexFileQueue", "Enqueue " + ex.ToString(), LogLevels.Diagnostic);
                         }
                     }
                     else
@@ -216,7 +216,7 @@ namespace Lanteno.Rummage.Business
                 }
                 catch (Exception ex)
                 {
-                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessIndexFileQueue", "Process Index File 2 Error: " + ex.ToString(), 3);
+                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessIndexFileQueue", "Process Index File 2 Error: " + ex.ToString(), LogLevels.Diagnostic);
                     // If the batch was not handed over, each file's decrement is undone so the
                     // counter of files still to index stays correct.
                     if (needToEnqueue == false && this.indexDict != null && this.indexDict.Any())
@@ -259,7 +259,7 @@ namespace Lanteno.Rummage.Business
             {
                 if (LantenoLoggingCore.SendToDebugView)
                 {
-                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "IndexFileInternal", "Start Indexing File: " + imp.Oid + "-" + imp.FullFileNameForImport, 3);
+                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "IndexFileInternal", "Start Indexing File: " + imp.Oid + "-" + imp.FullFileNameForImport, LogLevels.Diagnostic);
                 }
 
                 // This may sleep so that indexing does not compete with a user who is busy on the
@@ -346,7 +346,7 @@ namespace Lanteno.Rummage.Business
 
                     if (LantenoLoggingCore.SendToDebugView)
                     {
-                        LantenoLoggingCore.Log("BusinessIndexAndCapture", "IndexFileInternal", "End Indexing File: " + imp.Oid + "-" + imp.FullFileNameForImport, 3);
+                        LantenoLoggingCore.Log("BusinessIndexAndCapture", "IndexFileInternal", "End Indexing File: " + imp.Oid + "-" + imp.FullFileNameForImport, LogLevels.Diagnostic);
                     }
                 }
                 else
@@ -358,7 +358,7 @@ namespace Lanteno.Rummage.Business
                             "BusinessIndexAndCapture",
                             "IndexFileInternal",
                             "Indexing File does not exist: " + imp.Oid + "-" + imp.FullFileNameForImport,
-                            3);
+                            LogLevels.Diagnostic);
                     }
 
                     // A missing file still counts as processed, with false, so it leaves the
@@ -376,7 +376,7 @@ namespace Lanteno.Rummage.Business
                     "BusinessIndexAndCapture",
                     "IndexFileInternal",
                     "Exception: " + ex.ToString(),
-                    3);
+                    LogLevels.Diagnostic);
 
                 // remove flag and reset
                 this.indexDict.TryAdd(imp.Oid, false);
@@ -410,7 +410,7 @@ namespace Lanteno.Rummage.Business
                                     "BusinessIndexAndCapture",
                                     "FindArrayInsideArray",
                                     "File text less than length of tag",
-                                    3);
+                                    LogLevels.Diagnostic);
                             }
                         }
                         return false;
@@ -442,7 +442,7 @@ namespace Lanteno.Rummage.Business
                         "BusinessIndexAndCapture",
                         "FindArrayInsideArray",
                         ex.ToString(),
-                        3);
+                        LogLevels.Diagnostic);
                 }
             }
 
@@ -587,7 +587,7 @@ namespace Lanteno.Rummage.Business
                             var indexObj = new MultiThreadObjectChangesTransfer(
                                     FileImportDBOperationEnum.FileCleanedUp,
                                     this.cleanupDict, 
-                                    -8);
+                                    (int)FileImportDBOperationEnum.FileCleanedUp);
 
                             // The field is cleared before the enqueue so the queued dictionary is
                             // owned only by the transfer object.
@@ -602,14 +602,14 @@ namespace Lanteno.Rummage.Business
                         catch (Exception ex)
                         {
                             this.cleanLoopStatus = LoopStatusEnum.Running;
-                            LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessCleanQueue", "Enqueue " + ex.ToString(), 3);
+                            LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessCleanQueue", "Enqueue " + ex.ToString(), LogLevels.Diagnostic);
                         }
                     }
                     else
                     {
                         if (LantenoLoggingCore.SendToDebugView)
                         {
-                            LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessCleanQueue", "Ended Clean Queue", 3);
+                            LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessCleanQueue", "Ended Clean Queue", LogLevels.Diagnostic);
                         }
 
                         // The loop only goes idle after two passes in a row find nothing. The
@@ -631,7 +631,7 @@ namespace Lanteno.Rummage.Business
                 }
                 catch (Exception ex)
                 {
-                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessCleanQueue", "ProcessCleanQueue Error: " + ex.ToString(), 3);
+                    LantenoLoggingCore.Log("BusinessIndexAndCapture", "ProcessCleanQueue", "ProcessCleanQueue Error: " + ex.ToString(), LogLevels.Diagnostic);
                 }
                 finally
                 {

@@ -226,7 +226,7 @@ namespace Lanteno.Rummage.Business
                         {
                             // flag this as processing with a pending DB operation so we dont start this thread again till the DB operation is done
                             sharedTagsLoopStatus = LoopStatusEnum.DBOperationPending;
-                            MultiThreadObjectChangesTransfer mtotChanges = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.CreatedRequiredSupportingRecords, checkThisDate, -2);
+                            MultiThreadObjectChangesTransfer mtotChanges = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.CreatedRequiredSupportingRecords, checkThisDate, (int)FileImportDBOperationEnum.CreatedRequiredSupportingRecords);
                             // Reset before Enqueue, so a Set from the DB-changes side cannot land
                             // before the reset and be wiped out. That would leave this thread
                             // stuck in DBOperationPending.
@@ -461,7 +461,7 @@ namespace Lanteno.Rummage.Business
                         {
                             // flag this as processing with a pending DB operation so we dont start this thread again till the DB operation is done
                             hashLoopStatus = LoopStatusEnum.DBOperationPending;
-                            MultiThreadObjectChangesTransfer mtotChanges = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileHashed, hashDict, -7);
+                            MultiThreadObjectChangesTransfer mtotChanges = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileHashed, hashDict, (int)FileImportDBOperationEnum.FileHashed);
                             // hashDict is cleared once the change object holds the results, so
                             // this thread does not write into a dictionary that is already queued.
                             hashDict = null;

@@ -28,10 +28,10 @@ namespace Lanteno.Rummage.Business
             // file's record (state 3) to be dealt with is left for after it, so the delete stage
             // never removes the link this stage has just taken over.
             List<string> pathsBeingDeleted = repository.GetIQuerableListOfRecords<IFileImport>(uow)
-                .Where(d => (int)d.FileChangeState == 3 && d.IsCompleted == false && d.IsDeletedLANTENO == false).Select(d => d.FullFileNameForImport).ToList();
+                .Where(d => (int)d.FileChangeState == (int)EnumFileChangeState.NeedsReplaced && d.IsCompleted == false && d.IsDeletedLANTENO == false).Select(d => d.FullFileNameForImport).ToList();
             return
                  repository.GetIQuerableListOfRecords<IFileImport>(uow).
-                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState !=3) && !pathsBeingDeleted.Contains(t.FullFileNameForImport))
+                    Where(t =>  ( t.HashOfFile!=null)&&(((t.CreatedNTFSLink == null || t.CreatedNTFSLink == false) || (t.DoneFileLink ==null || t.DoneFileLink==false)) &&(t.IsCompleted==false) &&(t.IsDeletedLANTENO==false) && (int)t.FileChangeState != (int)EnumFileChangeState.NeedsReplaced) && !pathsBeingDeleted.Contains(t.FullFileNameForImport))
                         .OrderByDescending(x => x.LastModifiedDateOfFile)
                         .Take<IFileImport>(500);
         }

@@ -202,7 +202,7 @@ namespace Lanteno.Rummage.Business
             int failuresAllowed = FailuresAllowed(ref firstCallFilesNeedingHashing);
             return repository.GetIQuerableListOfRecords<IFileImport>(uow)
                 .Where(t => t.HashOfFile == null && t.FailureCount < failuresAllowed
-                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != 3)
+                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != (int)EnumFileChangeState.NeedsReplaced)
                 .OrderByDescending(x => x.LastModifiedDateOfFile)
                 .Take(500);
         }
@@ -213,7 +213,7 @@ namespace Lanteno.Rummage.Business
         public IQueryable<IFileImport> FilesNeedingDeleting(ref IUnitOfWork uow)
         {
             return repository.GetIQuerableListOfRecords<IFileImport>(uow)
-                .Where(t => (int)t.FileChangeState == 3 && t.IsCompleted == false && t.IsDeletedLANTENO == false)
+                .Where(t => (int)t.FileChangeState == (int)EnumFileChangeState.NeedsReplaced && t.IsCompleted == false && t.IsDeletedLANTENO == false)
                 .Take(500);
         }
 
@@ -224,7 +224,7 @@ namespace Lanteno.Rummage.Business
         {
             return repository.GetIQuerableListOfRecords<IFileImport>(uow)
                 .Where(t => t.BackedUpFile == null && t.FailureCount < 1
-                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != 3)
+                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != (int)EnumFileChangeState.NeedsReplaced)
                 .OrderByDescending(x => x.LastModifiedDateOfFile)
                 .Take(500);
         }
@@ -238,7 +238,7 @@ namespace Lanteno.Rummage.Business
             int failuresAllowed = FailuresAllowed(ref FirstCallFilesNeedingBasicTagging);
             return repository.GetIQuerableListOfRecords<IFileImport>(uow)
                 .Where(t => t.DoneBasicSearchForTags == null && t.IFileLink != null && t.FailureCount < failuresAllowed
-                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != 3)
+                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != (int)EnumFileChangeState.NeedsReplaced)
                 .OrderByDescending(x => x.LastModifiedDateOfFile)
                 .Take(500);
         }
@@ -252,7 +252,7 @@ namespace Lanteno.Rummage.Business
             int failuresAllowed = FailuresAllowed(ref FirstCallFilesNeedingContentsIndexing);
             return repository.GetIQuerableListOfRecords<IFileImport>(uow)
                 .Where(t => t.StoredInContentsInIndex == null && t.HashOfFile != null && t.IFileLink != null && t.FailureCount < failuresAllowed
-                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != 3)
+                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != (int)EnumFileChangeState.NeedsReplaced)
                 .OrderByDescending(x => x.LastModifiedDateOfFile)
                 .Take(500);
         }
@@ -267,7 +267,7 @@ namespace Lanteno.Rummage.Business
             return repository.GetIQuerableListOfRecords<IFileImport>(uow)
                 .Where(t => t.DoneFileLink == true && t.CreatedRequiredSupportingRecords == true && t.DoneBasicSearchForTags == true
                     && t.StoredInContentsInIndex != null && t.FailureCount < failuresAllowed
-                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != 3)
+                    && t.IsCompleted == false && t.IsDeletedLANTENO == false && (int)t.FileChangeState != (int)EnumFileChangeState.NeedsReplaced)
                 .Take(500);
         }
 
