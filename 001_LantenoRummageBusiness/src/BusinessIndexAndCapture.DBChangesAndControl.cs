@@ -119,9 +119,7 @@ namespace Lanteno.Rummage.Business
 
             try
             {
-                bool status = true;
-
-                cleanupDict.TryAdd(imp.Oid, status);
+                cleanupDict.TryAdd(imp.Oid, true);
             }
             catch (Exception ex)
             {

@@ -36,11 +36,8 @@ namespace Lanteno.Rummage.Business
                 
                     // The tag and the file are reloaded by Oid into this unit of work, so the link
                     // refers to objects it owns rather than to the caller's instances.
-                    var associatedTag = uw.GetObjectByKey<IBaseTag>(tag.Oid);
-
-                    newRecord.IAssociatedTag = associatedTag;
-                    var createdFile = uw.GetObjectByKey<IFileLink>(file.Oid);
-                    newRecord.IFileToBeAssociatedWith = createdFile;
+                    newRecord.IAssociatedTag = uw.GetObjectByKey<IBaseTag>(tag.Oid);
+                    newRecord.IFileToBeAssociatedWith = uw.GetObjectByKey<IFileLink>(file.Oid);
 
                     newRecord.Save();
                     uw.CommitChanges();

@@ -78,7 +78,7 @@ namespace Lanteno.Rummage.Business
 
         public void AddIfMissingCommonFileTypeTags(ref IUnitOfWork uow)
         {
-            var masterTag = GetHardCodedMasterTagAddIfMissing(ref uow, RummageHardCodedMasterTags.FileType);
+            GetHardCodedMasterTagAddIfMissing(ref uow, RummageHardCodedMasterTags.FileType);
             // Only this method commits, so the master tag and any type record created with it are
             // persisted before returning.
             uow.CommitChanges();
@@ -87,7 +87,7 @@ namespace Lanteno.Rummage.Business
         public void AddIfMissingCommonDocumentTypeTags(ref IUnitOfWork uow)
         {
             // The Document type is created or found and cached, but not committed here.
-            var masterTag = GetHardCodedTagTypeAddIfMissing(ref uow, RummageHardCodedTagTypes.Document);
+            GetHardCodedTagTypeAddIfMissing(ref uow, RummageHardCodedTagTypes.Document);
         }
 
         /// <summary>
@@ -114,7 +114,6 @@ namespace Lanteno.Rummage.Business
         {
             // The match is on the exact tag and file pair, so calling this again for the same pair
             // finds the existing association instead of adding another.
-            var gteExpression =
                 repository.GetRecordAddIfDoesntExist<IFileTagAssociation>(
                     uow,
                     x => x.IAssociatedTag == tag && x.IFileToBeAssociatedWith == file);
@@ -148,8 +147,7 @@ namespace Lanteno.Rummage.Business
             // in, even when the tag was created under a different one.
             if (masterCodesCache.ContainsKey(masterTag))
             {
-                var twp = uow.GetObjectByKey<ITagText>(masterCodesCache[masterTag]);
-                return twp;
+                return uow.GetObjectByKey<ITagText>(masterCodesCache[masterTag]);
             }
             IBaseTag gte = null;
             ITypeTag tagType = GetMasterTagTypeAddIfMissing(ref uow);
