@@ -34,7 +34,7 @@ namespace Lanteno.Rummage.Business
         /// full run and also when skipped because a run is in progress. Exceptions from the queries
         /// are not caught here.
         /// </summary>
-        public static bool AnalyiseFilesToWorkOutChanges(IUnitOfWork uow, DateTime batchStartDateTime, IRummageRepository repo, IBusinessUnitFactory IBusinessUnitFactory, ConcurrentBag<Tuple<string, string, string, DateTime, DateTime, long , string>> filesToProcess)
+        public static bool AnalyiseFilesToWorkOutChanges(IUnitOfWork uow, DateTime batchStartDateTime, IRummageRepository repo, IBusinessUnitFactory businessUnitFactory, ConcurrentBag<Tuple<string, string, string, DateTime, DateTime, long , string>> filesToProcess)
         {
             // The flag is read and set under one lock, so only one of two calls at once runs.
             bool alreadyProcessing;
@@ -74,7 +74,7 @@ namespace Lanteno.Rummage.Business
                             // The INSERT below writes FileIsPossiblyNew=0 for recorded files. The
                             // possibly-new rows that the pairing steps match against must
                             // therefore come from this call.
-                            IBusinessUnitFactory.CreateFileForAnalysisRecords(filesToProcess, batchStartDateTime);
+                            businessUnitFactory.CreateFileForAnalysisRecords(filesToProcess, batchStartDateTime);
                             //Build Up FileImport
                             query = @"INSERT INTO FileForAnalysis ([FullFileNameForImport], [FileNameForImport], [FileExtensionForImport], [FilePathForImport], [LastModifiedDateOfFile], [CreatedDateOfFile], [FileSize], [BatchStartDateTime], [FileChangeState], [FileContentChanged], [DriveOrFolderNotScanned], [FileNotChanged], [FilePossiblyDeleted], [FileIsPossiblyNew], [FileOldName], [FileOldExtension], [FileOldFolder], [OptimisticLockField], [CreatedDateTime], [LastModifiedDatetime], [IsProcessed], [IsCompleted], [PreviousNTFSLinkFullNameAndPath], [PreviousHashOfFile],[FileLink],[SQLQueryNumber]) SELECT FileFullPathAndNameInUCase, OriginalName, OriginalExtension, OriginalFileLocation, FileLastModifiedDate, FileCreatedDate, FileSize,@dte ,0, 0 , 0, 0, 1, 0, '', '', '',0,@dte1,@dte1,0,0,NTFSLinkFullNameAndPath,FileHash,OID,0  FROM FileLink WHERE GCRecord is null";
                             // Copies each FileLink record whose GCRecord is null as a
@@ -119,13 +119,13 @@ namespace Lanteno.Rummage.Business
                             // Only roots of recorded files that are now possibly missing are
                             // checked. A drive whose recorded files were all found again is never
                             // probed.
-                            List<string> vp = repo.GetIQuerableListOfRecords<IFileForAnalysis>(uow).Where(q => q.FilePossiblyDeleted ==true).Select(y => y.FilePathForImport).Distinct().ToList();
+                            List<string> possiblyDeletedPaths = repo.GetIQuerableListOfRecords<IFileForAnalysis>(uow).Where(q => q.FilePossiblyDeleted ==true).Select(y => y.FilePathForImport).Distinct().ToList();
                             // Example: "D:\Photos\" gives "D:\". A null path gives null, and a
                             // relative path gives an empty string; neither names a drive, so
                             // neither is excluded.
-                            List<string> vps = vp.Select(y => System.IO.Path.GetPathRoot(y)).Distinct().ToList();
+                            List<string> pathRoots = possiblyDeletedPaths.Select(y => System.IO.Path.GetPathRoot(y)).Distinct().ToList();
 
-                            foreach (string driveLetter in vps)
+                            foreach (string driveLetter in pathRoots)
                             {
                                 try
                                 {
@@ -1214,17 +1214,17 @@ namespace Lanteno.Rummage.Business
                             query = @"select Count(*) from FileForAnalysis                                            
                             WHERE FileChangeState = 3";
 
-                            // The state 3 (deleted) count goes into iNewCount2. A null or
+                            // The state 3 (deleted) count goes into iDeletedCount. A null or
                             // unparseable result leaves the count at 0, so the matching counter is
                             // simply not advanced.
                             object o = uow.ExecuteScalar(query);
 
 
-                            int iNewCount2 = 0;
+                            int iDeletedCount = 0;
                             if (o != null)
                             {
 
-                                int.TryParse(o.ToString(), out iNewCount2);
+                                int.TryParse(o.ToString(), out iDeletedCount);
                             }
 
                             //New files
@@ -1334,26 +1334,26 @@ namespace Lanteno.Rummage.Business
 
                             // Counters are advanced only when a StatusManager exists. The import
                             // above has already been written either way.
-                            if (IBusinessUnitFactory.StatusManager != null)
+                            if (businessUnitFactory.StatusManager != null)
                             {
 
                                 // One call per file. Example: 3 new, 2 changed and 1 deleted give
                                 // 3, 2 and 1 calls on the three counters.
                                 for (int i = 0; i < iNewCount; i++)
                                 {
-                                    IBusinessUnitFactory.StatusManager.IncrementAllTotalsWithNewFile();
+                                    businessUnitFactory.StatusManager.IncrementAllTotalsWithNewFile();
                                 }
 
                                 for (int i = 0; i < iUpdatedCount; i++)
                                 {
-                                    IBusinessUnitFactory.StatusManager.IncrementAllTotalsWithModifiedFile();
+                                    businessUnitFactory.StatusManager.IncrementAllTotalsWithModifiedFile();
                                 }
 
-                                for (int i = 0; i < iNewCount2; i++)
+                                for (int i = 0; i < iDeletedCount; i++)
                                 {
                                     // Called once for each state 3 row, using the count held in
-                                    // iNewCount2.
-                                    IBusinessUnitFactory.StatusManager.IncrementTotalFilesToDelete(true);
+                                    // iDeletedCount.
+                                    businessUnitFactory.StatusManager.IncrementTotalFilesToDelete(true);
                                 }
                             }
                             return true;

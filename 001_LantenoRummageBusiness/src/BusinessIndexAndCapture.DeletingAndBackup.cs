@@ -303,8 +303,8 @@ namespace Lanteno.Rummage.Business
                     // and kept for later runs.
                     if (initialSpaceOnHardDisk < 0)
                     {
-                        DriveInfo drives = new DriveInfo(root);
-                        initialSpaceOnHardDisk = drives.AvailableFreeSpace;
+                        DriveInfo drive = new DriveInfo(root);
+                        initialSpaceOnHardDisk = drive.AvailableFreeSpace;
                     }
 
                     var imports = (bus.FilesNeedingBackingUp(ref uow)).ToList();
@@ -351,11 +351,11 @@ namespace Lanteno.Rummage.Business
                             {
                                 backupLoopStatus = LoopStatusEnum.DBOperationPending;
 
-                                MultiThreadObjectChangesTransfer test = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileBackedUp, backupFileDict, (int)FileImportDBOperationEnum.FileBackedUp);
+                                MultiThreadObjectChangesTransfer changesTransfer = new MultiThreadObjectChangesTransfer(FileImportDBOperationEnum.FileBackedUp, backupFileDict, (int)FileImportDBOperationEnum.FileBackedUp);
                                 // Reset before enqueueing for the same reason as in the delete
                                 // loop: a signal from the DB thread must not be wiped out.
                                 ewhBackup.Reset();
-                                fileImportChanges.Enqueue(test);
+                                fileImportChanges.Enqueue(changesTransfer);
                                 backupFileDict = null;
                                 CallProcessDBChangesAsync();
 

@@ -91,18 +91,18 @@ namespace Lanteno.Rummage.Business
                             }
                             else if(!dupeFilesToSkipHash.Contains(imp.FullFileNameForImport))
                             {
-                                var fileExists = repository.CreateRecord<IFileLink>(wip);
-                                fileExists.OriginalFileLocation = imp.FilePathForImport;
-                                fileExists.OriginalName = imp.FileNameForImport;
-                                fileExists.OriginalExtension = imp.FileExtensionForImport;
-                                fileExists.FileFullPathAndNameInUCase = imp.FullFileNameForImport;
+                                var newLink = repository.CreateRecord<IFileLink>(wip);
+                                newLink.OriginalFileLocation = imp.FilePathForImport;
+                                newLink.OriginalName = imp.FileNameForImport;
+                                newLink.OriginalExtension = imp.FileExtensionForImport;
+                                newLink.FileFullPathAndNameInUCase = imp.FullFileNameForImport;
 
-                                fileExists.FileHash = imp.HashOfFile;
-                                fileExists.NTFSLinkFullNameAndPath = imp.NTFSLinkFullNameAndPath;
-                                fileExists.FileSize = imp.FileSize;
-                                fileExists.FileLastModifiedDate = imp.LastModifiedDateOfFile;
-                                fileExists.FileCreatedDate = imp.CreatedDateOfFile;
-                                updatedFileLinks.Add(imp.Oid, fileExists);
+                                newLink.FileHash = imp.HashOfFile;
+                                newLink.NTFSLinkFullNameAndPath = imp.NTFSLinkFullNameAndPath;
+                                newLink.FileSize = imp.FileSize;
+                                newLink.FileLastModifiedDate = imp.LastModifiedDateOfFile;
+                                newLink.FileCreatedDate = imp.CreatedDateOfFile;
+                                updatedFileLinks.Add(imp.Oid, newLink);
                                 dupeFilesToSkipHash.Add(imp.FullFileNameForImport);
                             }
                             else

@@ -304,7 +304,7 @@ namespace Lanteno.Rummage.Business
                         // matching may run on several threads here.
                         if (this.MaxParallelThreadsPerTask != 0)
                         {
-                            Parallel.ForEach(tagsInSystem, new ParallelOptions { MaxDegreeOfParallelism = this.MaxParallelThreadsPerTask }, (tag, LoopState2) =>
+                            Parallel.ForEach(tagsInSystem, new ParallelOptions { MaxDegreeOfParallelism = this.MaxParallelThreadsPerTask }, (tag, LoopState) =>
                             {
                                     if (this.pauseThread)
                                     {
@@ -584,7 +584,7 @@ namespace Lanteno.Rummage.Business
                         try
                         {
                             this.cleanLoopStatus = LoopStatusEnum.DBOperationPending;
-                            var indexObj = new MultiThreadObjectChangesTransfer(
+                            var cleanupObj = new MultiThreadObjectChangesTransfer(
                                     FileImportDBOperationEnum.FileCleanedUp,
                                     this.cleanupDict, 
                                     (int)FileImportDBOperationEnum.FileCleanedUp);
@@ -595,7 +595,7 @@ namespace Lanteno.Rummage.Business
                             // The reset comes before the enqueue so that the DB thread's signal
                             // cannot be lost.
                             this.ewhCleanup.Reset();
-                            this.fileImportChanges.Enqueue(indexObj);
+                            this.fileImportChanges.Enqueue(cleanupObj);
                             // Call DB Operation
                             this.CallProcessDBChangesAsync();
                         }

@@ -28,7 +28,7 @@ namespace Lanteno.Rummage.Business
         /// </summary>
         public ConcurrentDictionary<string, Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>> BulkAddIContactsToTagsWithAssociatedRecords(IEnumerable<IContact> people)
         {
-            var p = container.Resolve<IParallelForEachSettings>();
+            var parallelSettings = container.Resolve<IParallelForEachSettings>();
             var firstNames = new ConcurrentDictionary<string, Pair<string, ITagText>>();
             var secondNames = new ConcurrentDictionary<string, Pair<string, ITagText>>();
             var fullNames = new ConcurrentDictionary<string, Pair<string, ITagText>>();
@@ -40,7 +40,7 @@ namespace Lanteno.Rummage.Business
             // ParallelOptions rejects a MaxDegreeOfParallelism of 0 with an
             // ArgumentOutOfRangeException, so 0 is treated here as "run sequentially" rather than
             // passed on.
-            if (p.MaxDegreesOfParallism == 0)
+            if (parallelSettings.MaxDegreesOfParallism == 0)
             {
                 foreach (IContact person in people)
                 {
@@ -51,7 +51,7 @@ namespace Lanteno.Rummage.Business
             {
                 // Every worker writes into the same dictionaries, which is why they are
                 // concurrent. The loop body must stay safe to run for several people at once.
-                Parallel.ForEach(people, new ParallelOptions { MaxDegreeOfParallelism = p.MaxDegreesOfParallism }, person =>
+                Parallel.ForEach(people, new ParallelOptions { MaxDegreeOfParallelism = parallelSettings.MaxDegreesOfParallism }, person =>
                 {
                     InnerLoopForBulkContactLoad(firstNames, secondNames, fullNames, connectedContacts, mobileNumbers, emailAddresses, pictures, person);
                 });

@@ -26,7 +26,7 @@ namespace Lanteno.Rummage.Business {
                                                         ConcurrentDictionary<string, Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>> connectedContacts,
                                                         ConcurrentDictionary<string, Pair<string, ITagText>> mobileNumbers,
                                                         ConcurrentDictionary<string, Pair<string, ITagText>> emailAddresses,
-                                                        ConcurrentDictionary<string, Pair<byte[], IAssociatedImage>> pictures, IContact x
+                                                        ConcurrentDictionary<string, Pair<byte[], IAssociatedImage>> pictures, IContact contact
                                                         ) {
             bool haveFoundFullName = false;
             List<Pair<string, ITagText>> tags = new List<Pair<string, ITagText>>();
@@ -34,10 +34,10 @@ namespace Lanteno.Rummage.Business {
             // Names are keyed upper-cased and trimmed, so "ann lee " and "ANN LEE" share one tag.
             // A full name already in the dictionary adds that existing entry to this contact and
             // marks the full name as found.
-            if (!string.IsNullOrWhiteSpace(x.FullName)) {
-                pair = new Pair<string, ITagText>(x.FullName, null);
-                if (!fullNames.TryAdd(x.FullName.ToUpper().Trim(), pair)) {
-                    tags.Add(fullNames[x.FullName.ToUpper().Trim()]);
+            if (!string.IsNullOrWhiteSpace(contact.FullName)) {
+                pair = new Pair<string, ITagText>(contact.FullName, null);
+                if (!fullNames.TryAdd(contact.FullName.ToUpper().Trim(), pair)) {
+                    tags.Add(fullNames[contact.FullName.ToUpper().Trim()]);
                     haveFoundFullName = true;
                 } else {
                     tags.Add(pair);
@@ -45,46 +45,46 @@ namespace Lanteno.Rummage.Business {
             }
             // First names follow the same rule as full names: the first contact to bring a value
             // owns the new pair, and later contacts with that value share it.
-            if (!string.IsNullOrWhiteSpace(x.FirstName)) {
-                pair = new Pair<string, ITagText>(x.FirstName, null);
-                if (firstNames.TryAdd(x.FirstName.ToUpper().Trim(), pair)) {
+            if (!string.IsNullOrWhiteSpace(contact.FirstName)) {
+                pair = new Pair<string, ITagText>(contact.FirstName, null);
+                if (firstNames.TryAdd(contact.FirstName.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
                 } else {
-                    tags.Add(firstNames[x.FirstName.ToUpper().Trim()]);
+                    tags.Add(firstNames[contact.FirstName.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.LastName)) {
-                pair = new Pair<string, ITagText>(x.LastName, null);
-                if (secondNames.TryAdd(x.LastName.ToUpper().Trim(), pair)) {
+            if (!string.IsNullOrWhiteSpace(contact.LastName)) {
+                pair = new Pair<string, ITagText>(contact.LastName, null);
+                if (secondNames.TryAdd(contact.LastName.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
                 } else {
-                    tags.Add(secondNames[x.LastName.ToUpper().Trim()]);
+                    tags.Add(secondNames[contact.LastName.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.MobileTelephoneNumber)) {
-                pair = new Pair<string, ITagText>(x.MobileTelephoneNumber, null);
-                if (mobileNumbers.TryAdd(x.MobileTelephoneNumber.ToUpper().Trim(), pair)) {
+            if (!string.IsNullOrWhiteSpace(contact.MobileTelephoneNumber)) {
+                pair = new Pair<string, ITagText>(contact.MobileTelephoneNumber, null);
+                if (mobileNumbers.TryAdd(contact.MobileTelephoneNumber.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
                 } else {
-                    tags.Add(mobileNumbers[x.MobileTelephoneNumber.ToUpper().Trim()]);
+                    tags.Add(mobileNumbers[contact.MobileTelephoneNumber.ToUpper().Trim()]);
                 }
             }
-            if (!string.IsNullOrWhiteSpace(x.EmailAddress)) {
-                pair = new Pair<string, ITagText>(x.EmailAddress, null);
-                if (emailAddresses.TryAdd(x.EmailAddress.ToUpper().Trim(), pair)) {
+            if (!string.IsNullOrWhiteSpace(contact.EmailAddress)) {
+                pair = new Pair<string, ITagText>(contact.EmailAddress, null);
+                if (emailAddresses.TryAdd(contact.EmailAddress.ToUpper().Trim(), pair)) {
                     tags.Add(pair);
                 } else {
-                    tags.Add(emailAddresses[x.EmailAddress.ToUpper().Trim()]);
+                    tags.Add(emailAddresses[contact.EmailAddress.ToUpper().Trim()]);
                 }
             }
             Pair<byte[], IAssociatedImage> associatedImagePair = null;
             // Pictures are de-duplicated by content hash. Every contact with the image refers to
             // the one pair stored for it.
-            if (x.Picture != null) {
-                string pictureHash = Hashing.Hash(x.Picture);
+            if (contact.Picture != null) {
+                string pictureHash = Hashing.Hash(contact.Picture);
 
                 if (!pictures.ContainsKey(pictureHash)) {
-                    associatedImagePair = new Pair<byte[], IAssociatedImage>(x.Picture, null);
+                    associatedImagePair = new Pair<byte[], IAssociatedImage>(contact.Picture, null);
                     pictures.TryAdd(pictureHash, associatedImagePair);
                 }
                 associatedImagePair = pictures[pictureHash];
@@ -93,16 +93,16 @@ namespace Lanteno.Rummage.Business {
             // contact brought the same full name first, a number is appended to keep it apart from
             // the existing key. The number counts on past keys already taken, so every contact
             // keeps an entry, and loading the same contacts again gives the same keys.
-            string hash = x.FullName;
+            string key = contact.FullName;
             int keyNumber = 1;
-            if (haveFoundFullName || string.IsNullOrWhiteSpace(hash)) {
-                hash = hash + "_" + keyNumber;
+            if (haveFoundFullName || string.IsNullOrWhiteSpace(key)) {
+                key = key + "_" + keyNumber;
             }
 
             Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>> pairToAdd = new Pair<Pair<byte[], IAssociatedImage>, List<Pair<string, ITagText>>>(associatedImagePair, tags);
 
-            while (!connectedContacts.TryAdd(hash, pairToAdd)) {
-                hash = x.FullName + "_" + ++keyNumber;
+            while (!connectedContacts.TryAdd(key, pairToAdd)) {
+                key = contact.FullName + "_" + ++keyNumber;
             }
         }
 

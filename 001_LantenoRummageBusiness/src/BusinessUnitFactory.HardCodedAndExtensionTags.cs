@@ -80,50 +80,50 @@ namespace Lanteno.Rummage.Business
                         // Each child is resolved from the container with its own "type" and
                         // "parent" overrides. The names must match the constructor parameter names
                         // of the registered ITagHardCodedDateGroup.
-                        ITagHardCodedDateGroup tmp = null;
+                        ITagHardCodedDateGroup dateGroup = null;
 
                         //Yesterday
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.Yesterday), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.Yesterday), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //Tomorrow
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.Tomorrow), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.Tomorrow), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //5 Years Ago
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.FiveYearsAgo), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.FiveYearsAgo), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //5 Years Time
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.FiveYearsFromNow), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.FiveYearsFromNow), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //1 Year Ago
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.OneYearAgo), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.OneYearAgo), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //1 Year Time
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.OneYearFromNow), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.OneYearFromNow), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //10 Years Ago
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.TenYearsAgo), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.TenYearsAgo), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //10 Years Time
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.TenYearsFromNow), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.TenYearsFromNow), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //Last week
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.LastWeek), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.LastWeek), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //Next week
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.NextWeek), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.NextWeek), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //Last month
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.LastMonth), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.LastMonth), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //Next month
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.NextMonth), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.NextMonth), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //Two hours ago
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.TwoHoursAgo), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.TwoHoursAgo), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                         //In Two hours
-                        tmp = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.InTwoHours), new ParameterOverride("parent", masterDate));
-                        masterDate.DynamicChildTags.Add(tmp);
+                        dateGroup = container.Resolve<ITagHardCodedDateGroup>(new ParameterOverride("type", DateTimeSpecialEnum.InTwoHours), new ParameterOverride("parent", masterDate));
+                        masterDate.DynamicChildTags.Add(dateGroup);
                     }
 
         }
@@ -220,23 +220,23 @@ namespace Lanteno.Rummage.Business
             if (tagExt.ITagImage == null || tagExt.LastModifiedDateTime < DateTime.UtcNow.Subtract(new TimeSpan(30, 0, 0, 0)))
             {//Lets not try to read the OS more than once per month for imagery of associated program icons
                 tagExt.Description = fileTypeService.GetFullTypeNameForExtension(extension);
-                byte[] hold = fileTypeService.GetDefaultIconForExtension(extension);
+                byte[] icon = fileTypeService.GetDefaultIconForExtension(extension);
                 // The real file is used only when the lookup by extension gave no icon and the
                 // path is given and still exists.
-                if (fullPathandNameOfFile != null && hold == null && File.Exists(fullPathandNameOfFile)) { hold = fileTypeService.GetDefaultIconForExtensionUsingActualFile(fullPathandNameOfFile); }
+                if (fullPathandNameOfFile != null && icon == null && File.Exists(fullPathandNameOfFile)) { icon = fileTypeService.GetDefaultIconForExtensionUsingActualFile(fullPathandNameOfFile); }
                 // With no icon found, the tag keeps any image it already had. Its Description is
                 // still replaced.
-                if (hold != null)
+                if (icon != null)
                 {
-                    tagExt.ITagImage = GetAssociatedImageAddIfMissing(ref uow, hold, tagExt.Description);
+                    tagExt.ITagImage = GetAssociatedImageAddIfMissing(ref uow, icon, tagExt.Description);
                 }
             }
             //So is there any group that we added in the groups local variable, add it given its a reference type, has no impact on the actual munual find
-            foreach (string y in this.FileGroupingExtensions.Keys)
+            foreach (string groupName in this.FileGroupingExtensions.Keys)
             {
-                if (this.FileGroupingExtensions[y].Contains(extension, StringComparer.OrdinalIgnoreCase))
+                if (this.FileGroupingExtensions[groupName].Contains(extension, StringComparer.OrdinalIgnoreCase))
                 {
-                    groups.Add(y);
+                    groups.Add(groupName);
                 }
             }
 
@@ -264,33 +264,33 @@ namespace Lanteno.Rummage.Business
             {
                  repository.GetIQuerableListOfRecords<IFileImport>(uow);
 
-                int break_point_ct = -1;
+                int count = -1;
                 // TryParse sets the out value to 0 when parsing fails, so the -1 preset never
                 // reaches the text.
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
-                res = "Left to Hash:" + break_point_ct;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+                res = "Left to Hash:" + count;
 
-                break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Create NTFS Links:" + break_point_ct;
+                count = -1;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+                res += "  Left to Create NTFS Links:" + count;
 
-                break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Store Contents in Index:" + break_point_ct;
+                count = -1;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+                res += "  Left to Store Contents in Index:" + count;
 
-                break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to do basic tagging: " + break_point_ct;
+                count = -1;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+                res += "  Left to do basic tagging: " + count;
 
-                break_point_ct = -1;
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Create FileLink Record:" + break_point_ct;
+                count = -1;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+                res += "  Left to Create FileLink Record:" + count;
 
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Create Supporting Data:" + break_point_ct;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+                res += "  Left to Create Supporting Data:" + count;
 
-                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileChangeState=3 AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out break_point_ct);
-                res += "  Left to Delete:" + break_point_ct;
+                Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileChangeState=3 AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out count);
+                res += "  Left to Delete:" + count;
 
 
                 // This total comes from FileImportRecordsNeedingSomeProcessing, which is a
@@ -313,34 +313,34 @@ namespace Lanteno.Rummage.Business
         {
              repository.GetIQuerableListOfRecords<IFileImport>(uow);
 
-            int break_point_ct = 0;
-            int hold = 0;
+            int total = 0;
+            int count = 0;
 
             // Each count adds only records with no recorded failure. A record with FailureCount of
             // 1 or more never adds to the total.
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedNTFSLink is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+            total += count;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where StoredInContentsInIndex is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+            total += count;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where DoneBasicSearchForTags is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+            total += count;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileLinkConnected is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+            total += count;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where CreatedRequiredSupportingRecords is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+            total += count;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where HashOfFile is null AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FileChangeState!=3 AND FailureCount<1").ToString(), out count);
+            total += count;
 
-            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileChangeState=3 AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out hold);
-            break_point_ct += hold;
+            Int32.TryParse(uow.ExecuteScalar("select count(*) from FileImport where FileChangeState=3 AND IsCompleted=0 AND IsDeletedLANTENO=0 AND FailureCount<1").ToString(), out count);
+            total += count;
 
 
-            return break_point_ct;
+            return total;
         }
 
         #endregion

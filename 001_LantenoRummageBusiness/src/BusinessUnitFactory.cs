@@ -149,7 +149,7 @@ namespace Lanteno.Rummage.Business
             {
                 return uow.GetObjectByKey<ITagText>(masterCodesCache[masterTag]);
             }
-            IBaseTag gte = null;
+            IBaseTag tag = null;
             ITypeTag tagType = GetMasterTagTypeAddIfMissing(ref uow);
             // The MasterTag type record is shared by every hard-coded master tag. Each call stamps
             // it with the tag being requested before the tag is created or found, so it ends up
@@ -157,15 +157,15 @@ namespace Lanteno.Rummage.Business
             tagType.RummageHardCodedMasterTagType = masterTag;
             // The tag text is the enum name with underscores turned into spaces. It is created as
             // a primary tag with an empty description and no image.
-            gte = AddTagIfMissing<ITagText, string>(ref uow, GetSpacedNameFromEnum(masterTag), "",
+            tag = AddTagIfMissing<ITagText, string>(ref uow, GetSpacedNameFromEnum(masterTag), "",
                 tagType, true, masterTag);
             // TryAdd leaves an existing entry untouched, so if two callers race on the same enum
             // value, the first Oid stored is the one kept.
-            masterCodesCache.TryAdd(masterTag, gte.Oid);
+            masterCodesCache.TryAdd(masterTag, tag.Oid);
             // Save runs after the Oid is cached, so the cache entry exists even if the save later
             // fails.
-            gte.Save();
-            return gte;
+            tag.Save();
+            return tag;
         }
 
         public ITypeTag GetMasterTagTypeAddIfMissing(ref IUnitOfWork uow)
@@ -179,11 +179,11 @@ namespace Lanteno.Rummage.Business
             // current unit of work.
             if (masterCodeTypesCache.ContainsKey(tagType))
             {
-                var twp = uow.GetObjectByKey<ITypeTag>(masterCodeTypesCache[tagType]);
+                var cachedTypeTag = uow.GetObjectByKey<ITypeTag>(masterCodeTypesCache[tagType]);
                 // The enum stamp is applied again because a freshly loaded object needs it set on
                 // every call, not only on the first.
-                twp.SetRummageHardCodedMasterTagType(tagType);
-                return twp;
+                cachedTypeTag.SetRummageHardCodedMasterTagType(tagType);
+                return cachedTypeTag;
             }
             // The type is found by its display name, so renaming a RummageHardCodedTagTypes member
             // changes which record matches. A later lookup under the new name creates a second
@@ -192,14 +192,14 @@ namespace Lanteno.Rummage.Business
 
             // The false argument is passed through to the repository unchanged. The record is
             // matched by TypeName alone.
-            var gte =
+            var typeTag =
                 repository.GetRecordAddIfDoesntExist<ITypeTag>(uow,
                     x => x.TypeName == tagTypeNameFromEnum, false);
-            gte.SetRummageHardCodedMasterTagType(tagType);
+            typeTag.SetRummageHardCodedMasterTagType(tagType);
             // Only the Oid is cached here. It stays in the cache for the life of this factory
             // instance.
-            masterCodeTypesCache.TryAdd(tagType, gte.Oid);
-            return gte;
+            masterCodeTypesCache.TryAdd(tagType, typeTag.Oid);
+            return typeTag;
         }
 
         public IAssociatedImageFileThumbNail GetAssociatedThumbNailForFileAddIfMissing(

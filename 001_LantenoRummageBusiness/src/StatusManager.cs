@@ -93,13 +93,13 @@ namespace Lanteno.Rummage.Business
 
         if (this.IsResuming)
         {
-          DateTime? me = FileImportMostRecentAction();
-          if (me.HasValue && settings.LastUTCDateTimeDrivesFullyScanned.HasValue)
+          DateTime? mostRecentAction = FileImportMostRecentAction();
+          if (mostRecentAction.HasValue && settings.LastUTCDateTimeDrivesFullyScanned.HasValue)
           {
             // Estimates the time already spent by taking the newest FileImport change minus the
             // last full drive scan. For example, a scan finishing at 10:00 with the newest row at
             // 10:45 gives 45 minutes. If either value is missing, the previous span is kept.
-            this.SessionTimeSpentIndexingSoFar = me.Value - settings.LastUTCDateTimeDrivesFullyScanned.Value;
+            this.SessionTimeSpentIndexingSoFar = mostRecentAction.Value - settings.LastUTCDateTimeDrivesFullyScanned.Value;
           }
         }
         // Same transition check as RaiseProgressChanged: IndexingComplete is raised only when work
@@ -167,9 +167,9 @@ namespace Lanteno.Rummage.Business
       try
       {
         uow = repo.GetNewUnitOfWork();
-        object scalarRowCount = uow.ExecuteScalar("select Max(LastModifiedDateTime) From FileImport where IsDeletedLANTENO=0");
+        object scalar = uow.ExecuteScalar("select Max(LastModifiedDateTime) From FileImport where IsDeletedLANTENO=0");
         DateTime mostRecentAction;
-        if (scalarRowCount != null && DateTime.TryParse(scalarRowCount.ToString(), out mostRecentAction))
+        if (scalar != null && DateTime.TryParse(scalar.ToString(), out mostRecentAction))
         {
           retVal = mostRecentAction;
         }
