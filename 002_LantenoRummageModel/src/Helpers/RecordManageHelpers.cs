@@ -68,9 +68,8 @@ namespace Lanteno.Rummage.Model.Helpers
         public T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord, Func<string,bool> addRecordFunction) where T : ISimpleBaseObj
         {
             bool newRecord;
-            T recordToReturn = GetRecordAddIfDoesntExist(uowToGetRecordOn, predicateToFindExistingRecord,
+            return GetRecordAddIfDoesntExist(uowToGetRecordOn, predicateToFindExistingRecord,
                                                                 addRecordFunction, out newRecord);
-            return recordToReturn;
         }
 
         public T GetRecordAddIfDoesntExist<T>(IUnitOfWork uowToGetRecordOn, Expression<Func<T, bool>> predicateToFindExistingRecord, Func<string,bool> addRecordFunction, out bool newRecord) where T : ISimpleBaseObj
@@ -180,14 +179,9 @@ namespace Lanteno.Rummage.Model.Helpers
         {
             // Unity builds the query, and the "session" override has to match the constructor
             // parameter name of the registered type.
-            IQueryable<T> workingEnumerable = XPOModelModule.Container.Resolve<IQueryable<T>>(
+            return XPOModelModule.Container.Resolve<IQueryable<T>>(
                 new ParameterOverride("session", unitOfWork)
                 );
-
-
-            IQueryable<T> recordsToReturn = workingEnumerable;
-
-            return recordsToReturn;
         }
 
         /// <summary>
@@ -209,8 +203,7 @@ namespace Lanteno.Rummage.Model.Helpers
         public T CreateRecord<T>(IUnitOfWork unitOfWork)
                                         where T : Utils.Interfaces.Repository.ISimpleBaseObj
         {
-            T iDbObject = XPOModelModule.Container.Resolve<T>(new ParameterOverride("session", unitOfWork));
-            return iDbObject;
+            return XPOModelModule.Container.Resolve<T>(new ParameterOverride("session", unitOfWork));
         }
 
         /// <summary>
@@ -393,9 +386,7 @@ namespace Lanteno.Rummage.Model.Helpers
         {
             // The type parameter is not used; every call returns a new provider built with the
             // same argument.
-            IItemsProvider<IBaseTag> provider = new Lanteno.Rummage.Model.ListProviders.TagProvider(10);
-
-            return provider;
+            return new Lanteno.Rummage.Model.ListProviders.TagProvider(10);
         }
 
         #region Connection
