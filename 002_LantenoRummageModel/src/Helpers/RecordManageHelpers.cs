@@ -236,10 +236,10 @@ namespace Lanteno.Rummage.Model.Helpers
 
         public void DeleteAllRecordsInTable<T>(IUnitOfWork unitOfWork, bool comitAfterSave) where T : Utils.Interfaces.Repository.ISimpleBaseObj
         {
-            IQueryable<T> reportsToDelete = XPOModelModule.Container.Resolve<IQueryable<T>>(new ParameterOverride("session", unitOfWork));
+            IQueryable<T> recordsToDelete = XPOModelModule.Container.Resolve<IQueryable<T>>(new ParameterOverride("session", unitOfWork));
             // Every row is loaded into memory before deleting, so large tables cost one object per
             // row.
-            unitOfWork.Delete(reportsToDelete.ToList());
+            unitOfWork.Delete(recordsToDelete.ToList());
             if (comitAfterSave)
             {
                 unitOfWork.CommitTransaction();
