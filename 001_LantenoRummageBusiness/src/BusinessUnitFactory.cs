@@ -184,7 +184,7 @@ namespace Lanteno.Rummage.Business
                 var twp = uow.GetObjectByKey<ITypeTag>(masterCodeTypesCache[tagType]);
                 // The enum stamp is applied again because a freshly loaded object needs it set on
                 // every call, not only on the first.
-                twp.SetRummageHardCodedMasterTagType(tagType);
+                twp.SetRummageHardCodedTagType(tagType);
                 return twp;
             }
             // The type is found by its display name, so renaming a RummageHardCodedTagTypes member
@@ -197,7 +197,7 @@ namespace Lanteno.Rummage.Business
             var gte =
                 repository.GetRecordAddIfDoesntExist<ITypeTag>(uow,
                     x => x.TypeName == tagTypeNameFromEnum, false);
-            gte.SetRummageHardCodedMasterTagType(tagType);
+            gte.SetRummageHardCodedTagType(tagType);
             // Only the Oid is cached here. It stays in the cache for the life of this factory
             // instance.
             masterCodeTypesCache.TryAdd(tagType, gte.Oid);

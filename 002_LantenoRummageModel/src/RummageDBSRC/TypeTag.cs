@@ -56,7 +56,7 @@ namespace Lanteno.Rummage.Model.RummageDBSRC
         #endregion
 
         #region Methods
-        public void SetRummageHardCodedMasterTagType(RummageHardCodedTagTypes tagType)
+        public void SetRummageHardCodedTagType(RummageHardCodedTagTypes tagType)
         {
             RummageHardCodedTagType = tagType;
         }

@@ -28,7 +28,7 @@ namespace Lanteno.Rummage.Interfaces.Repository
         /// Mark the type as the given hard coded tag type
         /// </summary>
         /// <param name="tagType">The hard coded tag type</param>
-        void SetRummageHardCodedMasterTagType(RummageHardCodedTagTypes tagType);
+        void SetRummageHardCodedTagType(RummageHardCodedTagTypes tagType);
 
         /// <summary>
         /// Tags of this type
