@@ -58,9 +58,7 @@ namespace Lanteno.Rummage.Settings
                 // Runs only after all settings registrations above, since the controller may
                 // resolve settings while counting loads. Without a registered controller, the load
                 // count is not incremented.
-                IRummageMainScreenController mainScreenController =
-                    Container.Resolve<IRummageMainScreenController>();
-                mainScreenController.InitFirstTimeStartupRoutineAndIncrementAppLoadCount();
+                Container.Resolve<IRummageMainScreenController>().InitFirstTimeStartupRoutineAndIncrementAppLoadCount();
             }
         }
     }
