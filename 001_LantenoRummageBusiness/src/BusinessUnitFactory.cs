@@ -182,7 +182,7 @@ namespace Lanteno.Rummage.Business
                 var cachedTypeTag = uow.GetObjectByKey<ITypeTag>(masterCodeTypesCache[tagType]);
                 // The enum stamp is applied again because a freshly loaded object needs it set on
                 // every call, not only on the first.
-                cachedTypeTag.SetRummageHardCodedMasterTagType(tagType);
+                cachedTypeTag.SetRummageHardCodedTagType(tagType);
                 return cachedTypeTag;
             }
             // The type is found by its display name, so renaming a RummageHardCodedTagTypes member
@@ -195,7 +195,7 @@ namespace Lanteno.Rummage.Business
             var typeTag =
                 repository.GetRecordAddIfDoesntExist<ITypeTag>(uow,
                     x => x.TypeName == tagTypeNameFromEnum, false);
-            typeTag.SetRummageHardCodedMasterTagType(tagType);
+            typeTag.SetRummageHardCodedTagType(tagType);
             // Only the Oid is cached here. It stays in the cache for the life of this factory
             // instance.
             masterCodeTypesCache.TryAdd(tagType, typeTag.Oid);
