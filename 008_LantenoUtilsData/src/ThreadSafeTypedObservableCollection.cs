@@ -53,9 +53,9 @@ namespace Lanteno.Utils.Data
                 do
                 {
                     collectionChangedEventHandler = notifyCollectionChangedEventHandler;
-                    NotifyCollectionChangedEventHandler value2 =
+                    NotifyCollectionChangedEventHandler combinedHandler =
                         (NotifyCollectionChangedEventHandler) Delegate.Combine (collectionChangedEventHandler, value);
-                    notifyCollectionChangedEventHandler = Interlocked.CompareExchange (ref collectionChangedHandler, value2, collectionChangedEventHandler);
+                    notifyCollectionChangedEventHandler = Interlocked.CompareExchange (ref collectionChangedHandler, combinedHandler, collectionChangedEventHandler);
                 } while ( notifyCollectionChangedEventHandler != collectionChangedEventHandler );
             }
             remove
@@ -65,9 +65,9 @@ namespace Lanteno.Utils.Data
                 do
                 {
                     collectionChangedEventHandler = notifyCollectionChangedEventHandler;
-                    NotifyCollectionChangedEventHandler value2 =
+                    NotifyCollectionChangedEventHandler remainingHandler =
                         (NotifyCollectionChangedEventHandler) Delegate.Remove (collectionChangedEventHandler, value);
-                    notifyCollectionChangedEventHandler = Interlocked.CompareExchange (ref collectionChangedHandler, value2, collectionChangedEventHandler);
+                    notifyCollectionChangedEventHandler = Interlocked.CompareExchange (ref collectionChangedHandler, remainingHandler, collectionChangedEventHandler);
                 } while ( notifyCollectionChangedEventHandler != collectionChangedEventHandler );
             }
         }
@@ -124,10 +124,10 @@ namespace Lanteno.Utils.Data
                     // Each handler is dispatched on its own, because subscribers may belong to
                     // different UI threads.
                     Delegate[] invocationList = notifyCollectionChangedEventHandler.GetInvocationList ();
-                    foreach ( NotifyCollectionChangedEventHandler notifyCollectionChangedEventHandler2 in invocationList )
+                    foreach ( NotifyCollectionChangedEventHandler handler in invocationList )
                     {
                         DispatcherObject dispatcherObject =
-                            notifyCollectionChangedEventHandler2.Target as DispatcherObject;
+                            handler.Target as DispatcherObject;
                         // Handlers whose target is not a DispatcherObject, static handlers
                         // included, run synchronously on the calling thread.
                         if ( dispatcherObject != null && !dispatcherObject.CheckAccess () )
@@ -135,12 +135,12 @@ namespace Lanteno.Utils.Data
                             // Posted asynchronously at DataBind priority, so the handler may see
                             // the collection after later changes. The same event args instance is
                             // shared with every handler.
-                            dispatcherObject.Dispatcher.BeginInvoke (DispatcherPriority.DataBind, notifyCollectionChangedEventHandler2,
+                            dispatcherObject.Dispatcher.BeginInvoke (DispatcherPriority.DataBind, handler,
                                                               this, new object[] {e});
                         }
                         else
                         {
-                            notifyCollectionChangedEventHandler2 (this, e);
+                            handler (this, e);
                         }
                     }
                 }
