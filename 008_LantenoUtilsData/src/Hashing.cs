@@ -40,10 +40,9 @@ namespace Lanteno.Utils.Data
                 {
                     using ( MD5CryptoServiceProvider md5CryptoServiceProvider = new MD5CryptoServiceProvider () )
                     {
-                        byte[] array = md5CryptoServiceProvider.ComputeHash (stream);
                         // BitConverter gives pairs like "0A-1B". Without the dashes the result is
                         // 32 uppercase hex characters.
-                        return BitConverter.ToString (array).Replace ("-", string.Empty);
+                        return BitConverter.ToString (md5CryptoServiceProvider.ComputeHash (stream)).Replace ("-", string.Empty);
                     }
                 }
             }

@@ -80,8 +80,7 @@ namespace Lanteno.Utils.Data
         {
             // Resumes first, since a Reset raised while suspended would be dropped.
             ResumeCollectionChangeNotification ();
-            NotifyCollectionChangedEventArgs e = new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Reset);
-            OnCollectionChanged (e);
+            OnCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Reset));
         }
 
         /// <summary>
@@ -123,8 +122,7 @@ namespace Lanteno.Utils.Data
                     }
                     // Each handler is dispatched on its own, because subscribers may belong to
                     // different UI threads.
-                    Delegate[] invocationList = notifyCollectionChangedEventHandler.GetInvocationList ();
-                    foreach ( NotifyCollectionChangedEventHandler handler in invocationList )
+                    foreach ( NotifyCollectionChangedEventHandler handler in notifyCollectionChangedEventHandler.GetInvocationList () )
                     {
                         DispatcherObject dispatcherObject =
                             handler.Target as DispatcherObject;

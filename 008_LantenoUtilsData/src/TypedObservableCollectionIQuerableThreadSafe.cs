@@ -311,8 +311,7 @@ namespace Lanteno.Utils.Data
 		public void NotifyChanges()
 		{
 			ResumeCollectionChangeNotification();
-			NotifyCollectionChangedEventArgs args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
-			OnCollectionChanged(args);
+			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 		}
 
 		#endregion
