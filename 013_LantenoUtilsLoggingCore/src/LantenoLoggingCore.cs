@@ -292,10 +292,9 @@ namespace Lanteno.Utils.LoggingCore
 
                 LantenoLogEntry logEntry = new LantenoLogEntry(id, CurrTime, threadId, module, method, block, loggingEvent, loggingType, info, priority, includeInTimer, workingMemoryBytes, stackTrace, parameters);
 
-                WaitCallback logInfo = new WaitCallback(logEntry.LogInfo);
                 // Work items may run concurrently, so entries can reach the backend out of id
                 // order.
-                ThreadPool.QueueUserWorkItem(logInfo);
+                ThreadPool.QueueUserWorkItem(new WaitCallback(logEntry.LogInfo));
             }
             catch (Exception ex)
             {
@@ -342,8 +341,7 @@ namespace Lanteno.Utils.LoggingCore
 
                 LantenoLogEntry logEntry = new LantenoLogEntry(id, CurrTime, threadId, module, method, block, loggingEvent, loggingType, info, priority, includeInTimer, workingMemoryBytes, stackTrace, parameters);
 
-                WaitCallback logInfo = new WaitCallback(logEntry.LogInfo);
-                ThreadPool.QueueUserWorkItem(logInfo);
+                ThreadPool.QueueUserWorkItem(new WaitCallback(logEntry.LogInfo));
             }
             catch (Exception ex)
             {
@@ -511,8 +509,7 @@ namespace Lanteno.Utils.LoggingCore
         /// </summary>
         public static void WriteLogSimple(string logString)
         {
-            LantenoLogEntry logEntry = new LantenoLogEntry(0, DateTime.Now, 0, "N/A", "N/A", "", LantenoLoggingCoreEvent.Custom, LantenoLoggingCoreType.Info, logString, 5, false, -1, "", new KeyValuePair<string, object>[0]);
-            WriteLog(logEntry);
+            WriteLog(new LantenoLogEntry(0, DateTime.Now, 0, "N/A", "N/A", "", LantenoLoggingCoreEvent.Custom, LantenoLoggingCoreType.Info, logString, 5, false, -1, "", new KeyValuePair<string, object>[0]));
         }
 
         public static event WriteLogEventHandler WriteLogEvent;
