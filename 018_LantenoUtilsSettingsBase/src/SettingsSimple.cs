@@ -464,13 +464,13 @@ namespace Lanteno.Utils.SettingsBase
                 PropertyChangedEventHandler handler = f_PropertyChanged;
                 while (true)
                 {
-                    PropertyChangedEventHandler handlerIfT = handler;
-                    PropertyChangedEventHandler handlerToAdd = (PropertyChangedEventHandler) Delegate.Combine(handlerIfT, value);
-                    // CompareExchange returns the value it found; equal to handlerIfT means the
+                    PropertyChangedEventHandler expectedHandler = handler;
+                    PropertyChangedEventHandler handlerToAdd = (PropertyChangedEventHandler) Delegate.Combine(expectedHandler, value);
+                    // CompareExchange returns the value it found; equal to expectedHandler means the
                     // write happened, different means another thread got in first and handler now
                     // holds its list.
-                    handler = System.Threading.Interlocked.CompareExchange(ref f_PropertyChanged, handlerToAdd, handlerIfT);
-                    if (handler == handlerIfT)
+                    handler = System.Threading.Interlocked.CompareExchange(ref f_PropertyChanged, handlerToAdd, expectedHandler);
+                    if (handler == expectedHandler)
                     {
                         break;
                     }
@@ -483,10 +483,10 @@ namespace Lanteno.Utils.SettingsBase
                 PropertyChangedEventHandler handler = f_PropertyChanged;
                 while (true)
                 {
-                    PropertyChangedEventHandler handlerIfT = handler;
-                    PropertyChangedEventHandler handlerToRemove = (PropertyChangedEventHandler) Delegate.Remove(handlerIfT, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref f_PropertyChanged, handlerToRemove, handlerIfT);
-                    if (handler == handlerIfT)
+                    PropertyChangedEventHandler expectedHandler = handler;
+                    PropertyChangedEventHandler handlerToRemove = (PropertyChangedEventHandler) Delegate.Remove(expectedHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref f_PropertyChanged, handlerToRemove, expectedHandler);
+                    if (handler == expectedHandler)
                     {
                         break;
                     }
