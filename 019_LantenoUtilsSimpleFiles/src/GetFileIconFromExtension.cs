@@ -23,11 +23,11 @@ namespace Lanteno.Utils.SimpleFiles
         {
             try
             {
-                Microsoft.Win32.RegistryKey r = Microsoft.Win32.Registry.ClassesRoot;
+                Microsoft.Win32.RegistryKey classesRoot = Microsoft.Win32.Registry.ClassesRoot;
 
-                String[] keyNames = r.GetSubKeyNames();
+                String[] keyNames = classesRoot.GetSubKeyNames();
 
-                Dictionary<String, TypeIconsAndFullNames> d
+                Dictionary<String, TypeIconsAndFullNames> fileTypes
                     = new Dictionary<String, TypeIconsAndFullNames>();
 
                 foreach (String keyName in keyNames)
@@ -42,7 +42,7 @@ namespace Lanteno.Utils.SimpleFiles
                     int i = keyName.IndexOf(".");
                     if (i == 0)
                     {
-                        Microsoft.Win32.RegistryKey fileExtesionKeyName = r.OpenSubKey(keyName);
+                        Microsoft.Win32.RegistryKey fileExtesionKeyName = classesRoot.OpenSubKey(keyName);
 
                         if (fileExtesionKeyName != null)
                         {
@@ -51,53 +51,53 @@ namespace Lanteno.Utils.SimpleFiles
                             // The default value of an extension key names its ProgID, for example
                             // ".txt" pointing to a ProgID key whose default value is the readable
                             // description.
-                            Object o = fileExtesionKeyName.GetValue("");
-                            if (o != null)
+                            Object progId = fileExtesionKeyName.GetValue("");
+                            if (progId != null)
                             {
-                                String fileTypeKeyName = o.ToString() + "\\DefaultIcon";
-                                string typeKeyName = keyName;
-                                String teK = o.ToString();
-                                String typeDescription = "";
+                                String fileTypeKeyName = progId.ToString() + "\\DefaultIcon";
+                                string fullTypeDescription = keyName;
+                                String progIdKeyName = progId.ToString();
+                                String iconLocation = "";
 
-                                Microsoft.Win32.RegistryKey t = r.OpenSubKey(teK);
-                                if (t != null)
+                                Microsoft.Win32.RegistryKey progIdKey = classesRoot.OpenSubKey(progIdKeyName);
+                                if (progIdKey != null)
                                 {
-                                    Object typeObj = t.GetValue("");
+                                    Object typeObj = progIdKey.GetValue("");
                                     if (typeObj != null)
                                     {
                                         // When the ProgID key has no default value, the extension
                                         // name itself is kept as the description.
-                                        typeKeyName = typeObj.ToString();
+                                        fullTypeDescription = typeObj.ToString();
                                     }
-                                    t.Close();
+                                    progIdKey.Close();
                                 }
 
-                                Microsoft.Win32.RegistryKey imgKey = r.OpenSubKey(fileTypeKeyName);
+                                Microsoft.Win32.RegistryKey imgKey = classesRoot.OpenSubKey(fileTypeKeyName);
                                 if (imgKey != null)
                                 {
-                                    Object objTypeDescription = imgKey.GetValue("");
-                                    if (objTypeDescription != null)
+                                    Object objIconLocation = imgKey.GetValue("");
+                                    if (objIconLocation != null)
                                     {
                                         // Quotes are stripped because icon locations may be quoted
                                         // paths, which the comma split would not handle.
-                                        typeDescription = objTypeDescription.ToString().Replace("\"", "");
+                                        iconLocation = objIconLocation.ToString().Replace("\"", "");
                                     }
 
                                     imgKey.Close();
                                 }
                                 // First argument is the icon location and second the description.
-                                TypeIconsAndFullNames ifn = new TypeIconsAndFullNames(typeDescription, typeKeyName);
+                                TypeIconsAndFullNames ifn = new TypeIconsAndFullNames(iconLocation, fullTypeDescription);
                                 // Lower-cased to match StandardiseExtension; two keys differing
                                 // only in case would make Add throw.
-                                d.Add(keyName.ToLower(), ifn);
+                                fileTypes.Add(keyName.ToLower(), ifn);
                             }
                             fileExtesionKeyName.Close();
                         }
                     }
                 }
 
-                r.Close();
-                return d;
+                classesRoot.Close();
+                return fileTypes;
 
             }
             catch (Exception ex)
@@ -131,29 +131,29 @@ namespace Lanteno.Utils.SimpleFiles
             // A null or empty tag yields an empty file name and index zero.
             if (string.IsNullOrEmpty(fileAndParam)) return embeddedIconInfo;
 
-            string s1 = String.Empty;
-            int iIndex = 0; string s2 = String.Empty;
+            string fileName = String.Empty;
+            int iIndex = 0; string indexText = String.Empty;
 
             // Splits on the first comma, so "icons.dll,1" gives file "icons.dll" and index 1. A
             // comma at position zero is not treated as a separator.
             int i = fileAndParam.IndexOf(",");
             if (i > 0)
             {
-                s1 = fileAndParam.Substring(0, i);
-                s2 = fileAndParam.Substring(i + 1);
+                fileName = fileAndParam.Substring(0, i);
+                indexText = fileAndParam.Substring(i + 1);
             }
             else
-                s1 = fileAndParam;
+                fileName = fileAndParam;
 
-            if (!string.IsNullOrEmpty(s2))
+            if (!string.IsNullOrEmpty(indexText))
             {
                 // A non-numeric index throws FormatException; negative indexes, which the registry
                 // uses for resource ids, are clamped to zero.
-                iIndex = int.Parse(s2);
+                iIndex = int.Parse(indexText);
                 if (iIndex < 0) iIndex = 0;
             }
 
-            embeddedIconInfo.FileName = s1;
+            embeddedIconInfo.FileName = fileName;
             embeddedIconInfo.IconIndex = iIndex;
 
             return embeddedIconInfo;
@@ -181,11 +181,11 @@ namespace Lanteno.Utils.SimpleFiles
             try
             {
                 EmbeddedIconInfo embeddedIconInfo = getEmbeddedIconInfo(fileAndParam);
-                IntPtr LIcon = ExtractIcon(0, embeddedIconInfo.FileName, embeddedIconInfo.IconIndex);
+                IntPtr iconHandle = ExtractIcon(0, embeddedIconInfo.FileName, embeddedIconInfo.IconIndex);
                 // A zero handle from ExtractIcon makes Icon.FromHandle throw, which callers catch.
                 // The clone owns its own copy, so the extracted handle can be destroyed.
-                Icon icon = (Icon)Icon.FromHandle(LIcon).Clone();
-                User32.DestroyIcon(LIcon);
+                Icon icon = (Icon)Icon.FromHandle(iconHandle).Clone();
+                User32.DestroyIcon(iconHandle);
                 return icon;
             }
             catch (Exception ex)
