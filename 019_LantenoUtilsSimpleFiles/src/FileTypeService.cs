@@ -103,8 +103,7 @@ namespace Lanteno.Utils.SimpleFiles
                 return null;
             }
 
-            TypeIconsAndFullNames typeIcon = FileTypeDBFromRegistry[extension];
-            return typeIcon;
+            return FileTypeDBFromRegistry[extension];
         }
 
         /// <summary>
@@ -209,9 +208,7 @@ namespace Lanteno.Utils.SimpleFiles
                 using (ico)
                 using (Bitmap bitmap = ico.ToBitmap())
                 {
-                    byte[] bytes = ToByteArray(bitmap, ImageFormat.Png);
-
-                    return bytes;
+                    return ToByteArray(bitmap, ImageFormat.Png);
                 }
             }
             else
