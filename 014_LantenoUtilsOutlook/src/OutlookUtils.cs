@@ -185,11 +185,11 @@ namespace Lanteno.Utils.Outlook
                     outlookContact.ContactUniqueKey = contactItem.EntryID;
 
                     // Empty when the contact has no picture or it could not be saved.
-                    string pictureDir = GetContactPicturePath(contactItem);
-                    if (pictureDir != "")
+                    string picturePath = GetContactPicturePath(contactItem);
+                    if (picturePath != "")
                     {
                         // Image.FromFile holds the file open until the Image is disposed.
-                        using (Image target = Image.FromFile(pictureDir))
+                        using (Image target = Image.FromFile(picturePath))
                         {
                             ImageConverter converter = new ImageConverter();
                             // ImageConverter turns the Image into its encoded bytes, so Picture
