@@ -100,8 +100,7 @@ namespace Lanteno.Utils.Settings.UI
             {
                 if (this.SettingsChanged != null)
                 {
-                    var handler = new SettingChangedEventArgs() { ChangedSetting = sender as ISettingBaseItem  };
-                    SettingsChanged(this, handler);
+                    SettingsChanged(this, new SettingChangedEventArgs() { ChangedSetting = sender as ISettingBaseItem  });
                 }
             }
         }
