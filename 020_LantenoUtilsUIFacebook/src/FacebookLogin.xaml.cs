@@ -61,8 +61,8 @@ namespace Lanteno.Utils.UI.Facebook
 
         static void OnAppIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var button = d as FacebookLogin;
-            button.OpenFacebookLogin();
+            var login = d as FacebookLogin;
+            login.OpenFacebookLogin();
         }
         #endregion
 
