@@ -32,9 +32,9 @@ namespace Lanteno.Utils.UI.Google
         /// </summary>
         private static void ConnectedToGoogleSet(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var lB = d as GoogleButton;
-            lB.OnPropertyChanged("ConnectedToGoogle");
-            lB.OnPropertyChanged("NotConnectedToGoogle");
+            var button = d as GoogleButton;
+            button.OnPropertyChanged("ConnectedToGoogle");
+            button.OnPropertyChanged("NotConnectedToGoogle");
         }
 
         public bool ConnectedToGoogle
@@ -70,17 +70,17 @@ namespace Lanteno.Utils.UI.Google
         /// </summary>
         private static void OnAccessTokenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var lB = d as GoogleButton;
-            if (lB != null&&lB.googleLogin!=null && lB.googleLogin.IsLoaded)
+            var button = d as GoogleButton;
+            if (button != null&&button.googleLogin!=null && button.googleLogin.IsLoaded)
             {
-                lB.googleLogin.Close();
+                button.googleLogin.Close();
             }
 
             // This only ever sets the flag to true. A null or empty token leaves ConnectedToGoogle
             // as it was.
-            if (lB != null && !String.IsNullOrEmpty(lB.AccessToken))
+            if (button != null && !String.IsNullOrEmpty(button.AccessToken))
             {
-                lB.ConnectedToGoogle = true;
+                button.ConnectedToGoogle = true;
             }
 
         }
