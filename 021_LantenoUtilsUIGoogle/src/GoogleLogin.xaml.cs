@@ -59,8 +59,7 @@ namespace Lanteno.Utils.UI.Google
             // Scopes are separated by %20, already escaped, because String.Format inserts values
             // without URL-escaping them.
             string scope = "email%20profile%20https://www.google.com/m8/feeds";
-            var result = new Uri(String.Format("https://accounts.google.com/o/oauth2/auth?response_type=code&client_id={0}&redirect_uri={1}&scope={2}", Id, RedirectUrl, scope));
-            return result;
+            return new Uri(String.Format("https://accounts.google.com/o/oauth2/auth?response_type=code&client_id={0}&redirect_uri={1}&scope={2}", Id, RedirectUrl, scope));
         }
 
 
