@@ -150,7 +150,7 @@ namespace Lanteno.Utils.UI.SearchBox
         {
             // The sender must implement both ISearchTermItem and ISearchTermBase, or the cast
             // throws InvalidCastException.
-            SearchTermList.CallRemoveSearchTerm((ISearchTermBase)(ISearchTermItem)sender);
+            SearchTermList.CallRemoveSearchTerm((ISearchTermItem)sender);
         }
         
         /// <summary>
