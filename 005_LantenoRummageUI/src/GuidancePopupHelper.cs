@@ -249,7 +249,7 @@ namespace Lanteno.Rummage.UI
                 tt.ControlContent = new TextBlock() { Text = gt.Text, MaxWidth = 300, TextWrapping = TextWrapping.Wrap };
                 // Attach it to the element
 
-                tt.PlacementTarget = gt.Control as UIElement;
+                tt.PlacementTarget = gt.Control;
 
                 // Right pop-up the popup using a converter
 

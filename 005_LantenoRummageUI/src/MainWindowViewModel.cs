@@ -1226,8 +1226,8 @@ namespace Lanteno.Rummage.UI
 					{
 						var t = new FilterableMasterTag();
 						t.ChildTags = new System.Collections.ObjectModel.ObservableCollection<FilterableChildTag>();
-						t.TypeTag = tt as ITypeTag;
-						tags = (tt as ITypeTag).GetTagsMatchingType(20, SearchText, -1, unit);
+						t.TypeTag = tt;
+						tags = tt.GetTagsMatchingType(20, SearchText, -1, unit);
 						foreach (var bt in tags)
 						{
 							t.ChildTags.Add(new FilterableChildTag()
@@ -1911,7 +1911,7 @@ namespace Lanteno.Rummage.UI
 					ITagText tmpTag = null;
 					tmpTag = repository.GetRecordAddIfDoesntExist<ITagText>(fUow, t => t.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.CustomTags && t.TagData.ToLower() == NewTagText.ToLower(), (b) =>
 									   {
-										   tmpTag = (ITagText)repository.CreateRecord<ITagText>(fUow);
+										   tmpTag = repository.CreateRecord<ITagText>(fUow);
 										   tmpTag.ITypeOfTag = customType;
 										   tmpTag.RummageHardCodedMasterTagType = RummageHardCodedMasterTags.CustomTags;
 										   tmpTag.IsPrimaryTag = false;

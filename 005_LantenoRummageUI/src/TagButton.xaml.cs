@@ -60,7 +60,7 @@ namespace Lanteno.Rummage.UI
 
         public object RemoveSearchTermCommandParameter
         {
-            get { return (object)GetValue(RemoveSearchTermCommandParameterProperty); }
+            get { return GetValue(RemoveSearchTermCommandParameterProperty); }
             set { SetValue(RemoveSearchTermCommandParameterProperty, value); }
         }
         #endregion
@@ -88,8 +88,8 @@ namespace Lanteno.Rummage.UI
             var hoverBrush = (Brush)brushConverter.ConvertFromString("#ffd2d2d2");
             // The Border and the arrow Polygon together draw one tag, so they are always painted
             // the same colour.
-            this.tagLeft.Background = (Brush)hoverBrush;
-            this.tagRight.Fill = (Brush)hoverBrush;
+            this.tagLeft.Background = hoverBrush;
+            this.tagRight.Fill = hoverBrush;
         }
 
 
