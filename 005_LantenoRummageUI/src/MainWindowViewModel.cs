@@ -96,8 +96,7 @@ namespace Lanteno.Rummage.UI
 				}
 			}
 
-			var mj = this.settingsForCapture.CurrentMajorOperation;
-			if (mj == MajorOperation.FullRescan && this.StatusManager != null && this.StatusManager.IsIndexing)
+			if (this.settingsForCapture.CurrentMajorOperation == MajorOperation.FullRescan && this.StatusManager != null && this.StatusManager.IsIndexing)
 			{
 				ShowWelcomeIndexing = true;
 				SetProgress();
@@ -245,13 +244,12 @@ namespace Lanteno.Rummage.UI
 						{
 						}
 					};
-					var det = contactAction;
-					det.BeginInvoke(
+					contactAction.BeginInvoke(
 						delegate(IAsyncResult iar)
 						{
 							var caller = (Action)iar.AsyncState;
 							caller.EndInvoke(iar);
-						}, det);
+						}, contactAction);
 				}
 			}
 		}
@@ -1097,8 +1095,7 @@ namespace Lanteno.Rummage.UI
 				openingMasterTag = true;
 				Action futures = () =>
 				{
-					var firstList = GetTopLevelTags(fmt);
-					SelectedTopLevelTags = firstList;
+					SelectedTopLevelTags = GetTopLevelTags(fmt);
 					openingMasterTag = false;
 				};
 				futures.BeginInvoke(
@@ -1713,7 +1710,6 @@ namespace Lanteno.Rummage.UI
 		/// </summary>
 		public void UpdateTagCounts()
 		{
-			var resultsTable = resultsTableName;
 			Lanteno.Rummage.Model.Helpers.Repository.DropTemporaryTable(fUow, "TagCounts");
 			fUow.ExecuteNonQuery("Create Temp Table if not exists TagCounts (OID INT NOT NULL, Count INT NOT NULL)");
 			if (SearchTermList.Count == 0)
@@ -1722,7 +1718,7 @@ namespace Lanteno.Rummage.UI
 			}
 			else
 			{
-				fUow.ExecuteNonQuery("insert into TagCounts (OID, Count) SELECT BaseTag.OID AS tag, COUNT(FileTagAssociation.AssociatedTag) AS count FROM BaseTag left join FileTagAssociation on FileTagAssociation.AssociatedTag = BaseTag.OID inner join " + resultsTable + " on " + resultsTable + ".OID=FileTagAssociation.FileToBeAssociatedWith where BaseTag.GCRecord is null GROUP BY BaseTag.OID");
+				fUow.ExecuteNonQuery("insert into TagCounts (OID, Count) SELECT BaseTag.OID AS tag, COUNT(FileTagAssociation.AssociatedTag) AS count FROM BaseTag left join FileTagAssociation on FileTagAssociation.AssociatedTag = BaseTag.OID inner join " + resultsTableName + " on " + resultsTableName + ".OID=FileTagAssociation.FileToBeAssociatedWith where BaseTag.GCRecord is null GROUP BY BaseTag.OID");
 
 			}
 		}
@@ -1741,8 +1737,7 @@ namespace Lanteno.Rummage.UI
 				// again.
 				if (addedItem.TempTableName == null)
 				{
-					var su = freeTxtIndexer.FileSearch(addedItem.Description, true);
-					addedItem.TempTableName = repository.StoreIdsInTempTable(su);
+					addedItem.TempTableName = repository.StoreIdsInTempTable(freeTxtIndexer.FileSearch(addedItem.Description, true));
 				}
 				// Single quotes are doubled so the term stays inside the SQL string literal of the
 				// LIKE pattern. A null description matches every name.
@@ -2887,8 +2882,7 @@ namespace Lanteno.Rummage.UI
 				{
 					InitialLoad = false;
 				}
-				var x = set.NumberOfTimesSoftwareLoaded.Value + 1;
-				set.NumberOfTimesSoftwareLoaded = x;
+				set.NumberOfTimesSoftwareLoaded = set.NumberOfTimesSoftwareLoaded.Value + 1;
 				CheckInstalledIFilters();
 			}
 		}
