@@ -151,22 +151,22 @@ namespace Lanteno.Rummage.UI
 							bool quickScan = settingsForCapture.UseQuickScan.Value;
 							bool defaultScan = settingsForCapture.UseDefaultRummageFolderScan.Value;
 
-							var a = System.Reflection.Assembly.GetEntryAssembly();
+							var entryAssembly = System.Reflection.Assembly.GetEntryAssembly();
 							appVersion = "0.0.0.0";
 							var versLocal = new Version(appVersion);
-							if (a != null)
+							if (entryAssembly != null)
 							{
-								var vi = System.Diagnostics.FileVersionInfo.GetVersionInfo(a.Location);
+								var vi = System.Diagnostics.FileVersionInfo.GetVersionInfo(entryAssembly.Location);
 								appVersion = vi.ProductVersion;
 								var vers = new Version(vi.ProductVersion);
 							}
 							processorCount = 0;
 							memoryCount = 0;
 							osVersion = Environment.OSVersion.VersionString;
-							ManagementObjectSearcher mBStatus = new ManagementObjectSearcher("Select * from Win32_ComputerSystem");
+							ManagementObjectSearcher computerSystemSearcher = new ManagementObjectSearcher("Select * from Win32_ComputerSystem");
 							// Win32_ComputerSystem normally has one instance. With several, the
 							// last one's values are kept.
-							foreach (ManagementBaseObject obj in mBStatus.Get())
+							foreach (ManagementBaseObject obj in computerSystemSearcher.Get())
 							{
 								processorCount = int.Parse(obj["NumberOfLogicalProcessors"].ToString());
 								memoryCount = long.Parse(obj["TotalPhysicalMemory"].ToString());
@@ -436,10 +436,10 @@ namespace Lanteno.Rummage.UI
 				try
 				{
 					settings = container.Resolve<IRummageSettings>();
-					var support = FetchNews(settings);
+					var newsArticles = FetchNews(settings);
 					this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(delegate()
 					{
-						News = support;
+						News = newsArticles;
 					}));
 
 
@@ -466,11 +466,11 @@ namespace Lanteno.Rummage.UI
 
 		public static Update FetchUpdate(IRummageSettings settings, string versionString = "0.0.0.0", bool overrideVersionString = false)
 		{
-			var a = Assembly.GetEntryAssembly();
+			var entryAssembly = Assembly.GetEntryAssembly();
 			var versLocal = new Version(versionString);
-			if (a != null && !overrideVersionString)
+			if (entryAssembly != null && !overrideVersionString)
 			{
-				var vi = FileVersionInfo.GetVersionInfo(a.Location);
+				var vi = FileVersionInfo.GetVersionInfo(entryAssembly.Location);
 				versionString = vi.ProductVersion;
 				versLocal = new Version(vi.ProductVersion);
 			}
@@ -1093,17 +1093,17 @@ namespace Lanteno.Rummage.UI
 					return;
 				}
 				openingMasterTag = true;
-				Action futures = () =>
+				Action loadTopLevelTags = () =>
 				{
 					SelectedTopLevelTags = GetTopLevelTags(fmt);
 					openingMasterTag = false;
 				};
-				futures.BeginInvoke(
+				loadTopLevelTags.BeginInvoke(
 				  delegate(IAsyncResult iar)
 				  {
 					  var caller = (Action)iar.AsyncState;
 					  caller.EndInvoke(iar);
-				  }, futures);
+				  }, loadTopLevelTags);
 			}
 		}
 		bool fetchingSearchAssistantResults;
@@ -1186,7 +1186,7 @@ namespace Lanteno.Rummage.UI
 			FetchingSearchAssistantResults = true;
 			var unit = repository.GetNewUnitOfWork();
 			var parent = new XPQuery<BaseTag>((Session)unit).FirstOrDefault(bb => bb.Oid == fmt.BaseTag.Oid);
-			List<FilterableMasterTag> th = new List<FilterableMasterTag>();
+			List<FilterableMasterTag> topLevelTags = new List<FilterableMasterTag>();
 			if (fmt != null && fmt.BaseTag != null)
 			{
 				IQueryable<ISimpleTag> tags = null;
@@ -1214,7 +1214,7 @@ namespace Lanteno.Rummage.UI
 						}
 						t.ChildTags.Add(child);
 					}
-					th.Add(t);
+					topLevelTags.Add(t);
 				}
 				else
 				{
@@ -1233,12 +1233,12 @@ namespace Lanteno.Rummage.UI
 								FilteredCount = bt.CountOfLinkedFiles
 							});
 						}
-						th.Add(t);
+						topLevelTags.Add(t);
 					}
 				}
 			}
 			FetchingSearchAssistantResults = false;
-			return th;
+			return topLevelTags;
 		}
 
 		public object UpdateSearchAssistantLock = new object();
@@ -1509,20 +1509,20 @@ namespace Lanteno.Rummage.UI
 				{
 					try
 					{
-						using (var f = ShellFile.FromFilePath(SelectedFile.ActualFile.FullName))
+						using (var shellFile = ShellFile.FromFilePath(SelectedFile.ActualFile.FullName))
 						{
-							var Thumbnail = f.Thumbnail;
-							Thumbnail.FormatOption = ShellThumbnailFormatOption.Default;
-							var img = f.Thumbnail.ExtraLargeBitmapSource;
-							var itmg = new BitmapImage();
+							var thumbnail = shellFile.Thumbnail;
+							thumbnail.FormatOption = ShellThumbnailFormatOption.Default;
+							var img = shellFile.Thumbnail.ExtraLargeBitmapSource;
+							var bitmapImage = new BitmapImage();
 							var pngEncoder = new PngBitmapEncoder();
 							using (var ms = new System.IO.MemoryStream())
 							{
 								pngEncoder.Frames.Add(BitmapFrame.Create(img));
 								pngEncoder.Save(ms);
-								itmg.BeginInit();
-								itmg.StreamSource = ms;
-								itmg.EndInit();
+								bitmapImage.BeginInit();
+								bitmapImage.StreamSource = ms;
+								bitmapImage.EndInit();
 								return ms.ToArray();
 							}
 						}
@@ -1761,7 +1761,7 @@ namespace Lanteno.Rummage.UI
 			{
 				if ((addedItem as SearchTermItem).BaseTag is ISimpleTagDate)
 				{
-					var t = (addedItem as SearchTermItem).BaseTag as ISimpleTagDate;
+					var dateTag = (addedItem as SearchTermItem).BaseTag as ISimpleTagDate;
 					if (freshResultsTable)
 					{
 						// A file matches if either its last-modified or its created date lies in
@@ -1771,8 +1771,8 @@ namespace Lanteno.Rummage.UI
 						fUow.ExecuteNonQuery("insert into " + resultsTableName + "(OID, FileHash) Select Distinct FileLink.OID, FileLink.FileHash" +
 											" from FileLink" +
 											" inner join FileTagAssociation on FileLink.OID = FileTagAssociation.FileToBeAssociatedWith" +
-											" where ((FileLink.FileLastModifiedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "')" +
-											" OR (FileLink.FileCreatedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "'))" +
+											" where ((FileLink.FileLastModifiedDate Between '" + dateTag.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + dateTag.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "')" +
+											" OR (FileLink.FileCreatedDate Between '" + dateTag.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + dateTag.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "'))" +
 											" and FileLink.GCRecord is null");
 					}
 					else
@@ -1780,8 +1780,8 @@ namespace Lanteno.Rummage.UI
 						fUow.ExecuteNonQuery("DELETE FROM " + resultsTableName + " WHERE Oid not in (Select Distinct FileLink.Oid" +
 											" from FileLink" +
 											" inner join FileTagAssociation on FileLink.OID = FileTagAssociation.FileToBeAssociatedWith" +
-											" where ((FileLink.FileLastModifiedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "')" +
-											" OR (FileLink.FileCreatedDate Between '" + t.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + t.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "'))" +
+											" where ((FileLink.FileLastModifiedDate Between '" + dateTag.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + dateTag.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "')" +
+											" OR (FileLink.FileCreatedDate Between '" + dateTag.Start.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "' AND '" + dateTag.End.ToString(sqlLiteDateFormat, CultureInfo.InvariantCulture) + "'))" +
 											" and FileLink.GCRecord is null)");
 					}
 				}
@@ -1903,27 +1903,27 @@ namespace Lanteno.Rummage.UI
 				{
 					var customType = businessUnitFactory.GetHardCodedTagTypeAddIfMissing(ref fUow, RummageHardCodedTagTypes.CustomTagType);
 					var customMaster = businessUnitFactory.GetHardCodedMasterTagAddIfMissing(ref fUow, RummageHardCodedMasterTags.CustomTags);
-					ITagText tmpTag = null;
-					tmpTag = repository.GetRecordAddIfDoesntExist<ITagText>(fUow, t => t.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.CustomTags && t.TagData.ToLower() == NewTagText.ToLower(), (b) =>
+					ITagText customTag = null;
+					customTag = repository.GetRecordAddIfDoesntExist<ITagText>(fUow, t => t.RummageHardCodedMasterTagType == RummageHardCodedMasterTags.CustomTags && t.TagData.ToLower() == NewTagText.ToLower(), (b) =>
 									   {
-										   tmpTag = repository.CreateRecord<ITagText>(fUow);
-										   tmpTag.ITypeOfTag = customType;
-										   tmpTag.RummageHardCodedMasterTagType = RummageHardCodedMasterTags.CustomTags;
-										   tmpTag.IsPrimaryTag = false;
-										   tmpTag.IncludeTagInTxtContentSearches = true;
-										   tmpTag.IParentTag = customMaster;
-										   tmpTag.TagData = NewTagText;
-										   tmpTag.Description = "";
-										   tmpTag.Save();
+										   customTag = repository.CreateRecord<ITagText>(fUow);
+										   customTag.ITypeOfTag = customType;
+										   customTag.RummageHardCodedMasterTagType = RummageHardCodedMasterTags.CustomTags;
+										   customTag.IsPrimaryTag = false;
+										   customTag.IncludeTagInTxtContentSearches = true;
+										   customTag.IParentTag = customMaster;
+										   customTag.TagData = NewTagText;
+										   customTag.Description = "";
+										   customTag.Save();
 										   fUow.CommitChanges();
 										   return true;
 									   });
-					repository.GetRecordAddIfDoesntExist<IFileTagAssociation>(fUow, t => t.IAssociatedTag == tmpTag && t.IFileToBeAssociatedWith == SelectedFile, (afab) =>
+					repository.GetRecordAddIfDoesntExist<IFileTagAssociation>(fUow, t => t.IAssociatedTag == customTag && t.IFileToBeAssociatedWith == SelectedFile, (afab) =>
 					{
 						var newFTag = repository.CreateRecord<IFileTagAssociation>(fUow);
 						// The tag and file are loaded again by key through fUow, so the
 						// association refers to objects from the same unit of work it is saved in.
-						ITagText tagit = fUow.GetObjectByKey<ITagText>(tmpTag.Oid);
+						ITagText tagit = fUow.GetObjectByKey<ITagText>(customTag.Oid);
 						var fileItm = fUow.GetObjectByKey<IFileLink>(SelectedFile.Oid);
 						newFTag.IFileToBeAssociatedWith = fileItm;
 						newFTag.IAssociatedTag = tagit;
@@ -1940,7 +1940,7 @@ namespace Lanteno.Rummage.UI
 						return true;
 					});
 
-					tmpTag.RetrospectiveTag(freeTxtIndexer, null);
+					customTag.RetrospectiveTag(freeTxtIndexer, null);
 					InitSearchAssitant();
 				}
 			}
@@ -2064,8 +2064,8 @@ namespace Lanteno.Rummage.UI
 						// Gives the average ticks per file. Remaining time is that figure times
 						// the files still due. Example: 10 minutes for 200 files is 3 seconds per
 						// file, so 800 files left gives 40 minutes.
-						var TotalTime = Convert.ToInt64(time.Ticks / filesDone);
-						var remaining = System.TimeSpan.FromTicks(TotalTime * (StatusManager.TotalSessionFilesToIndexWithLucene - filesDone));
+						var ticksPerFile = Convert.ToInt64(time.Ticks / filesDone);
+						var remaining = System.TimeSpan.FromTicks(ticksPerFile * (StatusManager.TotalSessionFilesToIndexWithLucene - filesDone));
 						TimeSpan roundFactor;
 						if (remaining.TotalHours > 2)
 						{
@@ -3188,16 +3188,16 @@ namespace Lanteno.Rummage.UI
 		{
 			get
 			{
-				var fset = container.Resolve<IGoogleSettings>();
+				var gset = container.Resolve<IGoogleSettings>();
 				// Google is enabled by its refresh token, not the access token.
-				return fset.GoogleRefreshToken != null || loadContactsFromGoogle;
+				return gset.GoogleRefreshToken != null || loadContactsFromGoogle;
 			}
 			set
 			{
 				if (!value)
 				{
-					var fset = container.Resolve<IGoogleSettings>();
-					fset.GoogleRefreshToken = null;
+					var gset = container.Resolve<IGoogleSettings>();
+					gset.GoogleRefreshToken = null;
 				}
 				loadContactsFromGoogle = value;
 				RaisePropertyChanged(() => LoadContactsFromGoogle);
@@ -3209,15 +3209,15 @@ namespace Lanteno.Rummage.UI
 		{
 			get
 			{
-				var fset = container.Resolve<ILinkedInSettings>();
-				return fset.LinkedInAccessToken != null || loadContactsFromLinkedIn;
+				var lset = container.Resolve<ILinkedInSettings>();
+				return lset.LinkedInAccessToken != null || loadContactsFromLinkedIn;
 			}
 			set
 			{
 				if (!value)
 				{
-					var fset = container.Resolve<ILinkedInSettings>();
-					fset.LinkedInAccessToken = null;
+					var lset = container.Resolve<ILinkedInSettings>();
+					lset.LinkedInAccessToken = null;
 				}
 				loadContactsFromLinkedIn = value;
 				RaisePropertyChanged(() => LoadContactsFromLinkedIn);
@@ -3228,13 +3228,13 @@ namespace Lanteno.Rummage.UI
 		{
 			get
 			{
-				var fset = container.Resolve<IRummageSettings>();
-				return fset.LoadOutlookContacts == null ? false : fset.LoadOutlookContacts.Value;
+				var settings = container.Resolve<IRummageSettings>();
+				return settings.LoadOutlookContacts == null ? false : settings.LoadOutlookContacts.Value;
 			}
 			set
 			{
-				var fset = container.Resolve<IRummageSettings>();
-				fset.LoadOutlookContacts = value;
+				var settings = container.Resolve<IRummageSettings>();
+				settings.LoadOutlookContacts = value;
 				RaisePropertyChanged(() => LoadContactsFromDefaultOutlookConfig);
 			}
 		}
