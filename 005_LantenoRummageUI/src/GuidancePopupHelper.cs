@@ -242,14 +242,14 @@ namespace Lanteno.Rummage.UI
             {
                 return;
             }
-                GuidancePopup tt = new GuidancePopup();
-                Displaying = new KeyValuePair<GuidanceText,GuidancePopup>(gt, tt);
+                GuidancePopup popup = new GuidancePopup();
+                Displaying = new KeyValuePair<GuidanceText,GuidancePopup>(gt, popup);
 
                 // MaxWidth 300 makes long text wrap instead of widening the popup.
-                tt.ControlContent = new TextBlock() { Text = gt.Text, MaxWidth = 300, TextWrapping = TextWrapping.Wrap };
+                popup.ControlContent = new TextBlock() { Text = gt.Text, MaxWidth = 300, TextWrapping = TextWrapping.Wrap };
                 // Attach it to the element
 
-                tt.PlacementTarget = gt.Control;
+                popup.PlacementTarget = gt.Control;
 
                 // Right pop-up the popup using a converter
 
@@ -269,13 +269,13 @@ namespace Lanteno.Rummage.UI
                 });
                 mb.Converter = new RightAlignToolTipConverter(40);
 
-                tt.SetBinding(Popup.HorizontalOffsetProperty, mb);
+                popup.SetBinding(Popup.HorizontalOffsetProperty, mb);
 
                 // Pop-up
-                tt.IsOpen = true;
+                popup.IsOpen = true;
 
                 // When this popup closes, the next queued hint gets its turn.
-                tt.Closed += tt_Closed;
+                popup.Closed += popup_Closed;
                 
                 
                 // Window events are bound once, on the first display.
@@ -411,7 +411,7 @@ namespace Lanteno.Rummage.UI
                 }
             }
         }
-        private static void tt_Closed(object sender, EventArgs e)
+        private static void popup_Closed(object sender, EventArgs e)
         {
             DisplayQueuedGuidance();
 

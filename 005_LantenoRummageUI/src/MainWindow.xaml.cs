@@ -192,43 +192,43 @@ namespace Lanteno.Rummage.UI
         #region Load tag buttons on
         private void Clear_MouseEnter(object sender, MouseEventArgs e)
         {
-            var grd = sender as Grid;
-            var img = grd.Children.OfType<Ellipse>().FirstOrDefault();
+            var grid = sender as Grid;
+            var ellipse = grid.Children.OfType<Ellipse>().FirstOrDefault();
 
             var converter = new System.Windows.Media.BrushConverter();
             var brush = (Brush)converter.ConvertFromString("#ffbfbfbf");
 
-            img.Fill = brush;
+            ellipse.Fill = brush;
         }
 
         private void Clear_MouseLeave(object sender, MouseEventArgs e)
         {
-            var grd = sender as Grid;
-            var img = grd.Children.OfType<Ellipse>().FirstOrDefault();
+            var grid = sender as Grid;
+            var ellipse = grid.Children.OfType<Ellipse>().FirstOrDefault();
             var converter = new System.Windows.Media.BrushConverter();
             var brush = (Brush)converter.ConvertFromString("#ff9e9e9e");
 
-            img.Fill = brush;
+            ellipse.Fill = brush;
         }
 
         private void Clear_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            var grd = sender as Grid;
-            var img = grd.Children.OfType<Ellipse>().FirstOrDefault();
+            var grid = sender as Grid;
+            var ellipse = grid.Children.OfType<Ellipse>().FirstOrDefault();
             var converter = new System.Windows.Media.BrushConverter();
             var brush = (Brush)converter.ConvertFromString("#ff2cc5d9");
 
-            img.Fill = brush;
+            ellipse.Fill = brush;
         }
 
         private void Clear_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var grd = sender as Grid;
-            var img = grd.Children.OfType<Ellipse>().FirstOrDefault();
+            var grid = sender as Grid;
+            var ellipse = grid.Children.OfType<Ellipse>().FirstOrDefault();
             var converter = new System.Windows.Media.BrushConverter();
             var brush = (Brush)converter.ConvertFromString("#ff9e9e9e");
 
-            img.Fill = brush;
+            ellipse.Fill = brush;
         }
         #endregion
 

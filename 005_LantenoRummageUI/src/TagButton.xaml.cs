@@ -85,11 +85,11 @@ namespace Lanteno.Rummage.UI
         private void Tag_MouseUp(object sender, MouseButtonEventArgs e)
         {
             var brushConverter = new BrushConverter();
-            var hoverBrush = (Brush)brushConverter.ConvertFromString("#ffd2d2d2");
+            var brush = (Brush)brushConverter.ConvertFromString("#ffd2d2d2");
             // The Border and the arrow Polygon together draw one tag, so they are always painted
             // the same colour.
-            this.tagLeft.Background = hoverBrush;
-            this.tagRight.Fill = hoverBrush;
+            this.tagLeft.Background = brush;
+            this.tagRight.Fill = brush;
         }
 
 
@@ -114,8 +114,8 @@ namespace Lanteno.Rummage.UI
             var ellipse = grid.Children.OfType<Ellipse>().FirstOrDefault();
 
             var brushConverter = new BrushConverter();
-            var hoverBrush = (Brush)brushConverter.ConvertFromString("#ff9e9e9e");
-            ellipse.Fill = hoverBrush;
+            var brush = (Brush)brushConverter.ConvertFromString("#ff9e9e9e");
+            ellipse.Fill = brush;
         }
 
         private void Close_MouseDown(object sender, MouseButtonEventArgs e)
@@ -125,8 +125,8 @@ namespace Lanteno.Rummage.UI
 
             var brushConverter = new BrushConverter();
             // Accent colour while the button is held down.
-            var hoverBrush = (Brush)brushConverter.ConvertFromString("#ff2cc5d9");
-            ellipse.Fill = hoverBrush;
+            var brush = (Brush)brushConverter.ConvertFromString("#ff2cc5d9");
+            ellipse.Fill = brush;
         }
 
         /// <summary>
@@ -139,13 +139,13 @@ namespace Lanteno.Rummage.UI
             var ellipse = grid.Children.OfType<Ellipse>().FirstOrDefault();
 
             var brushConverter = new BrushConverter();
-            var hoverBrush = (Brush)brushConverter.ConvertFromString("#ff9e9e9e");
-            ellipse.Fill = hoverBrush;
+            var brush = (Brush)brushConverter.ConvertFromString("#ff9e9e9e");
+            ellipse.Fill = brush;
 
             // Resets the tag body to its XAML default #ffe2e2e2.
-            var hoverBrush2 = (Brush)brushConverter.ConvertFromString("#ffe2e2e2");
-            this.tagLeft.Background = hoverBrush2;
-            this.tagRight.Fill = hoverBrush2;
+            var tagBrush = (Brush)brushConverter.ConvertFromString("#ffe2e2e2");
+            this.tagLeft.Background = tagBrush;
+            this.tagRight.Fill = tagBrush;
         }
 
         /// <summary>
