@@ -64,23 +64,23 @@ namespace Lanteno.Rummage.UI
 
 		public MainWindowViewModel(IRummageMainView mv,
 			IUnityContainer container,
-			IRummageRepository r,
+			IRummageRepository repository,
 			IIndexSearcher txtIndex,
-			IBusinessUnitFactory b
+			IBusinessUnitFactory businessUnitFactory
 		)
 			: base(mv, container)
 		{
 			settingsForCapture = container.Resolve<IFileIndexAndCaptureSettings>();
 			GuidancePopupHelper.Container = container;
 			this.container = container;
-			this.repository = r;
+			this.repository = repository;
 			this.settingsForCapture = container.Resolve<IFileIndexAndCaptureSettings>();
 
 			this.freeTxtIndexer = txtIndex;
-			this.businessUnitFactory = b;
+			this.businessUnitFactory = businessUnitFactory;
 			// This unit of work must exist before the temp table and the search assistant setup
 			// below, which both use it.
-			this.fUow = r.GetNewUnitOfWork();
+			this.fUow = repository.GetNewUnitOfWork();
 			SetupNetworkConnectionMonitor();
 
 			// Reading StatusManager here also resolves it and attaches its handlers, so from now
